@@ -1,11 +1,8 @@
 // The stable: the horse and its stats, equipment, activities, care mini-games, feeding, breeding,
 // selling, the jackpot and the competition button; the checks these jobs rest on.
 using System;
-using System.Collections;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
-using UnityEngine;
 using Xunit;
 
 public class CEcurieTests
@@ -108,16 +105,24 @@ public class CEcurieTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			// Game 2's limits time washing: a still target, waiting at one of the 4 checkpoints; game 1's brushing, in 3 s
+			// Game 2's limits time washing: a still target, waiting at one of the 4 checkpoints; game 1's
+			// brushing: a still target, won by 4 circles
 			JsonObject games = run.Server.State.Cat["minigames"].AsObject();
 			games["game2Time"] = 30;
 			games["game2speed"] = 0;
 			games["game2jaugeGain"] = 10;
-			games["game1Time"] = 3;
+			games["game1Time"] = 10;
+			games["game1speed"] = 0;
+			games["game1jaugeMax"] = 6;
+			// A zig-zag over the checkpoints' targets; circles, half a second each, around each of them
+			string zigzag = "drag " + string.Join(" ", Enumerable.Range(0, 40).Select(i => (400 + 300 * i / 39) + " " + (155 + 200 * (i % 2)))) + " 9";
+			string[] circles = new[] { (424, 175), (624, 155), (684, 315), (464, 335) }.Select(c => "drag " + string.Join(" ", Enumerable.Range(0, 49)
+				.Select(i => Math.Round(c.Item1 + 50 * Math.Cos(i * Math.PI / 6)) + " " + Math.Round(c.Item2 + 50 * Math.Sin(i * Math.PI / 6)))) + " 2").ToArray();
 			// The hose hits 150 px left of and 120 px above the touch
-			string[] screens = Play(run, Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "screen", "press Commencer", "wait 1", "screen", "wait 3", "screen",
+			string[] screens = Play(run, new[] { Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "screen", "press Commencer", "wait 1", "screen", zigzag, "wait 1", "screen",
 				"tap 678 247", "wait 1", Sidebar(3), "wait 1", "press Soins (Lavage)", "wait 1", "press Commencer", "wait 1", "screen",
-				"hold 579 315 1", "hold 779 295 1", "hold 839 455 1", "hold 619 475 1", "wait 1", "screen", "press OK", "wait 3", Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "screen");
+				"hold 579 315 1", "hold 779 295 1", "hold 839 455 1", "hold 619 475 1", "wait 1", "screen", "press OK", "wait 3", Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "screen",
+				"press OK", "wait 1", "tap 273 51", "wait 2", Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "press Commencer", "wait 1" }.Concat(circles).Concat(new[] { "wait 1", "screen", "press OK", "wait 3" }).ToArray());
 			Assert.Contains("label \"Brosse ton cheval !\\nDessine des cercles sur son corps avant la fin du temps.\"", screens[0]);
 			Assert.Contains("texture \"m_2txtBrushingTarget\"", screens[1]);
 			Assert.Contains("label \"Brossage\"", screens[1]);
@@ -127,6 +132,8 @@ public class CEcurieTests
 			Assert.Contains("texture \"m_2txtWashingTarget\"", screens[3]);
 			Assert.Contains("label \"Bravo, ton cheval est bien soigné !\"", screens[4]);
 			Assert.Contains("label \"Ton cheval a déjà reçu des soins. Reviens plus tard.\\n0", screens[5]);
+			Assert.Contains("label \"Bravo, ton cheval est bien soigné !\"", screens[6]);
+			Assert.True(run.Server.Clock.Left(Demo(run).Horses[1].HealingEnd) > 21000);
 			CHorseState eclair = Demo(run).Horses[0];
 			Assert.Equal(80, eclair.Morale);
 			Assert.True(run.Server.Clock.Left(eclair.HealingEnd) > 21000);
@@ -301,60 +308,5 @@ public class CEcurieTests
 			Assert.Contains("window \"Compte invité\"", guest);
 			Assert.Empty(run.Server.State.Accounts.Values.SelectMany(a => a.Notifications).Where(n => n.Type == "breeding" && n.From == 1));
 		}
-	}
-
-	private static object Member(object a_object, string a_strName, params object[] a_rgArgs)
-	{
-		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		FieldInfo field = a_object.GetType().GetField(a_strName, flags);
-		if (field == null)
-		{
-			return a_object.GetType().GetMethod(a_strName, flags).Invoke(a_object, a_rgArgs);
-		}
-		if (a_rgArgs.Length > 0)
-		{
-			field.SetValue(a_object, a_rgArgs[0]);
-		}
-		return field.GetValue(a_object);
-	}
-
-	// The console draws straight drags only, so the brushing game's own objects are built here: the
-	// recognizer hands each half-second of touch points it recognises as a circle to
-	// CGUIEcurie.IncreaseBrush, which fills the heart by the brushing gain near the target.
-	[Fact]
-	public void CircleRecognitionFillsTheHeartForCirclesAroundTheTarget()
-	{
-		CGUIManager gui = new GameObject("_game_manager").AddComponent<CGUIManager>();
-		GameObject ecurie = new GameObject("_GUI_ecurie");
-		CGUIEcurie game = ecurie.AddComponent<CGUIEcurie>();
-		CCircleRecognizer recognizer = ecurie.AddComponent<CCircleRecognizer>();
-		Member(recognizer, "Start");
-		Member(game, "_guiManager", gui);
-		Member(game, "_rTarget", new Rect(400, 200, 94, 94));
-		// Touch coordinates have y up: the target's centre 447,247 is touched at 447,393
-		float Brush(Func<double, double, double> a_x, Func<double, double, double> a_y, double a_fTurn = 2 * Math.PI)
-		{
-			ArrayList points = new ArrayList();
-			for (int i = 0; i <= 16; i++)
-			{
-				points.Add(new Vector2((float)a_x(i / 16.0, a_fTurn * i / 16), (float)a_y(i / 16.0, a_fTurn * i / 16)));
-			}
-			Member(game, "_fProgressValue", 0f);
-			Member(recognizer, "StartRecognizer", points);
-			return (float)Member(game, "_fProgressValue");
-		}
-		Assert.Equal(1.5f, Brush((t, a) => 447 + 60 * Math.Cos(a), (t, a) => 393 + 60 * Math.Sin(a)));
-		Assert.Equal(1.5f, Brush((t, a) => 447 + 60 * Math.Cos(a), (t, a) => 393 - 60 * Math.Sin(a)));
-		Assert.Equal(1.5f, Brush((t, a) => 447 + 80 * Math.Cos(a), (t, a) => 393 + 40 * Math.Sin(a)));
-		Assert.Equal(0f, Brush((t, a) => 697 + 60 * Math.Cos(a), (t, a) => 393 + 60 * Math.Sin(a)));
-		Assert.Equal(0f, Brush((t, a) => 447 + 60 * Math.Cos(a), (t, a) => 393 + 60 * Math.Sin(a), Math.PI));
-		Assert.Equal(0f, Brush((t, a) => 400 + 100 * t, (t, a) => 393));
-		Assert.Equal(0f, Brush((t, a) => 400 + 100 * t, (t, a) => 393 + 40 * (Math.Round(8 * t) % 2)));
-		// A finger still down when the game stops is dropped: once gone, Update reads no touch
-		Member(recognizer, "_bIsTouching", true);
-		recognizer.DisableInput();
-		recognizer.EnableInput();
-		Member(recognizer, "Update");
-		Assert.False((bool)Member(recognizer, "_bIsTouching"));
 	}
 }

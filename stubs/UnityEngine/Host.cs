@@ -76,11 +76,11 @@ namespace UnityEngine
 					GUIPass.s_typeText = string.Join(" ", a_w.Skip(2));
 					Wait(2 * Engine.c_step);
 					return true;
-				case "drag" when numbers(5):
-					Touches(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), n[4], TouchPhase.Moved);
+				case "drag" when n.Length >= 5 && n.Length % 2 == 1 && !n.Any(float.IsNaN):
+					Touches(Enumerable.Range(0, n.Length / 2).Select(k => new Vector2(n[2 * k], n[2 * k + 1])).ToArray(), n[^1], TouchPhase.Moved);
 					return true;
 				case "hold" when numbers(3):
-					Touches(new Vector2(n[0], n[1]), new Vector2(n[0], n[1]), n[2], TouchPhase.Stationary);
+					Touches(new[] { new Vector2(n[0], n[1]), new Vector2(n[0], n[1]) }, n[2], TouchPhase.Stationary);
 					return true;
 			}
 			return false;
@@ -98,12 +98,19 @@ namespace UnityEngine
 			Wait(2 * Engine.c_step);
 		}
 
-		static void Touches(Vector2 a_from, Vector2 a_to, float a_seconds, TouchPhase a_phase)
+		// One finger through the points in order, not lifted, over a_seconds; each leg takes the same time.
+		static void Touches(Vector2[] a_points, float a_seconds, TouchPhase a_phase)
 		{
-			int frames = Math.Max(1, (int)Math.Round(a_seconds / Engine.c_step));
-			Input.s_script.Enqueue((a_from, TouchPhase.Began));
-			for (int i = 1; i <= frames; i++) Input.s_script.Enqueue((Vector2.Lerp(a_from, a_to, (float)i / frames), a_phase));
-			Input.s_script.Enqueue((a_to, TouchPhase.Ended));
+			int legs = a_points.Length - 1;
+			int frames = Math.Max(legs, (int)Math.Round(a_seconds / Engine.c_step));
+			Input.s_script.Enqueue((a_points[0], TouchPhase.Began));
+			for (int i = 1; i <= frames; i++)
+			{
+				float t = (float)i * legs / frames;
+				int leg = Math.Min(legs - 1, (int)t);
+				Input.s_script.Enqueue((Vector2.Lerp(a_points[leg], a_points[leg + 1], t - leg), a_phase));
+			}
+			Input.s_script.Enqueue((a_points[legs], TouchPhase.Ended));
 			Wait((frames + 2) * Engine.c_step);
 		}
 
