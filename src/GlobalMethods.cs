@@ -75,16 +75,16 @@ public class GlobalMethods
 		return (iSpace < 0) ? a_str : a_str.Substring(0, iSpace);
 	}
 
-	// File name: "http://host/img/selle/a.png" -> "a.png".
+	// File name: "http://host/img/selle/a.png" -> "a.png"; no URL (null, an accessory never set) -> "".
 	public static string FindSubstringBeforeLastSlash(ref string a_str)
 	{
-		return a_str.Substring(a_str.LastIndexOf('/') + 1);
+		return (a_str == null) ? string.Empty : a_str.Substring(a_str.LastIndexOf('/') + 1);
 	}
 
-	// Folder holding the file: "http://host/img/selle/a.png" -> "selle".
+	// Folder holding the file: "http://host/img/selle/a.png" -> "selle"; no URL (null) -> "".
 	public static string FindSubstringBeforeLastTwoSlashes(ref string a_str)
 	{
-		int iLast = a_str.LastIndexOf('/');
+		int iLast = (a_str == null) ? -1 : a_str.LastIndexOf('/');
 		if (iLast <= 0)
 		{
 			return string.Empty;

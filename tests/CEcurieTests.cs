@@ -80,9 +80,9 @@ public class CEcurieTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			// Eclair takes a lesson (no cancel); Tonnerre goes for a walk, then is called back
+			// Eclair takes a speed lesson (no cancel); Tonnerre goes for a walk, then an endurance lesson, each called back
 			string[] screens = Play(run, Sidebar(4), "wait 1", "screen", "press Rapide", "wait 3", "screen", "tap 273 51", "wait 2", Sidebar(1), "wait 1", "screen",
-				"press Rapide", "wait 3", "screen", "press Annuler", "wait 3", "screen");
+				"press Rapide", "wait 3", "screen", "press Annuler", "wait 3", "screen", Sidebar(4), "wait 1", "tap 349 245", "wait 1", "press Rapide", "wait 3", "press Annuler", "wait 3", "screen");
 			Assert.Contains("label \"Choisis un cours\"", screens[0]);
 			Assert.Contains("button \"Normal\"", screens[0]);
 			Assert.Contains("label \"+ 120\"", screens[0]);
@@ -96,8 +96,9 @@ public class CEcurieTests
 			Assert.Contains("label \"Tonnerre est occupé : Détente (Balade)\"", screens[3]);
 			Assert.Contains("button \"Annuler\"", screens[3]);
 			Assert.DoesNotContain("occupé", screens[4]);
+			Assert.DoesNotContain("occupé", screens[5]);
 			CAccount demo = Demo(run);
-			Assert.Equal((8250, 70), (demo.Ranch, demo.Horses[0].Energy));
+			Assert.Equal((8300, 70), (demo.Ranch, demo.Horses[0].Energy));
 			Assert.True(run.Server.Clock.Left(demo.Horses[0].ActivityEnd) > 1700);
 			Assert.Equal(0, run.Server.Clock.Left(demo.Horses[1].ActivityEnd));
 		}

@@ -89,6 +89,7 @@ public class CShopTests
 			string[] screens = Play(run, s_toShop, "press _2txtSidebarButtons_FR_1", "wait 2", "tap 174 332", "wait 2", "screen", "tap 716 532", "wait 1",
 				"press OK", "wait 4", "screen").Split("scene \"");
 			Assert.Contains("label \"Vanille\"", screens[1]);
+			Assert.DoesNotContain("[error]", string.Concat(screens));
 			Assert.Contains("img/horse/palomino/base_hd.png", screens[1]);
 			Assert.Contains("button \"18\"", screens[1]);
 			Assert.Contains("label \"Achat réussi !\\nVanille\"", screens[2]);
@@ -178,6 +179,7 @@ public class CShopTests
 			Assert.Contains("label \"Palomino\"", screens[3]);
 			Assert.Contains("label \"10 crédits\"", screens[3]);
 			Assert.Contains("label \"+ 10\"", screens[3]);
+			Assert.Contains("texture \"m_2txtGiftOff\"", screens[3]);
 			Assert.Contains("label \"Enlève cette décoration de ton ranch avant de la vendre.\"", screens[4]);
 			Assert.Contains("button \"Placer\"", screens[5]);
 			Assert.StartsWith("MonRanch", screens[6]);

@@ -115,8 +115,8 @@ public partial class CGameServer
 		return new JsonObject { ["horse"] = json };
 	}
 
-	// Frees the horse from its running activity, but a lesson, paid when it starts; a relaxation's
-	// jackpot is dropped
+	// Frees the horse from its running activity, but a speed lesson (the game offers no cancel for
+	// it); a relaxation's jackpot is dropped
 	private object CancelActivity(CRequest a_request)
 	{
 		CHorseState horse = MyHorse(a_request, "id_horse");
@@ -124,9 +124,9 @@ public partial class CGameServer
 		{
 			return Error("Aucune activité à annuler.");
 		}
-		if (I(State.Activities[horse.Activity], "ranch") > 0)
+		if (S(State.Activities[horse.Activity], "type") == "Cours (Vitesse)")
 		{
-			return Error("Un cours ne peut pas être annulé.");
+			return Error("Un cours de vitesse ne peut pas être annulé.");
 		}
 		horse.ActivityEnd = 0;
 		horse.Slot = null;

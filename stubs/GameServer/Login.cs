@@ -298,7 +298,7 @@ public partial class CGameServer
 					}
 					return card;
 				})),
-				["gain"] = new JsonObject { ["type"] = S(gain, "type"), ["win"] = I(gain, "win"), ["gift"] = S(gain, "gift"), ["image"] = State.Img("gain", id) },
+				["gain"] = new JsonObject { ["type"] = S(gain, "type"), ["win"] = (found.Count == collection["cards"].AsArray().Count) ? 1 : 0, ["gift"] = S(gain, "gift"), ["image"] = State.Img("gain", id) },
 			};
 		}
 		return new JsonObject { ["trophies"] = trophies, ["food"] = food, ["collections"] = collections };
