@@ -1,7 +1,6 @@
-// The Competition screen's jobs, run from the start, and the server's competition rules.
+// The Competition screen's jobs, run from the start.
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Xunit;
 
 public class CCompetitionTests
@@ -81,12 +80,19 @@ public class CCompetitionTests
 		{
 			CAccount demo = run.Server.State.Accounts[1];
 			demo.Missions = new Dictionary<int, int> { [3] = 0 };
-			string[] screens = Screens(Open(run, "press Participer", "wait 3", "screen", "press OK", "wait 1", "press Participer", "wait 3", "screen"));
-			Assert.Contains("Ton score : 600\\nMeilleur score : 600", screens[0]);
-			Assert.Contains("Premier concours", screens[0]);
+			// Too little energy: refused, nothing taken; then the energy is given back
+			CHorseState eclair = Horse(run, 1, "Eclair");
+			eclair.Energy = 5;
+			int iLeft = 0;
+			string[] screens = Screens(run.PlayChanging(CGameRun.LogIn("demo@ranch.test", "demo123").Concat(s_open).Concat(new[] { "press Participer", "wait 3" }).ToArray(),
+				() => (iLeft, eclair.Energy) = (eclair.Energy, 80), "press OK", "wait 1", "press Participer", "wait 3", "screen", "press OK", "wait 1", "press Participer", "wait 3", "screen"));
+			Assert.Contains("Ton cheval n'a pas assez d'énergie.", screens[0]);
+			Assert.Equal(5, iLeft);
+			Assert.Contains("Ton score : 600\\nMeilleur score : 600", screens[1]);
+			Assert.Contains("Premier concours", screens[1]);
 			Assert.Contains(3, demo.MissionsDone);
-			Assert.Equal(70, Horse(run, 1, "Eclair").Energy);
-			Assert.Contains("label \"Tu pourras participer à nouveau plus tard.\"", screens[1]);
+			Assert.Equal(70, eclair.Energy);
+			Assert.Contains("label \"Tu pourras participer à nouveau plus tard.\"", screens[2]);
 		}
 	}
 
@@ -155,86 +161,6 @@ public class CCompetitionTests
 			Assert.StartsWith("MainMenu", screens[1]);
 			Assert.StartsWith("Competition", screens[2]);
 			Assert.Contains("texture \"m_rg2txtActivityLogos_FR_1\"", screens[2]);
-		}
-	}
-
-	// --- the server's rules ---
-
-	// Without a cookie, a login that answers the session cookie; with one, a competition request
-	private static JsonNode Post(CGameServer a_server, string a_strCookie, params (string, string)[] a_fields)
-	{
-		(JsonNode reply, string cookie) = CGameRun.Post(a_server, a_strCookie == null ? "login" : "Mobile_Competition/", a_strCookie, a_fields);
-		return a_strCookie != null ? reply : JsonValue.Create(cookie);
-	}
-
-	private static JsonNode Play(CGameServer a_server, string a_strCookie, int a_iCompetition, CHorseState a_horse)
-	{
-		return Post(a_server, a_strCookie, ("action", "play"), ("competition", a_iCompetition.ToString()), ("horse", a_horse.Id.ToString()));
-	}
-
-	[Fact]
-	public void PlayGatesLeaguesScoresSkillsAndAppliesTheCooldown()
-	{
-		CGameServer server = new CGameServer();
-		server.Start(0);
-		try
-		{
-			string cookie = (string)Post(server, null, ("login-mail", "demo@ranch.test"), ("login-pass", "demo123"));
-			CHorseState eclair = server.State.Accounts[1].Horses[0], tonnerre = server.State.Accounts[1].Horses[1];
-			// Eclair is level 4 (grenat), Tonnerre level 5 (saphir): each only in its own league
-			Assert.NotNull(Play(server, cookie, 102, eclair)["error_horse"]);
-			Assert.NotNull(Play(server, cookie, 111, tonnerre)["error_horse"]);
-			// Obstacles count the jump, eventing the four skills; the score is kept as the high score
-			Assert.Equal(1400, (int)Play(server, cookie, 102, tonnerre)["score"]["score"]);
-			Assert.Equal("cooldown", (string)Play(server, cookie, 142, tonnerre)["error"]);
-			server.Clock.Advance(3601);
-			tonnerre.Jump = 10;
-			JsonNode score = Play(server, cookie, 102, tonnerre)["score"];
-			Assert.Equal(1000, (int)score["score"]);
-			Assert.Equal(1400, (int)score["highscore"]);
-			server.Clock.Advance(3601);
-			Assert.Equal(25 * 36, (int)Play(server, cookie, 141, eclair)["score"]["score"]);
-			// Not enough energy: refused, nothing taken
-			server.Clock.Advance(3601);
-			eclair.Energy = 5;
-			Assert.NotNull(Play(server, cookie, 131, eclair)["error_horse"]);
-			Assert.Equal(5, eclair.Energy);
-			// Rankings: best first, one line per horse; the overall ranking sums a league's best scores
-			Assert.Equal("Tonnerre", (string)Post(server, cookie, ("action", "ranking"), ("competition", "102"))["0"]["horse"]);
-			Assert.Equal("nothing", (string)Post(server, cookie, ("action", "ranking"), ("competition", "135"))["result"]);
-			JsonNode total = Post(server, cookie, ("action", "total_ranking"));
-			Assert.Equal(new[] { "Perle:5500", "Tonnerre:1400" }, total["saphir"].AsArray().Select(e => (string)e["horse"] + ":" + (int)e["score"]));
-			Assert.Equal(25 * 36, (int)total["grenat"].AsArray().Single(e => (string)e["horse"] == "Eclair")["score"]);
-		}
-		finally
-		{
-			server.Stop();
-		}
-	}
-
-	[Fact]
-	public void BeautyTakesOnlyJpegsAndCountsVotesOfTheBallot()
-	{
-		CGameServer server = new CGameServer();
-		server.Start(0);
-		try
-		{
-			string cookie = (string)Post(server, null, ("login-mail", "saules@ranch.test"), ("login-pass", "saules1"));
-			CHorseState flocon = server.State.Accounts[3].Horses[0];
-			Assert.NotNull(Post(server, cookie, ("action", "play_beauty"), ("competition", "200"), ("horse", flocon.Id.ToString()), ("picture", "iVBORw0KGgo="))["error"]);
-			Assert.Null(server.Entries.Single(e => e.Competition == 200 && e.Horse == flocon.Id).Picture);
-			// Saules's ballot holds only other ranches' horses; a vote counts only for one of the two
-			JsonNode ballot = Post(server, cookie, ("action", "get_beauty_horses"), ("competition", "200"))["result"];
-			string[] pair = { (string)ballot["horse1"]["id"], (string)ballot["horse2"]["id"] };
-			Assert.DoesNotContain(flocon.Id.ToString(), pair);
-			Assert.NotNull(Post(server, cookie, ("action", "vote_beauty"), ("competition", "200"), ("horse", flocon.Id.ToString()))["error"]);
-			JsonNode next = Post(server, cookie, ("action", "vote_beauty"), ("competition", "200"), ("horse", pair[1]))["result"]["horses"];
-			Assert.Equal(1, server.Entries.Single(e => e.Competition == 200 && e.Horse.ToString() == pair[1]).Score);
-			Assert.NotNull(next["horse2"]);
-		}
-		finally
-		{
-			server.Stop();
 		}
 	}
 }

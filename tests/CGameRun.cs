@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text;
-using System.Text.Json.Nodes;
 
 public sealed class CGameRun : IDisposable
 {
@@ -64,26 +62,6 @@ public sealed class CGameRun : IDisposable
 			output.Append(player.StandardOutput.ReadToEnd());
 			player.WaitForExit();
 			return output.ToString();
-		}
-	}
-
-	// Posts a form to the server as the game does; a_strCookie is sent as its "cookie" header.
-	// Returns the reply and the session cookie it sets, if any.
-	public static (JsonNode reply, string cookie) Post(CGameServer a_server, string a_strPath, string a_strCookie, params (string, string)[] a_fields)
-	{
-		using (HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false }))
-		{
-			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:" + a_server.Port + "/mobile/" + a_strPath)
-			{
-				Content = new FormUrlEncodedContent(a_fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2))),
-			};
-			if (a_strCookie != null)
-			{
-				request.Headers.Add("cookie", a_strCookie);
-			}
-			HttpResponseMessage response = client.Send(request);
-			string cookie = response.Headers.TryGetValues("Set-Cookie", out IEnumerable<string> values) ? values.Single().Split(';')[0] : null;
-			return (JsonNode.Parse(response.Content.ReadAsStringAsync().Result), cookie);
 		}
 	}
 

@@ -41,13 +41,15 @@ public class CLoginTests
 	}
 
 	[Fact]
-	public void WrongPasswordShowsTheServersError()
+	public void WrongPasswordOrUnknownMailShowsTheServersError()
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			string strScreen = CGameRun.LastScreen(run.Play("wait 5", "type emailCreate demo@ranch.test", "type password wrong1", "press Se connecter", "wait 8", "screen"));
-			Assert.Contains("label \"Mot de passe incorrect.\"", strScreen);
-			Assert.StartsWith("Login\"", strScreen.Substring(7));
+			string[] rgstrScreens = run.Play("wait 5", "type emailCreate demo@ranch.test", "type password wrong1", "press Se connecter", "wait 8", "screen",
+				"press OK", "type emailCreate nobody@ranch.test", "press Se connecter", "wait 8", "screen").Split("scene \"");
+			Assert.Contains("label \"Mot de passe incorrect.\"", rgstrScreens[1]);
+			Assert.StartsWith("Login\"", rgstrScreens[1]);
+			Assert.Contains("label \"Adresse e-mail inconnue.\"", rgstrScreens[2]);
 		}
 	}
 

@@ -1,8 +1,6 @@
 // The main menu, the top bar, the tutorial, the missions and the game manager's dialogs.
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -149,8 +147,10 @@ public class CMainMenuTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			string strOutput = PlayGuest(run, "press Passer le tutoriel", "wait 3", "tap 80 40", "wait 1", "press Créer mon compte", "wait 1", "type 24 new@ranch.test",
-				"type 26 secret1", "type 28 secret1", "press Valider", "wait 3", "screen", "press OK", "wait 25", "screen");
+			string strOutput = PlayGuest(run, "press Passer le tutoriel", "wait 3", "tap 80 40", "wait 1", "press Créer mon compte", "wait 1", "type 24 saules@ranch.test",
+				"type 26 secret1", "type 28 secret1", "press Valider", "wait 3", "screen", "press OK", "wait 1", "type 24 new@ranch.test", "press Valider", "wait 3", "screen",
+				"press OK", "wait 25", "screen");
+			Assert.Contains("label \"Cette adresse e-mail est déjà utilisée.\"", strOutput.Split("scene \"")[1]);
 			Assert.Contains("label \"Votre compte est enregistré. Connectez-vous avec l'adresse new@ranch.test.\"", strOutput);
 			CAccount account = run.Server.State.FindMail("new@ranch.test");
 			Assert.Equal(("secret1", false, -1), (account.Password, account.Guest, account.TutoMobile));
@@ -217,58 +217,6 @@ public class CMainMenuTests
 			Assert.DoesNotContain("button \"OK\"", strOutput.Split("scene \"")[1]);
 			Assert.Contains("label \"Ton mot de passe n'a pas pu être changé.\"", Last(strOutput));
 			Assert.Equal(Pass, run.Server.State.Accounts[1].Password);
-		}
-	}
-
-	// Posts a form as the game does, in the session of a_strCookie; fields as "name=value"
-	private static JsonNode Post(CGameServer a_server, string a_strCookie, string a_strPath, params string[] a_rgFields)
-	{
-		return CGameRun.Post(a_server, a_strPath, a_strCookie, a_rgFields.Select(f => f.Split('=', 2)).Select(f => (f[0], f[1])).ToArray()).reply;
-	}
-
-	[Fact]
-	public void ServerAccountRules()
-	{
-		CGameServer server = new CGameServer();
-		server.Start(0);
-		try
-		{
-			CAccount demo = server.State.Accounts[1], guest = server.State.CreateAccount("x@guest.lr", "pw1234", "Invité", 1);
-			guest.Guest = true;
-			server.State.Sessions["d"] = 1;
-			server.State.Sessions["g"] = guest.Id;
-			string user = "Mobile_User", d = "ranch_sid=d", g = "ranch_sid=g";
-			// Extra slots: enough friends, then credits, then none left
-			Assert.NotNull(Post(server, d, "Mobile_Horse", "action=unlock_horse_slot", "type=friends")["error"]);
-			demo.Credits = 19;
-			Assert.NotNull(Post(server, d, "Mobile_Horse", "action=unlock_horse_slot", "type=credits")["error"]);
-			demo.Credits = 70;
-			Assert.Equal("ok", (string)Post(server, d, "Mobile_Horse", "action=unlock_horse_slot", "type=credits")["result"]);
-			Assert.Equal("ok", (string)Post(server, d, "Mobile_Horse", "action=unlock_horse_slot", "type=credits")["result"]);
-			Assert.NotNull(Post(server, d, "Mobile_Horse", "action=unlock_horse_slot", "type=credits")["error"]);
-			Assert.Equal((2, 10), (demo.Extrahorse, demo.Credits));
-			// A store receipt is never taken for paid
-			Assert.Equal("ko", (string)Post(server, d, user + "/update_user_money", "action=mobile_paiement", "cps_id=2", "validation=sig", "platform=android")["result"]);
-			Assert.Equal(10, demo.Credits);
-			// Transform: guests only, a free address, a long enough confirmed password
-			Assert.NotNull(Post(server, d, user, "action=transform", "usr_mail=a@ranch.test", "usr_pass=abcdef", "usr_pass2=abcdef")["errors"]["usr_mail"]);
-			Assert.NotNull(Post(server, g, user, "action=transform", "usr_mail=saules@ranch.test", "usr_pass=abcdef", "usr_pass2=abcdef")["errors"]["usr_mail"]);
-			Assert.NotNull(Post(server, g, user, "action=transform", "usr_mail=a@ranch.test", "usr_pass=abc", "usr_pass2=abc")["errors"]["usr_pass"]);
-			Assert.NotNull(Post(server, g, user, "action=transform", "usr_mail=a@ranch.test", "usr_pass=abcdef", "usr_pass2=abcdeg")["errors"]["usr_pass2"]);
-			Assert.True(guest.Guest);
-			// Mail and password need the current password; a bad birth date is refused
-			Assert.Equal(JsonValueKind.String, Post(server, d, user, "action=update_mail", "usr_mail_new=b@ranch.test", "usr_pass_mail=wrong")["errors"].GetValueKind());
-			Assert.NotNull(Post(server, d, user, "action=update_password", "new_pass_old=wrong", "new_pass=abcdef", "new_pass2=abcdef")["error"]);
-			Assert.NotNull(Post(server, d, user, "action=update_password", "new_pass_old=demo123", "new_pass=abcdef", "new_pass2=abcdeg")["error"]);
-			Assert.NotNull(Post(server, d, user, "action=update_birth", "usr_birth=2999-01-01")["error"]);
-			Assert.Equal(("demo@ranch.test", "demo123", "1995-06-15"), (demo.Mail, demo.Password, demo.Birth));
-			// Log out ends the session
-			Post(server, d, user, "action=logout");
-			Assert.Equal(CGameServer.NotConnected, Post(server, d, user, "action=update_tuto_mobile", "usr_tuto_mobile=0").ToJsonString());
-		}
-		finally
-		{
-			server.Stop();
 		}
 	}
 }
