@@ -160,13 +160,14 @@ public class CMainMenuTests
 		}
 	}
 
-	// The 20 steps, by the targets the tutorial shows (a tap on each, or its button)
+	// The 20 steps, by the targets the tutorial shows (a tap on each, or its button); the shop's
+	// "Retour", outside the tutorial's modal window, takes no tap
 	[Fact]
 	public void TutorialWalksItsTwentyStepsOnceForANewPlayer()
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			string[] rgstrSteps = { "press Suivant", "tap 540 370", "tap 895 515", "press Suivant", "tap 895 400", "tap 420 327", "press Suivant", "tap 540 370", "tap 447 410",
+			string[] rgstrSteps = { "press Suivant", "tap 540 370", "tap 895 515", "press Suivant", "tap 895 400", "tap 420 327", "press Suivant", "tap 540 370", "press Retour", "tap 447 410",
 				"tap 901 581", "tap 540 370", "tap 895 175", "tap 185 345", "press Suivant", "tap 901 581", "tap 540 370", "tap 895 295", "tap 645 532", "press Suivant", "press Terminer" };
 			string strOutput = PlayGuest(run, new[] { "screen" }.Concat(rgstrSteps.SelectMany(s => new[] { s, "wait 4" })).Append("screen").ToArray());
 			Assert.Contains("box \"Bienvenue au ranch", strOutput);

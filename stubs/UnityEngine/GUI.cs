@@ -173,6 +173,8 @@ namespace UnityEngine
 
 		internal static List<Drawn> s_last = new List<Drawn>();
 		internal static Func<Drawn, bool> s_down, s_press, s_typeTo;
+		// The modal window of the last pass, if any: it alone takes input
+		internal static int? s_modal;
 		internal static string s_typeText, s_focus = "", s_nextName;
 		internal static Vector2 s_origin;
 		static readonly List<int> s_zorder = new List<int>();
@@ -206,6 +208,7 @@ namespace UnityEngine
 			}
 			s_zorder.RemoveAll(id => !s_windows.ContainsKey(id));
 			s_last = main.Concat(s_zorder.OrderBy(id => s_windows[id].modal).SelectMany(id => s_windows[id].items)).ToList();
+			s_modal = s_zorder.Where(id => s_windows[id].modal).Select(id => (int?)id).LastOrDefault();
 			s_down = s_press = s_typeTo = null;
 		}
 

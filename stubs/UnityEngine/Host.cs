@@ -89,6 +89,8 @@ namespace UnityEngine
 		// A tap: touch 0 begins at the point in the next frame and ends in the one after; the control (if any) answers when it ends, as in Unity.
 		static void Tap(Vector2 a_point, Drawn a_control)
 		{
+			// while a modal window is drawn, a control outside it takes nothing
+			if (a_control != null && GUIPass.s_modal != null && a_control.window != GUIPass.s_modal) a_control = null;
 			GUIPass.s_down = a_control == null ? null : a_control.Same;
 			Input.s_script.Enqueue((a_point, TouchPhase.Began));
 			Input.s_script.Enqueue((a_point, TouchPhase.Ended));
