@@ -1212,6 +1212,7 @@ public class CGUIBoutique : MonoBehaviour
 					}
 					else
 					{
+						f.SetNb(1);
 						_InventoryFood.Add((int)f.GetId(), f);
 					}
 
@@ -1244,8 +1245,8 @@ public class CGUIBoutique : MonoBehaviour
 						bool eTypeExists = _gameManager.UserAccount.GetInventoryEquipementsByType(eType, ref _InventoryEquipmentByType);
 						if(eTypeExists)
 						{
-							e.SetNb(e.GetNb()+1);
-							e.SetAvailables(e.GetAvailables()+1);
+							e.SetNb(1);
+							e.SetAvailables(1);
 							_InventoryEquipmentByType.Add((int)e.GetId(), e);
 						}
 					}

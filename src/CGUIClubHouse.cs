@@ -176,6 +176,8 @@ public class CGUIClubHouse : MonoBehaviour
 		GUI.Label(_rHelper06, strMessage, "label_dark");
 
 		int iId = a_oNotification.GetId();
+		// One answer at a time: a reply does not tell which notification it answers
+		GUI.enabled = _oAnswered == null;
 		switch(a_oNotification.GetOType())
 		{
 			case "breeding":
@@ -220,6 +222,7 @@ public class CGUIClubHouse : MonoBehaviour
 			Answering(a_oNotification, false);
 			StartCoroutine(_serverListenerManager.OnTryRemoveNotification(iId));
 		}
+		GUI.enabled = true;
 	}
 
 	private void MissionRow(CMission a_oMission)
@@ -254,7 +257,7 @@ public class CGUIClubHouse : MonoBehaviour
 		_oAnswered = null;
 	}
 
-	// Shows the server's refusal, if the reply carries one
+	// Shows the server's refusal, if the reply carries one; the refused answer is over
 	private bool IsRefused(ref JSONInStream a_rJson)
 	{
 		string strError = string.Empty;
@@ -262,6 +265,7 @@ public class CGUIClubHouse : MonoBehaviour
 		if(strError != string.Empty)
 		{
 			_gameManager.ShowDialog(strError, false);
+			_oAnswered = null;
 		}
 		return strError != string.Empty;
 	}

@@ -63,7 +63,11 @@ public class CClubHouseTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			string screen = CGameRun.LastScreen(Play(run, "press Accepter", "wait 4", "screen"));
+			// "Supprimer" tapped before the breeding's reply does nothing; tapped after it, it deletes
+			string strOutput = Play(run, "press Accepter", "press Supprimer", "wait 4", "press Supprimer", "wait 3", "screen");
+			string screen = CGameRun.LastScreen(strOutput);
+			Assert.DoesNotContain("[error]", strOutput);
+			Assert.DoesNotContain("Lena vous souhaite", screen);
 			Assert.Contains("Tu gagnes 500 ranchs !", screen);
 			Assert.Contains("label \"8500\"", screen);
 			Assert.DoesNotContain("propose une saillie", screen);
@@ -72,7 +76,7 @@ public class CClubHouseTests
 			Assert.Equal(0, saules.Horses.Single(h => h.Name == "Poulain de Eclair").Age);
 			Assert.True(demo.Horses.Single(h => h.Name == "Eclair").BreedingEnd > run.Server.Clock.Now);
 			Assert.True(saules.Horses.Single(h => h.Name == "Flocon").BreedingEnd > run.Server.Clock.Now);
-			Assert.DoesNotContain(demo.Notifications, n => n.Type == "breeding");
+			Assert.Equal(new[] { "friend", "competition" }, demo.Notifications.Select(n => n.Type));
 		}
 	}
 

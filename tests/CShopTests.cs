@@ -44,9 +44,14 @@ public class CShopTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
+			string[] rgstrSellSaddle = { "press Vendre 0", "wait 1", "press Vendre", "wait 4" };
+			// Then Granulés vitaminés, not owned yet; the saddle is sold, bought again and sold again
 			string[] screens = Play(run, s_toShop, "press Promo", "wait 1", "screen", Price, "wait 1", "screen", "press OK", "wait 4", "screen", "press OK",
-				"press _2txtSidebarButtons_FR_2", "wait 1", Price, "wait 1", "press OK", "wait 4", "screen", "press OK", "press Retour", "wait 3", s_toInventory,
-				"press Selle", "wait 1", "screen").Split("scene \"");
+				"press _2txtSidebarButtons_FR_2", "wait 1", Price, "wait 1", "press OK", "wait 4", "screen", "press OK", "drag 700 400 300 400 1", "wait 3",
+				"tap 722 535", "wait 1", "press OK", "wait 4", "press OK", "press Retour", "wait 3", s_toInventory, "press Selle", "wait 1", "screen",
+				rgstrSellSaddle, "press Retour", "wait 3", s_toShop, "press Promo", "wait 1", Price, "wait 1", "press OK", "wait 4", "press OK", "press Retour",
+				"wait 3", s_toInventory, "press Selle", "wait 1", "screen", rgstrSellSaddle, "screen", "press _2txtSidebarButtons_FR_1", "wait 1",
+				"drag 700 400 100 400 1", "wait 3", "screen").Split("scene \"");
 			Assert.Contains("grid cell selected \"Promo\"", screens[1]);
 			Assert.Contains("label \"Selle de dressage\"", screens[1]);
 			Assert.Contains("button \"8\"", screens[1]);
@@ -56,7 +61,13 @@ public class CShopTests
 			Assert.Contains("label \"7990\"", screens[4]);
 			Assert.StartsWith("Inventaire", screens[5]);
 			Assert.Contains("label \"Selle de dressage\"", screens[5]);
-			Assert.Equal(new[] { 8000 - 10, 50 - 8, 1, 15 + 1 }, new[] { Account(run).Ranch, Account(run).Credits, Account(run).Equipment[118], Account(run).Food });
+			Assert.Contains("label \"Selle de dressage\"", screens[6]);
+			Assert.DoesNotContain("label \"x2\"", screens[6]);
+			Assert.DoesNotContain("label \"Selle de dressage\"", screens[7]);
+			Assert.Contains("label \"Granulés vitaminés\"", screens[8]);
+			Assert.Contains("label \"x1\"", screens[8]);
+			Assert.Equal(new[] { 8000 - 10, 50 - 8 - 2 - 8, 0, 15 + 1, 1 }, new[] { Account(run).Ranch, Account(run).Credits, Account(run).Equipment[118], Account(run).Food,
+				Account(run).FoodItems[174] });
 		}
 	}
 
