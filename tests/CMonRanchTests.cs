@@ -79,22 +79,27 @@ public class CMonRanchTests
 		}
 	}
 
-	// A price with credits is paid in credits; the horse places follow the upgraded centre (5-8)
+	// A price with credits is paid in credits; the horse places follow the upgraded centre (5-8); the
+	// server's clock follows the game's: the construction that a wait ends is ended there too, and a
+	// skip after a wait costs what the game shows
 	[Fact]
 	public void UpgradePaysAndIsReplacedByTheServersBuilding()
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			Building(run, 5).IdBuilding = 7;
-			string[] s = Play(run, Cmds(s_info, Centre, "wait 1", "press Améliorer", "wait 1", "screen", "tap 320 460", "wait 3", "screen"));
-			Assert.Contains("label \"Places pour chevaux\\n8\"", s[^2]);
-			Assert.Contains("button \"20\"", s[^2]);
+			Building(run, 5).IdBuilding = 6;
+			string[] s = Play(run, Cmds(s_info, Centre, "wait 1", "press Améliorer", "wait 1", "tap 320 460", "wait 3", "wait 3610", Centre, "wait 1", "press Améliorer", "wait 1", "press Améliorer", "wait 1", "screen",
+				"tap 320 460", "wait 3", "screen", "wait 1830", Centre, "wait 1", "screen", "tap 225 250", "wait 3", "screen"));
+			Assert.Contains("label \"Places pour chevaux\\n8\"", s[^4]);
+			Assert.Contains("button \"20\"", s[^4]);
 			Assert.Equal(8, Building(run, 5).IdBuilding);
-			Assert.True(run.Server.Clock.Left(Building(run, 5).Available) > 0);
-			Assert.Equal((8000, 30), (Demo(run).Ranch, Demo(run).Credits));
-			Assert.Contains("label \"30\" 40,56", s[^1]);
-			Assert.Contains("texture \"m_2txtClock\"", s[^1]);
-			Assert.Equal(6, Regex.Matches(s[^1], "HorseSlotOpen").Count);
+			Assert.Contains("label \"30\" 40,56", s[^3]);
+			Assert.Contains("texture \"m_2txtClock\"", s[^3]);
+			Assert.Equal(6, Regex.Matches(s[^3], "HorseSlotOpen").Count);
+			Assert.Contains("button \"178\" 140,225", s[^2]);
+			Assert.Equal((8000 - 4000 - 178, 30), (Demo(run).Ranch, Demo(run).Credits));
+			Assert.Equal(0, run.Server.Clock.Left(Building(run, 5).Available));
+			Assert.DoesNotContain("m_2txtClock", s[^1]);
 		}
 	}
 
@@ -135,22 +140,24 @@ public class CMonRanchTests
 		}
 	}
 
+	// The crop that a wait ripens in the game is ripe on the server too
 	[Fact]
 	public void FieldIsHarvestedIntoTheMangerThenSown()
 	{
 		using (CGameRun run = new CGameRun())
 		{
+			Demo(run).Food = 0;
 			string[] s = Play(run, Cmds(s_info, RipeField, "wait 1", "press Récolter", "wait 3", "screen", RipeField, "wait 1", "press Planter", "wait 1", "screen",
-				"tap 120 330", "wait 3", RipeField, "wait 1", "screen"));
-			Assert.DoesNotContain("m_2txtGreenCheck", s[^3]);
-			Assert.Equal(20, Demo(run).Food);
-			Assert.Contains("label \"Blé\"", s[^2]);
-			Assert.Contains("label \"1H\"", s[^2]);
-			CBuildingState field = Demo(run).Buildings.First(b => b.X == 15 && b.Y == 15);
-			Assert.Equal(1, field.Cereal);
+				"tap 120 330", "wait 3", RipeField, "wait 1", "screen", "wait 3600", RipeField, "wait 1", "press Récolter", "wait 3", Mangeoire, "wait 1", "screen"));
+			Assert.DoesNotContain("m_2txtGreenCheck", s[^4]);
+			Assert.Contains("label \"Blé\"", s[^3]);
+			Assert.Contains("label \"1H\"", s[^3]);
 			Assert.Equal(8000 - 50, Demo(run).Ranch);
-			Assert.Contains("label \"Culture : Blé\"", s[^1]);
-			Assert.Matches("label \"0[01]:[0-9]{2}:[0-9]{2}\"", s[^1]);
+			Assert.Contains("label \"Culture : Blé\"", s[^2]);
+			Assert.Matches("label \"0[01]:[0-9]{2}:[0-9]{2}\"", s[^2]);
+			Assert.Contains("label \"20\" 324,219", s[^1]);
+			Assert.Equal(20, Demo(run).Food);
+			Assert.Equal(0, Demo(run).Buildings.First(b => b.X == 15 && b.Y == 15).Cereal);
 		}
 	}
 

@@ -3,6 +3,7 @@
 // serves a blank PNG for every image URL it hands out.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -210,6 +211,11 @@ public class CRequest
 		}
 		path = path.StartsWith("/mobile/") ? path.Substring("/mobile/".Length).TrimEnd('/') : path;
 		Route = path + "|" + this["action"];
+		string[] time = (a_request.Headers["X-Game-Time"] ?? "").Split(' ');
+		if (time.Length == 2 && double.TryParse(time[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double seconds))
+		{
+			State.Clock.Follow(time[0], seconds);
+		}
 		foreach (string cookie in (a_request.Headers["Cookie"] ?? "").Split(';'))
 		{
 			string[] parts = cookie.Trim().Split('=', 2);

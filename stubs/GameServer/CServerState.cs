@@ -9,15 +9,33 @@ using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-// Server time: real time plus an offset that tests move forward. Every timer is a time on this clock.
+// Server time: real time plus an offset. The offset moves forward when a game's own time runs faster
+// than real time (each request says how far its game has run, header X-Game-Time "run seconds"),
+// so what the game's time finishes is finished here too; tests move it too. Every timer is a time on this clock.
 public class CServerClock
 {
 	private double m_fOffset;
+	private readonly Dictionary<string, (double game, double real)> m_games = new Dictionary<string, (double, double)>();	// game run -> its time and real time at its last request
+
+	private static double Real
+	{
+		get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0; }
+	}
 
 	// Seconds since 1970
 	public double Now
 	{
-		get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + m_fOffset; }
+		get { return Real + m_fOffset; }
+	}
+
+	// A request of a game run at its time a_fTime: the clock has run at least as far as that run's time since its last request
+	public void Follow(string a_strRun, double a_fTime)
+	{
+		if (m_games.TryGetValue(a_strRun, out (double game, double real) last))
+		{
+			m_fOffset += Math.Max(0, (a_fTime - last.game) - (Real - last.real));
+		}
+		m_games[a_strRun] = (Math.Max(last.game, a_fTime), Real);
 	}
 
 	public DateTime Date

@@ -28,6 +28,8 @@ namespace UnityEngine
 	public class WWW
 	{
 		private static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { UseCookies = false });
+		// This run of the game, named in each request with its game time, which the server stand-in's clock follows
+		private static readonly string s_run = Guid.NewGuid().ToString("N");
 		private readonly byte[] m_body = Array.Empty<byte>();
 		private readonly int m_iFrame = Engine.s_frame;
 
@@ -50,6 +52,9 @@ namespace UnityEngine
 			{
 				HttpRequestMessage req = new HttpRequestMessage(a_postData == null ? HttpMethod.Get : HttpMethod.Post, MapHost(a_url));
 				string contentType = "application/x-www-form-urlencoded";
+				// a new connection each time: a kept-alive one that the server has closed meanwhile would lose the request
+				req.Headers.ConnectionClose = true;
+				req.Headers.Add("X-Game-Time", s_run + " " + Time.time.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
 				if (a_headers != null)
 				{
 					foreach (KeyValuePair<string, string> h in a_headers)
