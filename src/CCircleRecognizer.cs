@@ -86,12 +86,13 @@ public class CCircleRecognizer : MonoBehaviour
 			}
 
 		
-			if(Input.touchCount == 1) 
+			if(Input.touchCount > 0) 
 			{
 				if(Input.GetTouch(0).phase == TouchPhase.Ended)
 				{
 					_bIsTouching = false;
-					StartRecognizer(_alPoints);
+					if(_alPoints.Count > 0)
+						StartRecognizer(_alPoints);
 					_alPoints.Clear();
 					fStartTime = Time.time;
 				}
@@ -230,7 +231,7 @@ public class CCircleRecognizer : MonoBehaviour
 		// Test with all the templates stored
 		for(int i = 0; i < alCircleTemplates.Count; i++)
 		{
-			float d = GetDistanceAtOptimalAngle(a_alPoints, (ArrayList) alCircleTemplates[i], -_iAngleRange, _iAngleRange);
+			float d = GetDistanceAtOptimalAngle(a_alPoints, (ArrayList) alCircleTemplates[i], -_iAngleRange * Mathf.Deg2Rad, _iAngleRange * Mathf.Deg2Rad);
 			if( d < fScore)
 			{
 				fScore = d;
@@ -289,7 +290,7 @@ public class CCircleRecognizer : MonoBehaviour
 
 	float GetDistanceAtOptimalAngle(ArrayList a_alPoints, ArrayList a_alTemplate, float a_fNegativeAngle, float a_fPositiveAngle)
 	{
-		float fPi = Mathf.PI;
+		float fPi = 0.5f * (Mathf.Sqrt(5f) - 1f);	// golden ratio
 		float x1 = fPi * a_fNegativeAngle + (1-fPi) * a_fPositiveAngle;
 		float f1 = GetDistanceAtAngle(a_alPoints, a_alTemplate, x1);
 		float x2 = (1-fPi) * a_fNegativeAngle + fPi * a_fPositiveAngle;

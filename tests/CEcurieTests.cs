@@ -112,18 +112,21 @@ public class CEcurieTests
 			games["game2Time"] = 30;
 			games["game2speed"] = 0;
 			games["game2jaugeGain"] = 10;
-			games["game1Time"] = 10;
+			games["game1Time"] = 14;
 			games["game1speed"] = 0;
 			games["game1jaugeMax"] = 6;
 			// A zig-zag over the checkpoints' targets; circles, half a second each, around each of them
 			string zigzag = "drag " + string.Join(" ", Enumerable.Range(0, 40).Select(i => (400 + 300 * i / 39) + " " + (155 + 200 * (i % 2)))) + " 9";
 			string[] circles = new[] { (424, 175), (624, 155), (684, 315), (464, 335) }.Select(c => "drag " + string.Join(" ", Enumerable.Range(0, 49)
 				.Select(i => Math.Round(c.Item1 + 50 * Math.Cos(i * Math.PI / 6)) + " " + Math.Round(c.Item2 + 50 * Math.Sin(i * Math.PI / 6)))) + " 2").ToArray();
+			// Five sixths of a narrow oval, in half a second, around each of them: one brush stroke
+			string[] ovals = new[] { (424, 175), (624, 155), (684, 315), (464, 335) }.Select(c => "drag " + string.Join(" ", Enumerable.Range(0, 16)
+				.Select(i => Math.Round(c.Item1 + 30 * Math.Cos((285 - 20 * i) * Math.PI / 180)) + " " + Math.Round(c.Item2 + 50 * Math.Sin((285 - 20 * i) * Math.PI / 180)))) + " 0.5").ToArray();
 			// The hose hits 150 px left of and 120 px above the touch
-			string[] screens = Play(run, new[] { Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "screen", "press Commencer", "wait 1", "screen", zigzag, "wait 1", "screen",
+			string[] screens = Play(run, new[] { Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "screen", "press Commencer", "wait 1", "screen", zigzag, "wait 4", "screen",
 				"tap 678 247", "wait 1", Sidebar(3), "wait 1", "press Soins (Lavage)", "wait 1", "press Commencer", "wait 1", "screen",
 				"hold 579 315 1", "hold 779 295 1", "hold 839 455 1", "hold 619 475 1", "wait 1", "screen", "press OK", "wait 3", Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "screen",
-				"press OK", "wait 1", "tap 273 51", "wait 2", Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "press Commencer", "wait 1" }.Concat(circles).Concat(new[] { "wait 1", "screen", "press OK", "wait 3" }).ToArray());
+				"press OK", "wait 1", "tap 273 51", "wait 2", Sidebar(3), "wait 1", "press Soins (Brossage)", "wait 1", "press Commencer", "wait 1" }.Concat(ovals).Concat(new[] { "wait 1", "screen" }).Concat(circles).Concat(new[] { "wait 1", "screen", "press OK", "wait 3" }).ToArray());
 			Assert.Contains("label \"Brosse ton cheval !\\nDessine des cercles sur son corps avant la fin du temps.\"", screens[0]);
 			Assert.Contains("texture \"m_2txtBrushingTarget\"", screens[1]);
 			Assert.Contains("label \"Brossage\"", screens[1]);
@@ -133,7 +136,9 @@ public class CEcurieTests
 			Assert.Contains("texture \"m_2txtWashingTarget\"", screens[3]);
 			Assert.Contains("label \"Bravo, ton cheval est bien soigné !\"", screens[4]);
 			Assert.Contains("label \"Ton cheval a déjà reçu des soins. Reviens plus tard.\\n0", screens[5]);
-			Assert.Contains("label \"Bravo, ton cheval est bien soigné !\"", screens[6]);
+			Assert.Contains("texture \"m_2txtFullHeart\" 102,516", screens[6]);
+			Assert.DoesNotContain("[error]", string.Concat(screens));
+			Assert.Contains("label \"Bravo, ton cheval est bien soigné !\"", screens[7]);
 			Assert.True(run.Server.Clock.Left(Demo(run).Horses[1].HealingEnd) > 21000);
 			CHorseState eclair = Demo(run).Horses[0];
 			Assert.Equal(80, eclair.Morale);
