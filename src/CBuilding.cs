@@ -384,7 +384,7 @@ public class CBuilding
 		
 		m_strName		= a_rBuilding.GetName();
 		SetID (a_rBuilding.GetID());
-		m_iIDBuilding	= a_rBuilding.GetID();
+		m_iIDBuilding	= a_rBuilding.GetIDBuilding();
 		m_iLevel		= a_rBuilding.GetLevel();		
 		SetLocationX (a_rBuilding.GetLocationX());
 		SetLocationY (a_rBuilding.GetLocationY());		

@@ -40,7 +40,7 @@ public class CCereal
 
 	#region FullImages
 	/// <summary>
-	/// The view-0 image slot, the only one that SetTexture writes.
+	/// The view-0 image slot.
 	/// </summary>
 	[SerializeField]
 	private Texture2D				_txt2ImageHD;
@@ -184,17 +184,17 @@ public class CCereal
 		// setter clears the flag again.
 		if (_iView == 1)
 		{
-			if (GetImage(ref _txt2ImageHD1, ref _bStartLoadingImageHD1, enumObjectType.BuildingHDWithCerealsView1, ref _strUrlImageHD1))
+			if (GetImage(ref _txt2ImageHD1, ref _bStartLoadingImageHD1, enumObjectType.Cereals, ref _strUrlImageHD1))
 				return _txt2ImageHD1;
 		}
 		else if (_iView == 2)
 		{
-			if (GetImage(ref _txt2ImageHD2, ref _bStartLoadingImageHD2, enumObjectType.BuildingHDWithCerealsView2, ref _strUrlImageHD2))
+			if (GetImage(ref _txt2ImageHD2, ref _bStartLoadingImageHD2, enumObjectType.Cereals, ref _strUrlImageHD2))
 				return _txt2ImageHD2;
 		}
 		else if (_iView == 3)
 		{
-			if (GetImage(ref _txt2ImageHD3, ref _bStartLoadingImageHD3, enumObjectType.BuildingHDWithCerealsView3, ref _strUrlImageHD3))
+			if (GetImage(ref _txt2ImageHD3, ref _bStartLoadingImageHD3, enumObjectType.Cereals, ref _strUrlImageHD3))
 				return _txt2ImageHD3;
 		}
 		else if (_iView == 0)
@@ -260,8 +260,15 @@ public class CCereal
 	/// <param name="a_rTexture2D">A_r texture2 d.</param>
 	public void SetTexture(ref Texture2D a_rTexture2D)
 	{
-		// Always writes the view-0 slot, regardless of which view the download was for.
-		_txt2ImageHD = a_rTexture2D;
+		// Writes the slot of the current view, whose image GetImage requested.
+		if (_iView == 1)
+			_txt2ImageHD1 = a_rTexture2D;
+		else if (_iView == 2)
+			_txt2ImageHD2 = a_rTexture2D;
+		else if (_iView == 3)
+			_txt2ImageHD3 = a_rTexture2D;
+		else
+			_txt2ImageHD = a_rTexture2D;
     }
    
    	/// <summary>

@@ -627,7 +627,7 @@ public class CGameManager : MonoBehaviour
 				}
 			}
 		}
-		_abMapCollisionBackup = _abMapCollision;
+		_abMapCollisionBackup = (bool[,])_abMapCollision.Clone();
 	}
 
 	public bool CheckMapCollisionAvailability(ref CBuilding a_oBuilding)
@@ -731,7 +731,7 @@ public class CGameManager : MonoBehaviour
 
 	public void ResetMapCollision()
 	{
-		_abMapCollision = _abMapCollisionBackup;
+		_abMapCollision = (bool[,])_abMapCollisionBackup.Clone();
 	}
 
 	// Listener call back

@@ -613,12 +613,11 @@ public class CHorse
 	public void SetTextureBase(string a_strPath) 
 	{
 		// The path has its backslashes replaced by the empty string and goes through FixCharacters
-		// before it is stored. Unlike the other Set*Texture methods, this one leaves the base flag
-		// as it is. A base texture already requested is therefore not fetched again until
-		// InitHorseTextureLoadingVars runs.
+		// before it is stored. Clearing the flag makes the next GetTextureBase call download it.
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oPhysical.m_strBaseURL = a_strPath;
+		_oPhysical.m_bStartedLoadingBase = false;
 	}
 		
 	//

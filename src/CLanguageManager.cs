@@ -69,9 +69,9 @@ public class CLanguageManager : MonoBehaviour {
 	public string GetWording(string wordingKey) {
 
 		// The key is used as an XPath element name, so the first element of that name at any depth
-		// is returned.
+		// is returned; a key missing from the file is returned as it is.
 		XmlNode node = theXMLDocument.SelectSingleNode("descendant::" + wordingKey);
 		
-		return node.InnerText;
+		return node != null ? node.InnerText : wordingKey;
 	}
 }

@@ -102,6 +102,7 @@ public class CNotifications
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_strImageURL 	= a_strPath;
+		_bStartedLoadingImage	= false;
 		_txt2Image		= Resources.Load("Textures/GUI/loading") as Texture2D;
 	}
 	

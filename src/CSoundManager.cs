@@ -70,7 +70,7 @@ public class CSoundManager : MonoBehaviour
 				}
 				else
 				{
-					AudioListener.volume = 10;
+					AudioListener.volume = 1;
 				}
 				
 				if (_txt2SoundIcon == _txt2SoundOn)

@@ -76,6 +76,7 @@ public class CTouchScroll {
 	public void SetFrameRect( Rect a_rect ){
 		if( _frameRect != a_rect){
 			_frameRect = a_rect;
+			_frameRectRelative = new Rect( 0f, 0f, _frameRect.width, _frameRect.height );
 			_v2ScrollMin.x = _contentRect.width - _frameRect.width;
 			_v2ScrollMin.y = _contentRect.height - _frameRect.height;
 		}
@@ -86,7 +87,7 @@ public class CTouchScroll {
 	}
 	
 	public void ResetFrameRect() {
-		_frameRect = _frameRectOriginal;
+		SetFrameRect( _frameRectOriginal );
 	}
 	
 	public Vector2 GetScrollMin(){

@@ -748,15 +748,14 @@ public class UniflowGallery : MonoBehaviour
 				/************************************************************/
 				if (transform.position.x > m_fMaxRightX)
 				{
-					// Past the right limit, the movement becomes the signed distance back to the
-					// limit: at x = 8.0 with a limit of 7.8 it is -0.2 whatever the drag. Left of
-					// the left limit the frame's movement is dropped.
+					// Past a limit, the movement becomes the signed distance back to the limit:
+					// at x = 8.0 with a right limit of 7.8 it is -0.2 whatever the drag.
 					float l_fMaxRight = m_fMaxRightX - transform.position.x;
 					a_fScrollingMovement -= (a_fScrollingMovement - l_fMaxRight);
 				}
 				else if (transform.position.x < m_fMaxLeftX)
 				{
-					a_fScrollingMovement = 0;
+					a_fScrollingMovement = m_fMaxLeftX - transform.position.x;
 				}
 
 				m_fScrollingOffset += a_fScrollingMovement;
@@ -943,9 +942,9 @@ public class UniflowGallery : MonoBehaviour
 				float l_fGalleryHalfWidth = m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio * m_rCachedTransform.localScale.x;
 				float l_fZoomDepth;
 				// The thumbnail's width fits the screen when the camera is at least as narrow as
-				// the thumbnail's aspect ratio; otherwise its height fits. A 16:9 camera (1.78)
-				// with ratio 1 and scale 1 takes the height branch.
-				if (l_oMainCamera.aspect <= m_fThumbnailRatio * m_rCachedTransform.localScale.x)
+				// the thumbnail's aspect ratio (half width over half height); otherwise its height
+				// fits. A 16:9 camera (1.78) with a square thumbnail takes the height branch.
+				if (l_oMainCamera.aspect <= l_fGalleryHalfWidth / l_fGalleryHalfHeight)
 				{
 					l_fZoomDepth = UniflowUtils.DistanceToCameraFromFrustumWidth(l_oMainCamera, l_fGalleryHalfWidth);
 				}
@@ -1047,7 +1046,7 @@ public class UniflowGallery : MonoBehaviour
 			// Fitting the width puts neighbours exactly one thumbnail width apart. Fitting the
 			// height uses the frustum width at the zoom depth, divided by the x scale to get local
 			// units, so each neighbour sits just off screen.
-			if (l_oMainCamera.aspect <= m_fThumbnailRatio * m_rCachedTransform.localScale.x)
+			if (l_oMainCamera.aspect <= m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio * m_rCachedTransform.localScale.x / (m_rThumbnailPrefab.renderer.bounds.extents.y * m_rCachedTransform.localScale.y))
 			{
 				float l_fGalleryHalfWidth = m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio;
 				m_fThumbnailSpacing = 2 * l_fGalleryHalfWidth;

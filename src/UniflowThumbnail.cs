@@ -358,9 +358,13 @@ public class UniflowThumbnail : MonoBehaviour, IClickEventListener
     void Update()
     {
 
-        // This runs every frame, so it picks the material that is shown between frames: normal for
-        // the selected card, the unselected material for the others.
-        if (m_bIsSelected)
+        // This runs every frame, so it picks the material that is shown between frames: zoomed
+        // while zooming or zoomed, else normal for the selected card, unselected for the others.
+        if (m_bIsZoomed || m_rUIEffectZoom.isPlaying)
+        {
+            gameObject.renderer.material = m_rZoomedThumbnailMaterial;
+        }
+        else if (m_bIsSelected)
         {
             gameObject.renderer.material = m_rNormalThumbnailMaterial;
 

@@ -27,6 +27,8 @@ public class CMainMenuTests
 			Assert.StartsWith("scene \"Boutique\"", Last(run.PlayLoggedIn(Demo, Pass, "drag 700 320 300 320 0.5", "wait 2", "tap 480 320", "wait 5", "screen")));
 			Assert.StartsWith("scene \"Competition\"", Last(run.PlayLoggedIn(Demo, Pass, "tap 630 320", "wait 1", "tap 480 320", "wait 5", "screen")));
 			Assert.StartsWith("scene \"ClubHouse\"", Last(run.PlayLoggedIn(Demo, Pass, "drag 480 320 520 320 1", "wait 2", "tap 480 320", "wait 5", "screen")));
+			// Past the last card and back: the cards follow the finger back to the first
+			Assert.StartsWith("scene \"ClubHouse\"", Last(run.PlayLoggedIn(Demo, Pass, "drag 900 320 100 320 900 320 6", "wait 2", "tap 480 320", "wait 5", "screen")));
 		}
 	}
 
