@@ -122,9 +122,13 @@ public class CCompetitionBallot : MonoBehaviour
 	///Unity Callbacks
 	void OnDestroy()
 	{
-		Destroy( _txt2BeautyVoteHorse1 );
+		// The loading picture is a shared asset: only downloaded pictures are destroyed
+		Texture2D txt2Loading = Resources.Load("Textures/GUI/loading") as Texture2D;
+		if ( _txt2BeautyVoteHorse1 != txt2Loading )
+			Destroy( _txt2BeautyVoteHorse1 );
 		_txt2BeautyVoteHorse1 = null;
-		Destroy( _txt2BeautyVoteHorse2 );
+		if ( _txt2BeautyVoteHorse2 != txt2Loading )
+			Destroy( _txt2BeautyVoteHorse2 );
 		_txt2BeautyVoteHorse2 = null;
 	}
 }

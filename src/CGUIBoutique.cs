@@ -226,7 +226,7 @@ public class CGUIBoutique : MonoBehaviour
 			}
 		}
 
-		if (_iNumberOfItems == 1)
+		if (_iNumberOfEquipment[0] == 1)
 			_strTitle = _languageManager.GetWording("boutique3"); //"Objet";
 		else
 			_strTitle = _languageManager.GetWording("boutique4"); // "Objets";
@@ -1119,6 +1119,7 @@ public class CGUIBoutique : MonoBehaviour
 		string strValue = string.Empty;
 		
 		a_rstrServerJsonMsg.Content("result", out strValue);
+		_bWasPurchaseSuccessful = false;	// any result but "ok" is a failure
 		
 		if (strValue == "ok")
 		{

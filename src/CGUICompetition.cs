@@ -1133,7 +1133,8 @@ public class CGUICompetition : MonoBehaviour
 		
 		int iPosition = 0;
 		
-		for (int i=0; i<_iNumberOfParticipants; i++)
+		// The list drawn gives the count: both ranking replies set _iNumberOfParticipants, in any order
+		for (int i=0; i<(_iScreenLevel == 0 ? _RankingByLeague[_iSelectedLeague].Count : _RankingStatistics.Count); i++)
 		{
 			CStatistic item;
 
@@ -1196,7 +1197,7 @@ public class CGUICompetition : MonoBehaviour
 					
 					GUI.Button(_rHelper06, entry, "button_contestant");
 					GUI.Label(_rHelper06b, score, "score_right");
-					GUI.Label(_rHelper07, (iPosition + 1).ToString(), "label_rank");
+					GUI.Label(_rHelper07, (i + 1).ToString(), "label_rank");
 					
 					GUI.EndGroup();
 
@@ -1474,6 +1475,14 @@ public class CGUICompetition : MonoBehaviour
 				_bShowBeautyContest = false;
 				_bShowComparison = false;
 			}
+		}
+		else
+		{
+			a_rstrServerJsonMsg.Content("error", out _strGenericMessage);
+			GlobalMethods.FixCharacters(ref _strGenericMessage, false);
+			_bShowGenericWindow = true;
+			_bShowBeautyContest = false;
+			_bShowComparison = false;
 		}
 	}
 	

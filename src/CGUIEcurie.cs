@@ -1629,7 +1629,7 @@ public class CGUIEcurie : MonoBehaviour
 										
 					if(GUI.Button(_rHelper32, new GUIContent(strFriendName, oFriend.GetBlason()), "friend_on"))
 					{
-						if((_oSelectedFriend == null || (_oSelectedFriend != null && _oSelectedFriend.GetID() != oFriend.GetID()) && !_bIsLoading))
+						if((_oSelectedFriend == null || (_oSelectedFriend != null && _oSelectedFriend.GetID() != oFriend.GetID())) && !_bIsLoading)
 						{
 							_FriendHorsesIndex = 0;
 							_HorsesToMate.Clear();
@@ -1778,7 +1778,7 @@ public class CGUIEcurie : MonoBehaviour
 			else// Si on avait la dernière d'un équipement on remet à jour l'affichage de l'inventaire afin de supprimer ce qui vient de se passer
 			{
 				_InventoryFood.Remove(_iSelectedFoodID);
-				UpdateItemsScroll(_InventoryFood.Count - 1, false);
+				UpdateItemsScroll(_InventoryFood.Count, false);
 			}
 		}
 	}
@@ -1799,7 +1799,13 @@ public class CGUIEcurie : MonoBehaviour
 	}
 	
 	public void OnGetFriendHorses(ref JSONInStream a_rstrServerJsonMsg)
-	{	//Reset Horses
+	{
+		if(_oSelectedFriend == null)
+		{	// the breeding screen was left before the reply
+			_bIsLoading = false;
+			return;
+		}
+		//Reset Horses
 		_oSelectedFriend.ResetUserDictionaries();
 		
 		_oSelectedFriend.RecoverHorses(ref a_rstrServerJsonMsg, HorseRecoveringSource.OfFriendForBreed, -1);

@@ -299,7 +299,7 @@ public class CGUIInventaire : MonoBehaviour
 	{
 		if(_iScreenLevel == 5)
 		{
-			if(_iScreenSublevel != _iPreviousScreenSublevel)
+			if(_iNumberOfCollections > 0 && _iScreenSublevel != _iPreviousScreenSublevel)
 			{
 				_soundManager.PlayClickSound();
 				
@@ -527,6 +527,7 @@ public class CGUIInventaire : MonoBehaviour
 			
 			_iScreenLevel = 5;
 			_iScreenSublevel = 0;
+			_iPreviousScreenSublevel = -1;	// the header follows collection 0 again
 		
 			if(_iNumberOfCollections > 0)
 			{

@@ -241,6 +241,7 @@ public class CGUIMonRanch : MonoBehaviour
     private Rect _rPin;
     private Color _cColor;
     private bool _bAddedFood;
+    private CBuilding _oSkippedBuilding;    // the building whose skip waits for its reply
     private bool _bShowNotEnoughMoneyMessage;
     private int _iSceneLevelToLoad;
     private bool _bEnoughMoney;
@@ -974,6 +975,7 @@ public class CGUIMonRanch : MonoBehaviour
                         _bEnoughMoney = _gameManager.UserAccount.GetRanchs() >= _iBuildingSkipRanchs;
                         if (_bEnoughMoney)
                         {
+                            _oSkippedBuilding = _oSelectedBuilding;
                             StartCoroutine(_serverListenerManager.OnTrySkipBuilding(_oSelectedBuilding.GetID()));
                         }
                         else
@@ -1016,6 +1018,7 @@ public class CGUIMonRanch : MonoBehaviour
                         _soundManager.PlayClickSound();
                         _iBuildingToUpdateID = _oSelectedBuilding.GetID();
                         collectedCerealsType = _oSelectedBuilding.GetCerealName();
+                        _bAddedFood = false;
                         StartCoroutine(_serverListenerManager.OnTryCollectCereal(_oSelectedBuilding.GetID()));
                         _bShowBuildingInformation = false;
                         _bShowBuildingExtension = false;
@@ -1869,6 +1872,7 @@ public class CGUIMonRanch : MonoBehaviour
             if (listFieldInStream == null)
             {
                 _iNumberOfPotentialFriends = 0;
+                _bIsLoading = false;
                 return;
             }
             _iNumberOfPotentialFriends = listFieldInStream.value.Count;
@@ -2020,9 +2024,10 @@ public class CGUIMonRanch : MonoBehaviour
     public void OnSkipBuilding(ref JSONInStream a_rstrServerJsonMsg)
     {
         IJSONFieldValue errorMessage = a_rstrServerJsonMsg.node.GetField("result");
-        if (errorMessage != null)
+        // A second reply (skip tapped twice) finds its building done already
+        if (errorMessage != null && _oSkippedBuilding != null)
         {
-            _oSelectedBuilding.SetAvailable(0);
+            _oSkippedBuilding.SetAvailable(0);
             _gameManager.UserAccount.AddRanchs(-_iBuildingSkipRanchs);
         }
 
@@ -2030,6 +2035,7 @@ public class CGUIMonRanch : MonoBehaviour
         _bShowBuildingExtension = false;
         _bBuildingExtensionMoving = true;
         _oSelectedBuilding = null;
+        _oSkippedBuilding = null;
     }
 
     public void OnAddBuilding(ref JSONInStream a_rstrServerJsonMsg)

@@ -115,6 +115,10 @@ public class CCompetitionTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
+			// The ranking tab tapped at once, while the rankings are still arriving
+			string strOutput = run.PlayLoggedIn("demo@ranch.test", "demo123", "tap 600 360", "wait 2", "tap 480 360", "wait 0.5", "press Classement", "wait 3", "screen");
+			Assert.DoesNotContain("[error]", strOutput);
+			Assert.Contains("button \"Ranch des Saules - Flocon\"", CGameRun.LastScreen(strOutput));
 			string[] screens = Screens(Open(run, "press Participer", "wait 3", "press OK", "wait 1", "press Classement", "wait 3", "screen",
 				"press Mes chevaux", "wait 1", "screen", "press Tous les chevaux", "wait 1", "press Ranch des Saules - Flocon", "wait 10", "screen"));
 			Assert.Contains("button \"Ranch des Pins - Eclair\"", screens[0]);

@@ -164,8 +164,10 @@ public class CEcurieTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			string[] screens = Play(run, s_scroll.Concat(new[] { Sidebar(6), "wait 1", "screen", "press Ranch des Saules", "wait 3", "screen", "press Accoupler", "wait 1", "screen",
-				"press Confirmer la saillie avec FLOCON !", "wait 3", "screen" }).ToArray());
+			// A friend tapped, then another screen before the reply; then the breeding again
+			string[] screens = Play(run, s_scroll.Concat(new[] { Sidebar(6), "wait 1", "screen", "press Ranch des Saules", Sidebar(5), "wait 3", Sidebar(6), "wait 1",
+				"press Ranch des Saules", "wait 3", "screen", "press Accoupler", "wait 1", "screen", "press Confirmer la saillie avec FLOCON !", "wait 3", "screen" }).ToArray());
+			Assert.DoesNotContain("[error]", string.Concat(screens));
 			Assert.Contains("label \"Choisis un étalon pour Eclair\"", screens[0]);
 			Assert.Contains("button \"Ranch des Saules\"", screens[0]);
 			Assert.DoesNotContain("\"Lena\"", screens[0]);

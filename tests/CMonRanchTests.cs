@@ -109,12 +109,14 @@ public class CMonRanchTests
 		using (CGameRun run = new CGameRun())
 		{
 			Building(run, 1).Available = run.Server.Clock.Now + 405;
-			string[] s = Play(run, Cmds(s_info, Etable, "wait 1", "screen", "tap 225 250", "wait 3", "screen"));
+			// The skip tapped twice before the reply: paid once
+			string[] s = Play(run, Cmds(s_info, Etable, "wait 1", "screen", "tap 225 250", "tap 225 250", "wait 3", "screen"));
 			Assert.Contains("button \"12\" 140,225", s[^2]);
 			Assert.Equal(0, run.Server.Clock.Left(Building(run, 1).Available));
 			Assert.Equal(8000 - 12, Demo(run).Ranch);
 			Assert.Contains("label \"7988\"", s[^1]);
 			Assert.DoesNotContain("m_2txtClock", s[^1]);
+			Assert.DoesNotContain("[error]", string.Concat(s));
 		}
 	}
 
@@ -140,14 +142,16 @@ public class CMonRanchTests
 		}
 	}
 
-	// The crop that a wait ripens in the game is ripe on the server too
+	// The crop that a wait ripens in the game is ripe on the server too; two ripe fields harvested in a row both fill the manger
 	[Fact]
 	public void FieldIsHarvestedIntoTheMangerThenSown()
 	{
 		using (CGameRun run = new CGameRun())
 		{
 			Demo(run).Food = 0;
-			string[] s = Play(run, Cmds(s_info, RipeField, "wait 1", "press Récolter", "wait 3", "screen", RipeField, "wait 1", "press Planter", "wait 1", "screen",
+			Demo(run).Buildings.First(b => b.X == 12 && b.Y == 15).Cereal = 1;
+			Building(run, 13).IdBuilding = 14;
+			string[] s = Play(run, Cmds(s_info, RipeField, "wait 1", "press Récolter", "wait 3", EmptyField, "wait 1", "press Récolter", "wait 3", "screen", RipeField, "wait 1", "press Planter", "wait 1", "screen",
 				"tap 120 330", "wait 3", RipeField, "wait 1", "screen", "wait 3600", RipeField, "wait 1", "press Récolter", "wait 3", Mangeoire, "wait 1", "screen"));
 			Assert.DoesNotContain("m_2txtGreenCheck", s[^4]);
 			Assert.Contains("label \"Blé\"", s[^3]);
@@ -155,8 +159,8 @@ public class CMonRanchTests
 			Assert.Equal(8000 - 50, Demo(run).Ranch);
 			Assert.Contains("label \"Culture : Blé\"", s[^2]);
 			Assert.Matches("label \"0[01]:[0-9]{2}:[0-9]{2}\"", s[^2]);
-			Assert.Contains("label \"20\" 324,219", s[^1]);
-			Assert.Equal(20, Demo(run).Food);
+			Assert.Contains("label \"30\" 271,219", s[^1]);
+			Assert.Equal(30, Demo(run).Food);
 			Assert.Equal(0, Demo(run).Buildings.First(b => b.X == 15 && b.Y == 15).Cereal);
 		}
 	}

@@ -195,6 +195,11 @@ public class CShopTests
 			Assert.Contains("button \"Placer\"", screens[5]);
 			Assert.StartsWith("MonRanch", screens[6]);
 			Assert.Equal(0, Account(run).Buildings.Single(b => b.IdBuilding == 132).Map);
+			// A game without collections: the tab says so on the first visit
+			run.Server.State.Collections.Clear();
+			string strOutput = Play(run, s_toInventory, "press _2txtSidebarButtons_FR_5", "wait 2", "screen");
+			Assert.DoesNotContain("[error]", strOutput);
+			Assert.Contains("label \"Tu n'as encore aucune collection.\"", CGameRun.LastScreen(strOutput));
 		}
 	}
 
