@@ -243,47 +243,47 @@ public class CServerListenerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Wraps a_DFunction in a fresh delegate for each of the thirty-five events, so one handler
-	/// receives every activity reply. Calling this twice subscribes twice, and the handler then
-	/// runs twice per reply.
+	/// Subscribes a_DFunction itself to each of the thirty-five events, so one handler receives
+	/// every activity reply and RemoveFromAllStableNotifiers takes it off again. Calling this twice
+	/// subscribes twice, and the handler then runs twice per reply.
 	/// </summary>
 	public void AddToAllStableNotifiers(DServerSubmitNotifier a_DFunction)
 	{
-		LightWalkNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalWalkNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LongWalkNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightMeadowNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalMeadowNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LongMeadowNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightStableNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalStableNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LongStableNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightSpeedTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalSpeedTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		IntensifSpeedTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightStaminaTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalStaminaTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		IntensifStaminaTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightJumpTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalJumpTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		IntensifJumpTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightDressageTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalDressageTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		IntensifDressageTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		CleaningNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		BrushingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightSpeedLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalSpeedLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		HardSpeedLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightStaminaLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalStaminaLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		HardStaminaLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightJumpLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalJumpLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		HardJumpLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		LightDressageLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		NormalDressageLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
-		HardDressageLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
+		LightWalkNotifier += a_DFunction;
+		NormalWalkNotifier += a_DFunction;
+		LongWalkNotifier += a_DFunction;
+		LightMeadowNotifier += a_DFunction;
+		NormalMeadowNotifier += a_DFunction;
+		LongMeadowNotifier += a_DFunction;
+		LightStableNotifier += a_DFunction;
+		NormalStableNotifier += a_DFunction;
+		LongStableNotifier += a_DFunction;
+		LightSpeedTrainingNotifier += a_DFunction;
+		NormalSpeedTrainingNotifier += a_DFunction;
+		IntensifSpeedTrainingNotifier += a_DFunction;
+		LightStaminaTrainingNotifier += a_DFunction;
+		NormalStaminaTrainingNotifier += a_DFunction;
+		IntensifStaminaTrainingNotifier += a_DFunction;
+		LightJumpTrainingNotifier += a_DFunction;
+		NormalJumpTrainingNotifier += a_DFunction;
+		IntensifJumpTrainingNotifier += a_DFunction;
+		LightDressageTrainingNotifier += a_DFunction;
+		NormalDressageTrainingNotifier += a_DFunction;
+		IntensifDressageTrainingNotifier += a_DFunction;
+		CleaningNotifier += a_DFunction;
+		BrushingNotifier += a_DFunction;
+		LightSpeedLessonsNotifier += a_DFunction;
+		NormalSpeedLessonsNotifier += a_DFunction;
+		HardSpeedLessonsNotifier += a_DFunction;
+		LightStaminaLessonsNotifier += a_DFunction;
+		NormalStaminaLessonsNotifier += a_DFunction;
+		HardStaminaLessonsNotifier += a_DFunction;
+		LightJumpLessonsNotifier += a_DFunction;
+		NormalJumpLessonsNotifier += a_DFunction;
+		HardJumpLessonsNotifier += a_DFunction;
+		LightDressageLessonsNotifier += a_DFunction;
+		NormalDressageLessonsNotifier += a_DFunction;
+		HardDressageLessonsNotifier += a_DFunction;
 	}
 	/// <summary>
 	/// Subtracts a_DFunction from each of the thirty-five events using the usual delegate-equality
@@ -332,10 +332,11 @@ public class CServerListenerManager : MonoBehaviour
 	//AddToNotifiers can be used by other classes to get data from the server
 	public void AddToDownloadImageNotifier2(DServerImageNotifier2 a_DFunction)
 	{
-		// Like every AddTo method that follows, this subscribes a new delegate built from
-		// a_DFunction.Invoke rather than a_DFunction itself. Each call adds another entry, so a
-		// handler added twice is called twice per reply.
-		DownloadImageNotifier2 += new DServerImageNotifier2(a_DFunction.Invoke);
+		// Subscribes a_DFunction itself, so RemoveFromImageDownloadNotifier2 takes it off. Most
+		// AddTo methods that follow subscribe a new delegate built from a_DFunction.Invoke, which
+		// their Remove clears with the whole event. Each call adds another entry, so a handler
+		// added twice is called twice per reply.
+		DownloadImageNotifier2 += a_DFunction;
 	}	
 	public void AddToBuyNotifier(DServerSubmitNotifier a_DFunction)
 	{
@@ -446,7 +447,7 @@ public class CServerListenerManager : MonoBehaviour
 
 	public void AddToInviteFriendNotifier(DServerSubmitNotifier a_DFunction)
 	{
-		InviteFriendNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
+		InviteFriendNotifier += a_DFunction;
 	}
 	
 	public void AddToUpdateMapBuildingNotifier(DServerSubmitNotifier a_DFunction)
@@ -2715,8 +2716,8 @@ public class CServerListenerManager : MonoBehaviour
 		else
 		{
 		    Debug.LogError("No internet connection");
-			// On mobile, IsConnectedToInternet has already shown this same dialog before returning
-			// false, so it appears twice.
+			// On mobile, IsConnectedToInternet has already set this same dialog before returning
+			// false; setting it again still shows one dialog.
 			_gameManager.ShowDialog(_languageManager.GetWording("serveur_pas_de_connexion"), true, string.Empty, true);
 		}
 	}
@@ -2873,8 +2874,8 @@ public class CServerListenerManager : MonoBehaviour
 			if(Application.internetReachability == NetworkReachability.NotReachable)
 			{
 			    Debug.LogError("zenreno error code : 01 ");
-				// Shows the no-connection dialog itself before returning false, and the request
-				// methods then show their own copy.
+				// Sets the no-connection dialog itself before returning false; the request methods
+				// set the same dialog again, so it shows once.
 				_gameManager.ShowDialog(_languageManager.GetWording("serveur_pas_de_connexion"), true, string.Empty, true);
 				return false;
 			}

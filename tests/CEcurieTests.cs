@@ -77,8 +77,8 @@ public class CEcurieTests
 	{
 		using (CGameRun run = new CGameRun())
 		{
-			// Eclair takes a speed lesson (no cancel); Tonnerre goes for a walk, then an endurance lesson, each called back
-			string[] screens = Play(run, Sidebar(4), "wait 1", "screen", "press Rapide", "wait 3", "screen", "tap 273 51", "wait 2", Sidebar(1), "wait 1", "screen",
+			// On a second visit of the stable Eclair takes a speed lesson (no cancel); Tonnerre goes for a walk, then an endurance lesson, each called back
+			string[] screens = Play(run, "press Retour", "wait 3", "tap 211 51", "wait 4", Sidebar(4), "wait 1", "screen", "press Rapide", "wait 3", "screen", "tap 273 51", "wait 2", Sidebar(1), "wait 1", "screen",
 				"press Rapide", "wait 3", "screen", "press Annuler", "wait 3", "screen", Sidebar(4), "wait 1", "tap 349 245", "wait 1", "press Rapide", "wait 3", "press Annuler", "wait 3", "screen");
 			Assert.Contains("label \"Choisis un cours\"", screens[0]);
 			Assert.Contains("button \"Normal\"", screens[0]);
@@ -87,6 +87,7 @@ public class CEcurieTests
 			Assert.Contains("label \"Temps restant :\\n00:", screens[1]);
 			Assert.DoesNotContain("button \"Annuler\"", screens[1]);
 			Assert.Contains("label \"8050\"", screens[1]);
+			Assert.DoesNotContain("Une erreur est survenue", screens[1]);
 			Assert.Contains("grid cell selected \"Balade\"", screens[2]);
 			Assert.Contains("label \"15 min\"", screens[2]);
 			Assert.Contains("label \"+ 10\"", screens[2]);
