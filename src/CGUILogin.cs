@@ -1058,7 +1058,7 @@ public class CGUILogin : MonoBehaviour
         }
         else
         {
-            if (jsonServerMsg.node.GetField("errors") != null) {FlurryAndroid.logEvent("ACCOUNT_CREATION");}
+            if (jsonServerMsg.node.GetField("errors") == null) {FlurryAndroid.logEvent("ACCOUNT_CREATION");}
             _bRememberToggle = true;
             SaveLogin();
             AuthenticateGuestAccount();

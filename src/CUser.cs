@@ -171,8 +171,7 @@ public class CUser
 
 	public int GetNumberOfFieldsInMap() {return _iNumberOfFieldsInMap; }
 	/// <summary>
-	/// Only increments. Neither RecoverBuildings nor ResetUserDictionaries sets this counter back
-	/// to zero.
+	/// Only increments. ResetUserDictionaries sets this counter back to zero with the buildings.
 	/// </summary>
 	public void IncrementNumberOfFieldsInMap() {_iNumberOfFieldsInMap++; }
 	
@@ -215,10 +214,11 @@ public class CUser
 	}
 
 	/// <summary>
-	/// Clears friends, owned horses and buildings. It leaves _HorsesInShop, _rgiHorsesIDs,
-	/// _iSelectedHorse and every counter untouched, so SlotToID keeps returning the old ids until a
-	/// recovery or UpdateSlotsArray rewrites them. Calling it before a Main horse recovery matters,
-	/// because that path uses Dictionary.Add, which throws on an id that is already present.
+	/// Clears friends, owned horses and buildings, and the count of fields among them. It leaves
+	/// _HorsesInShop, _rgiHorsesIDs, _iSelectedHorse and every other counter untouched, so
+	/// SlotToID keeps returning the old ids until a recovery or UpdateSlotsArray rewrites them.
+	/// Calling it before a Main horse recovery matters, because that path uses Dictionary.Add,
+	/// which throws on an id that is already present.
 	/// Clearing _Buildings is also the only way to make RecoverBuildings reload buildings it would
 	/// otherwise skip.
 	/// </summary>
@@ -227,6 +227,7 @@ public class CUser
 		_Friends.Clear();
 		_Horses.Clear();
 		_Buildings.Clear();
+		_iNumberOfFieldsInMap = 0;
 	}
 	
 	// -> Horses
@@ -256,7 +257,8 @@ public class CUser
 	/// <summary>
 	/// The order matters because GetSelectedHorseObject reads _iSelectedHorse. Textures of the old
 	/// horse are destroyed before the index changes, and the new horse's textures are created only
-	/// afterwards. Selecting the slot that is already selected does no texture work at all.
+	/// afterwards. Selecting the slot that is already selected does no texture work at all, and a
+	/// slot without a horse has no textures.
 	/// </summary>
 	public void SetSelectedHorse(int a_iSelectedHorse)
 	{
@@ -264,13 +266,14 @@ public class CUser
 
 		if(_iSelectedHorse != a_iSelectedHorse)
 		{
-			GetSelectedHorseObject().DestroyHorseTextures();
+			if(GetSelectedHorseObject() != null)
+				GetSelectedHorseObject().DestroyHorseTextures();
 			bCreateHorseTextures = true;
 		}
 		
 		_iSelectedHorse = a_iSelectedHorse;
 
-		if(bCreateHorseTextures)
+		if(bCreateHorseTextures && GetSelectedHorseObject() != null)
 		{
 			GetSelectedHorseObject().CreateHorseTextures();
 		}
@@ -1561,8 +1564,6 @@ public class CUser
 	 *the setter functions will fail if it fails to parse the string.*/
 	public void RecoverBuildings(ref JSONInStream a_rjsonServerMsg)
 	{
-		// fTemporal is set to 1.0 once here, not once per building, before the loop reads each
-		// optional "ratio".
 		string strTmp = string.Empty;
 		int iTmp = 0;
 		float fTemporal = 1.0f;
@@ -1629,6 +1630,7 @@ public class CUser
 				a_rjsonServerMsg.Content("nb_orientation", out iTmp);
 				newBuilding.SetNbOfOrientations(iTmp);
 
+				fTemporal = 1.0f;
 				a_rjsonServerMsg.ContentOptional("ratio", ref fTemporal);
 				newBuilding.SetProportion(fTemporal);
 				
@@ -1710,9 +1712,11 @@ public class CUser
 					a_rjsonServerMsg.ContentOptional("label", ref strTmp);
 					newBuilding.SetInfoLabel(ref strTmp);
 					
+					strTmp = string.Empty;
 					a_rjsonServerMsg.ContentOptional("value", ref strTmp);
 					newBuilding.SetInfoValue(ref strTmp);
 					
+					strTmp = string.Empty;
 					a_rjsonServerMsg.ContentOptional("current", ref strTmp);
 					newBuilding.SetInfoCurrent(ref strTmp);
 					a_rjsonServerMsg.End();

@@ -788,6 +788,7 @@ public class CUserAccount : CUser
 				JSONListFieldValue cards = (JSONListFieldValue)jsonServerMsg.node.GetField("cards");
 				if (cards == null)
 				{	
+					jsonServerMsg.End();
 					continue;
 				}
 				
@@ -1900,7 +1901,10 @@ public class CUserAccount : CUser
 			jsonServerMsg.Content("mis_id", out strTmp);	int missionId;	int.TryParse(strTmp, out missionId);
 			if (_Missions.ContainsKey(missionId))
 			{
-				jsonServerMsg.End();
+				if (lookForAdditionnalStart)
+				{
+					jsonServerMsg.End();
+				}
 				continue;
 			}
 				
