@@ -852,8 +852,9 @@ public class CTopbar : MonoBehaviour {
 
 					if(_gameManager.UserAccount.GetSelectedHorse() != i)
 					{
-						// Un-Reference old horse
-						_gameManager.UserAccount.GetSelectedHorseObject().DestroyHorseTextures();
+						// Un-Reference old horse, if the old slot has one
+						if(_gameManager.UserAccount.GetSelectedHorseObject() != null)
+							_gameManager.UserAccount.GetSelectedHorseObject().DestroyHorseTextures();
 						_gameManager.UserAccount.SetSelectedHorse(i);
 					}
 					else
