@@ -118,7 +118,7 @@ public class CGUILogin : MonoBehaviour
     private bool _bGestAccountLogin;
     private int blasonsCount;
     private Texture2D[] _rg2txtBlasons;
-    private int[] _rgstrBlasonIDs;
+    private int[] _rgiBlasonIDs;
     private int numberOfNames;
     private string[] _rgstrNames;
     private int _iAvailableEmblemes;
@@ -512,7 +512,7 @@ public class CGUILogin : MonoBehaviour
                                     _bShowError = false;
                                     _iScreenLayer = 3;
                                     _rg2txtBlasons = new Texture2D[_iAvailableEmblemes];
-                                    _rgstrBlasonIDs = new int[_iAvailableEmblemes];
+                                    _rgiBlasonIDs = new int[_iAvailableEmblemes];
                                     int iIterator = 0;
                                     foreach (KeyValuePair<int, System.Object> pair in blasons)
                                     {
@@ -520,7 +520,7 @@ public class CGUILogin : MonoBehaviour
                                         if (blason.IsAvailable())
                                         {
                                             _rg2txtBlasons[iIterator] = blason.GetImage();
-                                            _rgstrBlasonIDs[iIterator] = blason.GetId();
+                                            _rgiBlasonIDs[iIterator] = blason.GetId();
                                             iIterator++;
                                         }
                                     }
@@ -581,7 +581,7 @@ public class CGUILogin : MonoBehaviour
                                     _strNewPasswordConfirmation,
                                     _dateSelector.GetDate(),
                                     _rgstrNames[_iSelectedName],
-                                    _rgstrBlasonIDs[_iSelectedEmbleme],
+                                    _rgiBlasonIDs[_iSelectedEmbleme],
                                     _bRanchNewsletterToggle,
                                     _bPartnerNewsletterToggle,
                                     _bAcceptTerms
