@@ -115,7 +115,7 @@ public class CGUILogin : MonoBehaviour
     private bool _bIsError = true;
     private bool _bAcceptTerms;
     private bool _bBlasonsEnabled;
-    private bool _bGestAccountLogin;
+    private bool _bGuestAccountLogin;
     private int blasonsCount;
     private Texture2D[] _rg2txtBlasons;
     private int[] _rgiBlasonIDs;
@@ -386,7 +386,7 @@ public class CGUILogin : MonoBehaviour
                 {
                     if (!_bShowError)
                     {
-                        _bGestAccountLogin = true;
+                        _bGuestAccountLogin = true;
                         _bShowServerCommunication = true;
                         _soundManager.PlayClickSound();
                         if (PlayerPrefs.HasKey("guestLogin") && PlayerPrefs.HasKey("guestPassword"))
@@ -900,7 +900,7 @@ public class CGUILogin : MonoBehaviour
         string errorMessage = string.Empty;
         serverJsonMsg.ContentOptional("login-mail", ref email);
         serverJsonMsg.ContentOptional("error", ref errorMessage);
-        if (!_bGestAccountLogin)
+        if (!_bGuestAccountLogin)
         {
             if (email != string.Empty)
             {
@@ -970,7 +970,7 @@ public class CGUILogin : MonoBehaviour
         _gameManager.UserAccount.RecoverCellpasses(ref jsonServerMsg);
         _gameManager.UserAccount.RecoverHorses(ref jsonServerMsg, HorseRecoveringSource.FromStable, -1);
         _gameManager.UserAccount.RecoverGifts(ref jsonServerMsg);
-        if (_bGestAccountLogin) {_gameManager.UserAccount.SetAsGuest();}
+        if (_bGuestAccountLogin) {_gameManager.UserAccount.SetAsGuest();}
 
         StartCoroutine(_serverListenerManager.OnTryGetStable());
         _strServerCommunication = _languageManager.GetWording("login_message_chargement_ecurie");
@@ -1017,7 +1017,7 @@ public class CGUILogin : MonoBehaviour
 
     private void OnCreateRanch(ref JSONInStream jsonServerMsg)
     {
-        if (!_bGestAccountLogin)
+        if (!_bGuestAccountLogin)
         {
             if (jsonServerMsg.node.GetField("errors") != null)
             {
