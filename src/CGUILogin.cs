@@ -425,7 +425,7 @@ public class CGUILogin : MonoBehaviour
                     if (!_bShowError)
                     {
                         _soundManager.PlayClickSound();
-                        _bValidRecoverEmail = RecoverPassword(_strEmail);
+                        _bValidRecoverEmail = ValidateRecoverEmail(_strEmail);
                         if (!_bValidRecoverEmail)
                         {
                             _bShowError = true;
@@ -792,7 +792,7 @@ public class CGUILogin : MonoBehaviour
         return true;
     }
 
-    private bool RecoverPassword(string email)
+    private bool ValidateRecoverEmail(string email)
     {
         if (string.IsNullOrEmpty(email))
         {
