@@ -896,15 +896,15 @@ public class CGUILogin : MonoBehaviour
 
     private void OnLogin(ref JSONInStream serverJsonMsg)
     {
-        string email = string.Empty;
+        string emailError = string.Empty;
         string errorMessage = string.Empty;
-        serverJsonMsg.ContentOptional("login-mail", ref email);
+        serverJsonMsg.ContentOptional("login-mail", ref emailError);
         serverJsonMsg.ContentOptional("error", ref errorMessage);
         if (!_bGuestAccountLogin)
         {
-            if (email != string.Empty)
+            if (emailError != string.Empty)
             {
-                _strErrorMessage = email;
+                _strErrorMessage = emailError;
                 _bShowError = true;
             }
             else if (errorMessage != string.Empty)
@@ -929,7 +929,7 @@ public class CGUILogin : MonoBehaviour
         }
         else
         {
-            if (!string.IsNullOrEmpty(email) || !string.IsNullOrEmpty(errorMessage))
+            if (!string.IsNullOrEmpty(emailError) || !string.IsNullOrEmpty(errorMessage))
             {
                 CreateGuestAccount();
             }
