@@ -1784,17 +1784,17 @@ public class CServerListenerManager : MonoBehaviour
 		yield return 0;
 	}
 	
-	public IEnumerator OnTryUpdateHorseEquipment(int a_iHorse, string a_strLabel, int a_iEquipmentType)
+	public IEnumerator OnTryUpdateHorseEquipment(int a_iHorse, string a_strLabel, int a_iEquipmentId)
 	{
 		WWWForm oRequestUpdateEquipmentForm = new WWWForm();
-		// -1 is sent as 0. For example, a_iEquipmentType of -1 posts "id_equipement=0", while 7
+		// -1 is sent as 0. For example, a_iEquipmentId of -1 posts "id_equipement=0", while 7
 		// posts "id_equipement=7". a_strLabel goes out under "id_type" as given.
-		if(a_iEquipmentType == -1)
+		if(a_iEquipmentId == -1)
 		{
-			a_iEquipmentType = 0;
+			a_iEquipmentId = 0;
 		}
 		oRequestUpdateEquipmentForm.AddField( "action" , "update_equipement" );
-		oRequestUpdateEquipmentForm.AddField( "id_equipement" , a_iEquipmentType);
+		oRequestUpdateEquipmentForm.AddField( "id_equipement" , a_iEquipmentId);
 		oRequestUpdateEquipmentForm.AddField( "id_type" , a_strLabel );
 		oRequestUpdateEquipmentForm.AddField( "id_horse" , a_iHorse );
 		
