@@ -2293,13 +2293,13 @@ public class CServerListenerManager : MonoBehaviour
 		yield return 0;
 	}
 	
-	public IEnumerator OnTryGetWin(int a_iHorseId, int a_iCardCollectionId, int a_iChevalWinId = -1)
+	public IEnumerator OnTryGetWin(int a_iHorseId, int a_iCardCollectionId, int a_iWonHorseId = -1)
 	{
 		WWWForm oRequestGetWin = new WWWForm();
 		oRequestGetWin.AddField( "action" , "get_win" );
 		oRequestGetWin.AddField( "id_horse" , a_iHorseId);
 		// -1 in either id is sent as the literal text "null". For example, a_iCardCollectionId -1
-		// with a_iChevalWinId 12 posts id_card=null and id_win_horse=12. Leaving the optional
+		// with a_iWonHorseId 12 posts id_card=null and id_win_horse=12. Leaving the optional
 		// argument out gives id_win_horse=null.
 		if(a_iCardCollectionId == -1)
 		{
@@ -2309,13 +2309,13 @@ public class CServerListenerManager : MonoBehaviour
 		{
 			oRequestGetWin.AddField( "id_card" , a_iCardCollectionId );
 		}
-		if(a_iChevalWinId == -1)
+		if(a_iWonHorseId == -1)
 		{
 			oRequestGetWin.AddField( "id_win_horse" ,"null" );
 		}
 		else
 		{
-			oRequestGetWin.AddField( "id_win_horse" , a_iChevalWinId );
+			oRequestGetWin.AddField( "id_win_horse" , a_iWonHorseId );
 		}
 		
 		//probably should not be a coroutine
