@@ -1874,26 +1874,26 @@ public class CServerListenerManager : MonoBehaviour
 		yield return 0;
 	}
 //------------------------------------------------------------------
-	public void OnTryUpdateMapBuilding(string a_rstrBuildings)
+	public void OnTryUpdateMapBuilding(string a_strBuildings)
 	{
 		// A plain method, so it posts at once. The buildings string is sent exactly as the caller
 		// built it, so its format is defined entirely by the caller and the Map endpoint.
 		WWWForm oRequestUpdateMapBuildingForm = new WWWForm();
 		oRequestUpdateMapBuildingForm.AddField( "action" , "update_building" );
-		oRequestUpdateMapBuildingForm.AddField( "buildings" , a_rstrBuildings );
+		oRequestUpdateMapBuildingForm.AddField( "buildings" , a_strBuildings );
 
 		//probably should not be a coroutine
 		StartCoroutine(RequestToWWW(_strURLMap, oRequestUpdateMapBuildingForm, StandardServerCallback, UpdateMapBuildingNotifier, _fWaitTime));
 	}
 //------------------------------------------------------------------
 //To Add Building
-	public void OnTryAddBuilding(string a_rstrBuildings)
+	public void OnTryAddBuilding(string a_strBuildings)
 	{
 		// Like OnTryUpdateMapBuilding, this posts at once, but under the singular field name
 		// "building".
 		WWWForm oRequestAddBuildingForm = new WWWForm();
 		oRequestAddBuildingForm.AddField( "action" , "add_building" );
-		oRequestAddBuildingForm.AddField( "building" , a_rstrBuildings );
+		oRequestAddBuildingForm.AddField( "building" , a_strBuildings );
 
 		//probably should not be a coroutine
 		StartCoroutine(RequestToWWW(_strURLMap, oRequestAddBuildingForm, StandardServerCallback, AddBuildingNotifier, _fWaitTime));
