@@ -1482,7 +1482,7 @@ public class CServerListenerManager : MonoBehaviour
 	/// notifier throws inside the try and is logged as an invalid stream. Parse and handler
 	/// failures are only logged here; no dialog is shown.
 	/// </summary>
-	private void ServerGetFriendResult(string a_strError, string a_strServerMsg, DServerGetUserNotifier a_Notifier, string a_strUsrFriend)
+	private void ServerGetFriendResult(string a_strError, string a_strServerMsg, DServerGetUserNotifier a_Notifier, string a_strUsrId)
 	{
 		if(a_strError != string.Empty)
 		{
@@ -1496,7 +1496,7 @@ public class CServerListenerManager : MonoBehaviour
 				_jsonStream = new JSONInStream(a_strServerMsg);
 				// Passes back the user id that OnTryGetUser sent, so the handler knows which user
 				// this reply describes.
-				a_Notifier.Invoke(ref _jsonStream,a_strUsrFriend);
+				a_Notifier.Invoke(ref _jsonStream,a_strUsrId);
 			}
 			catch(System.Exception e)
 			{
