@@ -24,7 +24,7 @@ public class CHorse
 	public CHorse(ref CServerListenerManager a_rServerManager)
 	{
 		_serverManager = a_rServerManager;
-		_serverManager.GetGameManage(ref _gameManager);
+		_serverManager.GetGameManager(ref _gameManager);
 	}
 	~CHorse()
 	{

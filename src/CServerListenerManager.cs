@@ -237,7 +237,7 @@ public class CServerListenerManager : MonoBehaviour
 	/// Writes the cached game manager into the caller's variable. Before Start has run, that value
 	/// is null.
 	/// </summary>
-	public void GetGameManage(ref CGameManager a_rGameManager)
+	public void GetGameManager(ref CGameManager a_rGameManager)
 	{
 		a_rGameManager = _gameManager;
 	}
