@@ -2661,8 +2661,8 @@ public class CServerListenerManager : MonoBehaviour
 				// HttpOnly" yields "RANCH_SID=abc", " path=/" and " HttpOnly", and only pieces
 				// starting with "ranch" in any case qualify.
 				char[] cSplitter = new char[]{';'};
-				string[] strChain = wwwServerRequestResult.responseHeaders["SET-COOKIE"].Split(cSplitter);
-				foreach (string str in strChain)
+				string[] rgstrPieces = wwwServerRequestResult.responseHeaders["SET-COOKIE"].Split(cSplitter);
+				foreach (string str in rgstrPieces)
 				{
 					if (string.IsNullOrEmpty(str))
 					{
@@ -2764,8 +2764,8 @@ public class CServerListenerManager : MonoBehaviour
 				if (wwwServerRequestResult.responseHeaders.ContainsKey("SET-COOKIE"))
 				{
 					char[] cSplitter = new char[]{';'};
-					string[] strChain = wwwServerRequestResult.responseHeaders["SET-COOKIE"].Split(cSplitter);
-					foreach (string str in strChain)
+					string[] rgstrPieces = wwwServerRequestResult.responseHeaders["SET-COOKIE"].Split(cSplitter);
+					foreach (string str in rgstrPieces)
 					{
 						if (string.IsNullOrEmpty(str))
 						{
