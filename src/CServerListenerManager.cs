@@ -1611,9 +1611,9 @@ public class CServerListenerManager : MonoBehaviour
 	/// Starts at once. The URL string and the descriptor reference are read now and handed to the
 	/// coroutine, so later changes to the caller's variables do not affect this download.
 	/// </summary>
-	public void OnTryGetImage2(ref string a_rstrImageURL, ref CDownloadDescriptor a_rObject)
+	public void OnTryGetImage2(ref string a_rstrImageURL, ref CDownloadDescriptor a_rDownloadDescriptor)
 	{
-		StartCoroutine(RequestImageToWWW2(a_rstrImageURL, a_rObject));
+		StartCoroutine(RequestImageToWWW2(a_rstrImageURL, a_rDownloadDescriptor));
 	}
 
 //------------------------------------------------------------------
@@ -2815,7 +2815,7 @@ public class CServerListenerManager : MonoBehaviour
 	/// Downloads one image with a plain GET, carrying neither the form nor the session header, and
 	/// passes the texture and the descriptor to DownloadImageNotifier2 handlers.
 	/// </summary>
-	private IEnumerator RequestImageToWWW2(string a_URL, CDownloadDescriptor a_Object)
+	private IEnumerator RequestImageToWWW2(string a_URL, CDownloadDescriptor a_DownloadDescriptor)
 	{	
 		if(IsConnectedToInternet() == true)
 		{
@@ -2836,14 +2836,14 @@ public class CServerListenerManager : MonoBehaviour
 					// Every image handler receives every finished download and the same descriptor
 					// by ref. Handlers tell their own images apart through the descriptor they
 					// receive.
-					DownloadImageNotifier2(wwwServerRequestResult.texture, ref a_Object);
+					DownloadImageNotifier2(wwwServerRequestResult.texture, ref a_DownloadDescriptor);
 				}
 				else
 				{
 					// A failed download is only logged, with the descriptor's texture name and
 					// object type. No dialog is shown and no handler is called.
 					Debug.LogWarning("COULD NOT DOWNLOAD IMAGE with error "+wwwServerRequestResult.error+" IMAGE URL is "+a_URL);
-					Debug.Log(a_Object.GetTextureName()+";"+a_Object.GetObject().GetType().ToString());
+					Debug.Log(a_DownloadDescriptor.GetTextureName()+";"+a_DownloadDescriptor.GetObject().GetType().ToString());
 				}
 			}
 			else
