@@ -1090,8 +1090,8 @@ public class CServerListenerManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The AddTo methods for single stable activities add to one event each. Several of the method
-	/// names differ from the event they feed, so the event on each line is the one that counts.
+	/// The AddTo methods for single stable activities add to one event each. Each is named for the
+	/// event it feeds.
 	/// </summary>
 	public void AddToLightWalkNotifier(DServerSubmitNotifier a_DFunction)
 	{
@@ -1102,7 +1102,7 @@ public class CServerListenerManager : MonoBehaviour
 	/// Returns a snapshot of LightWalkNotifier: null when nothing is subscribed. Handlers added
 	/// after this call are not in the returned delegate.
 	/// </summary>
-	public DServerSubmitNotifier GetBaladeLegerNotifier()
+	public DServerSubmitNotifier GetLightWalkNotifier()
 	{
 		return LightWalkNotifier;
 	}
@@ -1161,7 +1161,7 @@ public class CServerListenerManager : MonoBehaviour
 	/// Feeds IntensifSpeedTrainingNotifier, which OnTryUpdateActivity selects for
 	/// ActivityType.IntensifSpeedTraining.
 	/// </summary>
-	public void AddToIntersifSpeedTrainingNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToIntensifSpeedTrainingNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		IntensifSpeedTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
@@ -1170,17 +1170,17 @@ public class CServerListenerManager : MonoBehaviour
 	/// This method and the next two feed the Stamina training events, which OnTryUpdateActivity
 	/// selects for the Light, Normal and Intensif StaminaTraining activity types.
 	/// </summary>
-	public void AddToLightEnduranceTrainingNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToLightStaminaTrainingNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		LightStaminaTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToNormalEnduranceTrainingNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToNormalStaminaTrainingNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		NormalStaminaTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToIntensifEnduranceTrainingNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToIntensifStaminaTrainingNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		IntensifStaminaTrainingNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
@@ -1222,7 +1222,7 @@ public class CServerListenerManager : MonoBehaviour
 	/// <summary>
 	/// Feeds CleaningNotifier, which OnTryUpdateActivity selects for ActivityType.Cleaining.
 	/// </summary>
-	public void AddToCleainingNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToCleaningNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		CleaningNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
@@ -1236,17 +1236,17 @@ public class CServerListenerManager : MonoBehaviour
 	/// This method and the next two feed LightSpeedLessonsNotifier, NormalSpeedLessonsNotifier and
 	/// HardSpeedLessonsNotifier, in that order.
 	/// </summary>
-	public void AddToCoursVitesseLegerNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToLightSpeedLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		LightSpeedLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursVitesseNormalNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToNormalSpeedLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		NormalSpeedLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursVitesseIntersifNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToHardSpeedLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		HardSpeedLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
@@ -1255,17 +1255,17 @@ public class CServerListenerManager : MonoBehaviour
 	/// Feeds LightStaminaLessonsNotifier. The two methods after it feed
 	/// NormalStaminaLessonsNotifier and HardStaminaLessonsNotifier.
 	/// </summary>
-	public void AddToLightEnduranceLessonsNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToLightStaminaLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		LightStaminaLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursEnduranceNormalNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToNormalStaminaLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		NormalStaminaLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursEnduranceIntersifNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToHardStaminaLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		HardStaminaLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
@@ -1273,17 +1273,17 @@ public class CServerListenerManager : MonoBehaviour
 	/// <summary>
 	/// This method and the next two feed the Light, Normal and Hard jump lesson events.
 	/// </summary>
-	public void AddToCoursSautLegerNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToLightJumpLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		LightJumpLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursSautNormalNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToNormalJumpLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		NormalJumpLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursSautIntersifNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToHardJumpLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		HardJumpLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
@@ -1292,17 +1292,17 @@ public class CServerListenerManager : MonoBehaviour
 	/// This method and the next two feed the Dressage lesson events. OnTryUpdateActivity selects
 	/// them for the Light, Normal and Hard TrainingLessons activity types.
 	/// </summary>
-	public void AddToCoursDressageLegerNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToLightDressageLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		LightDressageLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursDressageNormalNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToNormalDressageLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		NormalDressageLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
 	
-	public void AddToCoursDressageIntersifNotifier(DServerSubmitNotifier a_DFunction)
+	public void AddToHardDressageLessonsNotifier(DServerSubmitNotifier a_DFunction)
 	{
 		HardDressageLessonsNotifier += new DServerSubmitNotifier(a_DFunction.Invoke);
 	}
