@@ -1432,7 +1432,7 @@ public class CUserAccount : CUser
 			return;
 		}
 			
-		CHorse squareS = (CHorse)_Horses[tmpint];
+		CHorse horse = (CHorse)_Horses[tmpint];
 		
 		int idEquipment;
 		CEquipment equipment = null;
@@ -1453,34 +1453,34 @@ public class CUserAccount : CUser
 		switch(strType)
 		{
 			case "selle":
-				UpdateAvailableInventoryEquipment("SELLE", squareS.GetSeatID(), idEquipment);
-				squareS.SetSeatID(idEquipment);
-				squareS.UpdateSeatTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("SELLE", horse.GetSeatID(), idEquipment);
+				horse.SetSeatID(idEquipment);
+				horse.UpdateSeatTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "tapis":
-				UpdateAvailableInventoryEquipment("TAPIS", squareS.GetCarpetID(), idEquipment);
-				squareS.SetCarpetID(idEquipment);
-				squareS.UpdateCarpetTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("TAPIS", horse.GetCarpetID(), idEquipment);
+				horse.SetCarpetID(idEquipment);
+				horse.UpdateCarpetTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "criniere":
-				UpdateAvailableInventoryEquipment("CRINIERE", squareS.GetManeID(), idEquipment);
-				squareS.SetManeID(idEquipment);
-				squareS.UpdateManeTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("CRINIERE", horse.GetManeID(), idEquipment);
+				horse.SetManeID(idEquipment);
+				horse.UpdateManeTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "jambes":
-				UpdateAvailableInventoryEquipment("JAMBES", squareS.GetLegsID(), idEquipment);
-				squareS.SetLegsID(idEquipment);
-				squareS.UpdateLegsTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("JAMBES", horse.GetLegsID(), idEquipment);
+				horse.SetLegsID(idEquipment);
+				horse.UpdateLegsTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "tete":
-				UpdateAvailableInventoryEquipment("TETE", squareS.GetHeadID(), idEquipment);
-				squareS.SetHeadID(idEquipment);
-				squareS.UpdateHeadTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("TETE", horse.GetHeadID(), idEquipment);
+				horse.SetHeadID(idEquipment);
+				horse.UpdateHeadTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "bridon":
-				UpdateAvailableInventoryEquipment("BRIDON", squareS.GetBridleID(), idEquipment);
-				squareS.SetBridleID(idEquipment);
-				squareS.UpdateBridleTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("BRIDON", horse.GetBridleID(), idEquipment);
+				horse.SetBridleID(idEquipment);
+				horse.UpdateBridleTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 		}
 	}
