@@ -225,14 +225,14 @@ public class CUserAccount : CUser
 
                     if (!building.IsAvailable() && building.GetAvailable() > 0)
                     {
-                        int iNewCerealEnd = building.GetAvailable() - (int)fTimer;
-                        if (iNewCerealEnd <= 0)
+                        int iNewAvailable = building.GetAvailable() - (int)fTimer;
+                        if (iNewAvailable <= 0)
                         {
                             building.SetAvailable(0);
                         }
                         else
                         {
-                            building.SetAvailable(iNewCerealEnd);
+                            building.SetAvailable(iNewAvailable);
                         }
                     }
 			    }
