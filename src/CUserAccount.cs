@@ -837,7 +837,7 @@ public class CUserAccount : CUser
 		_InventoryTrophies.Clear();
 	}
 	
-	public void UpdateFood(int foodId)
+	public void UpdateFood(int foodAmount)
 	{
 		int mangerLevel = 0;
 		
@@ -846,7 +846,7 @@ public class CUserAccount : CUser
 	        CBuilding building = pair.Value;
 	        if (building.GetIDBuilding() >= 13 && building.GetIDBuilding() <= 16)
 	        {
-				mangerLevel = Mathf.Clamp(foodId, 0, building.GetInfoValueInt());
+				mangerLevel = Mathf.Clamp(foodAmount, 0, building.GetInfoValueInt());
 				building.SetInfoCurrent(mangerLevel);
 				break;
 	        }
