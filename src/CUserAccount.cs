@@ -1190,7 +1190,7 @@ public class CUserAccount : CUser
 		string strTmp = string.Empty;
 		int tmpint = 0;
 		
-		int numberOfLabels = (int)(jsonServerMsg.Start("equipement").node.GetFieldCount());
+		int numberOfLabels = jsonServerMsg.Start("equipement").node.GetFieldCount();
 		for (int i=1; i < numberOfLabels; ++i) // Bug on server-side : first item is not part of the list
 		{
 			string labelFromList = jsonServerMsg.node.fields_[i].name;
