@@ -324,9 +324,8 @@ public class CUserAccount : CUser
 			CModifiedBuilding modified_building = (CModifiedBuilding)MyModifiedBuildings[id];
 			
 			modified_building.direction = building.GetDirection();
-			string locationString = building.GetLocationX() + "," + building.GetLocationY();
+			modified_building.location = building.GetLocationX() + "," + building.GetLocationY();
 			
-			modified_building.location = locationString;
 			modified_building.map = building.GetMap();
 		}
 		else
@@ -335,8 +334,7 @@ public class CUserAccount : CUser
 			modified_building.id = id;
 			modified_building.direction = building.GetDirection();
 			modified_building.map = building.GetMap();
-			string locationString = building.GetLocationX() + "," + building.GetLocationY();
-			modified_building.location = locationString;
+			modified_building.location = building.GetLocationX() + "," + building.GetLocationY();
 			MyModifiedBuildings.Add(id, modified_building);
 		}
 	}
