@@ -1036,11 +1036,11 @@ public class CUser
 					// The indexer is used without a check, so a_iBreedingHorse must already be in
 					// _Horses when its id appears in the list. The two End calls undo the two
 					// Start calls, so the cursor is back on the list before continue.
-					CHorse horseCupble = (CHorse)_Horses[iId];
+					CHorse breedingHorse = (CHorse)_Horses[iId];
 					a_rjsonServerMsg.Start(strHorseId);
 						a_rjsonServerMsg.Start("cooldowns");
 							a_rjsonServerMsg.Content("breeding", out iTmp);
-							horseCupble.SetBreedingCooldown(iTmp);
+							breedingHorse.SetBreedingCooldown(iTmp);
 						a_rjsonServerMsg.End();
 					a_rjsonServerMsg.End();
 					continue;
