@@ -950,10 +950,10 @@ public class CUser
 	/// iFriendId is overwritten by TryParse. On a parse failure or an unknown id the method returns
 	/// false and leaves a_rFriend untouched, unlike GetBuilding, which writes null.
 	/// </summary>
-	public bool GetFriend (string a_strUserFriedId, ref CUser a_rFriend)
+	public bool GetFriend (string a_strFriendId, ref CUser a_rFriend)
 	{
 		int iFriendId = -1;
-		if(Int32.TryParse(a_strUserFriedId, out iFriendId) && _Friends.ContainsKey(iFriendId))
+		if(Int32.TryParse(a_strFriendId, out iFriendId) && _Friends.ContainsKey(iFriendId))
 		{
 			a_rFriend = (CUser)_Friends[iFriendId];
 			return true;
