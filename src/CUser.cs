@@ -1673,12 +1673,12 @@ public class CUser
 							// The orientation index is zero-based while the field suffix is
 							// one-based. With nb_orientation 2, "image_hd1" and "image_hd2" go to
 							// indices 0 and 1, and in HD mode each of these fields is required.
-							for( int i2 = 0; i2 < newBUpdate._iNbOrientations; ++i2)
+							for( int iOrientation = 0; iOrientation < newBUpdate._iNbOrientations; ++iOrientation)
 							{
-								string strImageHDName = "image_hd" + (i2 + 1);
+								string strImageHDName = "image_hd" + (iOrientation + 1);
 								a_rjsonServerMsg.Content(strImageHDName, out strTmp);
 								
-								newBuilding.SetUpdateImageHD(ref strTmp, i2);
+								newBuilding.SetUpdateImageHD(ref strTmp, iOrientation);
 							}
 						}
 
@@ -1752,13 +1752,13 @@ public class CUser
 					a_rjsonServerMsg.End();
 				}
 				// Runs whatever the HD mode, so "image_hd1" through "image_hdN" must exist for N
-				// orientations. Each image goes to index i2.
-				for( int i2 = 0; i2 < newBuilding.GetNbOfOrientations(); ++i2)
+				// orientations. Each image goes to index iOrientation.
+				for( int iOrientation = 0; iOrientation < newBuilding.GetNbOfOrientations(); ++iOrientation)
 				{
-					string strImageHDName = "image_hd" + (i2 + 1);
+					string strImageHDName = "image_hd" + (iOrientation + 1);
 					a_rjsonServerMsg.Content(strImageHDName, out strTmp);
 					
-					newBuilding.SetImageHD(strTmp, i2);
+					newBuilding.SetImageHD(strTmp, iOrientation);
 				}
 			a_rjsonServerMsg.End();
 				
