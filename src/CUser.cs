@@ -247,8 +247,7 @@ public class CUser
 		
 		if(_Horses.ContainsKey(iHorseId))
 		{
-			CHorse cHorse = (CHorse)_Horses[iHorseId];
-			return cHorse;	
+			return (CHorse)_Horses[iHorseId];
 		}
 		
 		return null;
