@@ -1565,7 +1565,7 @@ public class CUser
 	{
 		string strTmp = string.Empty;
 		int iTmp = 0;
-		float fTemporal = 1.0f;
+		float fRatio = 1.0f;
 		JSONNumberFieldValue pNumFieldValue = null;
 		
 		// Enters "buildings" and stores the number of entries in the response. That count includes
@@ -1629,9 +1629,9 @@ public class CUser
 				a_rjsonServerMsg.Content("nb_orientation", out iTmp);
 				newBuilding.SetNbOfOrientations(iTmp);
 
-				fTemporal = 1.0f;
-				a_rjsonServerMsg.ContentOptional("ratio", ref fTemporal);
-				newBuilding.SetProportion(fTemporal);
+				fRatio = 1.0f;
+				a_rjsonServerMsg.ContentOptional("ratio", ref fRatio);
+				newBuilding.SetProportion(fRatio);
 				
 				// The optional "update" object describes the next level. Its "price" goes into
 				// _iRanchs, and each numeric string that fails to parse stores the previous iTmp
