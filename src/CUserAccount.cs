@@ -1211,15 +1211,15 @@ public class CUserAccount : CUser
 
 			int numberOfItems = equipements.value.Count;
 			
-			Dictionary<int, object> newDictionary;
+			Dictionary<int, object> labelEquipment;
 			
 			if (_InventoryEquipmentByType.ContainsKey(labelFromList))
 			{
-				newDictionary = _InventoryEquipmentByType[labelFromList];
+				labelEquipment = _InventoryEquipmentByType[labelFromList];
 			}
 			else
 			{
-				newDictionary = new Dictionary<int, object>();
+				labelEquipment = new Dictionary<int, object>();
 			}
 			
 			for (int j=0; j < numberOfItems; ++j)
@@ -1235,9 +1235,9 @@ public class CUserAccount : CUser
 				
 				int.TryParse(strTmp, out equipementId);
 				
-				if (newDictionary.ContainsKey(equipementId))
+				if (labelEquipment.ContainsKey(equipementId))
 				{
-					equipmentDescr = (CEquipment)newDictionary[equipementId];
+					equipmentDescr = (CEquipment)labelEquipment[equipementId];
 					jsonEquipements.Content("nb", out strTmp);		equipmentDescr.SetNb(ref strTmp);
 					ComputeAvailableEquipment(ref equipmentDescr);
 				}
@@ -1315,9 +1315,9 @@ public class CUserAccount : CUser
 						jsonEquipements.End();
 		            }
 		
-					if (!newDictionary.ContainsKey(equipmentDescr.GetId()))
+					if (!labelEquipment.ContainsKey(equipmentDescr.GetId()))
 					{
-						newDictionary.Add(equipmentDescr.GetId(), equipmentDescr);
+						labelEquipment.Add(equipmentDescr.GetId(), equipmentDescr);
 					}
 
 					if (!_InventoryEquipment.ContainsKey(equipmentDescr.GetId()))
@@ -1329,7 +1329,7 @@ public class CUserAccount : CUser
 			
 			if (!_InventoryEquipmentByType.ContainsKey(labelFromList))
 			{
-				_InventoryEquipmentByType.Add(labelFromList, newDictionary);
+				_InventoryEquipmentByType.Add(labelFromList, labelEquipment);
 			}
 		}
 		
