@@ -247,8 +247,7 @@ public class CUser
 		
 		if(_Horses.ContainsKey(iHorseId))
 		{
-			CHorse cHorse = (CHorse)_Horses[iHorseId];
-			return cHorse;	
+			return (CHorse)_Horses[iHorseId];
 		}
 		
 		return null;
@@ -950,10 +949,10 @@ public class CUser
 	/// iFriendId is overwritten by TryParse. On a parse failure or an unknown id the method returns
 	/// false and leaves a_rFriend untouched, unlike GetBuilding, which writes null.
 	/// </summary>
-	public bool GetFriend (string a_strUserFriedId, ref CUser a_rFriend)
+	public bool GetFriend (string a_strFriendId, ref CUser a_rFriend)
 	{
 		int iFriendId = -1;
-		if(Int32.TryParse(a_strUserFriedId, out iFriendId) && _Friends.ContainsKey(iFriendId))
+		if(Int32.TryParse(a_strFriendId, out iFriendId) && _Friends.ContainsKey(iFriendId))
 		{
 			a_rFriend = (CUser)_Friends[iFriendId];
 			return true;
@@ -1036,11 +1035,11 @@ public class CUser
 					// The indexer is used without a check, so a_iBreedingHorse must already be in
 					// _Horses when its id appears in the list. The two End calls undo the two
 					// Start calls, so the cursor is back on the list before continue.
-					CHorse horseCupble = (CHorse)_Horses[iId];
+					CHorse breedingHorse = (CHorse)_Horses[iId];
 					a_rjsonServerMsg.Start(strHorseId);
 						a_rjsonServerMsg.Start("cooldowns");
 							a_rjsonServerMsg.Content("breeding", out iTmp);
-							horseCupble.SetBreedingCooldown(iTmp);
+							breedingHorse.SetBreedingCooldown(iTmp);
 						a_rjsonServerMsg.End();
 					a_rjsonServerMsg.End();
 					continue;
@@ -1566,7 +1565,7 @@ public class CUser
 	{
 		string strTmp = string.Empty;
 		int iTmp = 0;
-		float fTemporal = 1.0f;
+		float fRatio = 1.0f;
 		JSONNumberFieldValue pNumFieldValue = null;
 		
 		// Enters "buildings" and stores the number of entries in the response. That count includes
@@ -1630,9 +1629,9 @@ public class CUser
 				a_rjsonServerMsg.Content("nb_orientation", out iTmp);
 				newBuilding.SetNbOfOrientations(iTmp);
 
-				fTemporal = 1.0f;
-				a_rjsonServerMsg.ContentOptional("ratio", ref fTemporal);
-				newBuilding.SetProportion(fTemporal);
+				fRatio = 1.0f;
+				a_rjsonServerMsg.ContentOptional("ratio", ref fRatio);
+				newBuilding.SetProportion(fRatio);
 				
 				// The optional "update" object describes the next level. Its "price" goes into
 				// _iRanchs, and each numeric string that fails to parse stores the previous iTmp
@@ -1673,12 +1672,12 @@ public class CUser
 							// The orientation index is zero-based while the field suffix is
 							// one-based. With nb_orientation 2, "image_hd1" and "image_hd2" go to
 							// indices 0 and 1, and in HD mode each of these fields is required.
-							for( int i2 = 0; i2 < newBUpdate._iNbOrientations; ++i2)
+							for( int iOrientation = 0; iOrientation < newBUpdate._iNbOrientations; ++iOrientation)
 							{
-								string strImageHDName = "image_hd" + (i2 + 1);
+								string strImageHDName = "image_hd" + (iOrientation + 1);
 								a_rjsonServerMsg.Content(strImageHDName, out strTmp);
 								
-								newBuilding.SetUpdateImageHD(ref strTmp, i2);
+								newBuilding.SetUpdateImageHD(ref strTmp, iOrientation);
 							}
 						}
 
@@ -1752,13 +1751,13 @@ public class CUser
 					a_rjsonServerMsg.End();
 				}
 				// Runs whatever the HD mode, so "image_hd1" through "image_hdN" must exist for N
-				// orientations. Each image goes to index i2.
-				for( int i2 = 0; i2 < newBuilding.GetNbOfOrientations(); ++i2)
+				// orientations. Each image goes to index iOrientation.
+				for( int iOrientation = 0; iOrientation < newBuilding.GetNbOfOrientations(); ++iOrientation)
 				{
-					string strImageHDName = "image_hd" + (i2 + 1);
+					string strImageHDName = "image_hd" + (iOrientation + 1);
 					a_rjsonServerMsg.Content(strImageHDName, out strTmp);
 					
-					newBuilding.SetImageHD(strTmp, i2);
+					newBuilding.SetImageHD(strTmp, iOrientation);
 				}
 			a_rjsonServerMsg.End();
 				

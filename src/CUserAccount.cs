@@ -225,14 +225,14 @@ public class CUserAccount : CUser
 
                     if (!building.IsAvailable() && building.GetAvailable() > 0)
                     {
-                        int iNewCerealEnd = building.GetAvailable() - (int)fTimer;
-                        if (iNewCerealEnd <= 0)
+                        int iNewAvailable = building.GetAvailable() - (int)fTimer;
+                        if (iNewAvailable <= 0)
                         {
                             building.SetAvailable(0);
                         }
                         else
                         {
-                            building.SetAvailable(iNewCerealEnd);
+                            building.SetAvailable(iNewAvailable);
                         }
                     }
 			    }
@@ -324,9 +324,8 @@ public class CUserAccount : CUser
 			CModifiedBuilding modified_building = (CModifiedBuilding)MyModifiedBuildings[id];
 			
 			modified_building.direction = building.GetDirection();
-			string locationString = building.GetLocationX() + "," + building.GetLocationY();
+			modified_building.location = building.GetLocationX() + "," + building.GetLocationY();
 			
-			modified_building.location = locationString;
 			modified_building.map = building.GetMap();
 		}
 		else
@@ -335,8 +334,7 @@ public class CUserAccount : CUser
 			modified_building.id = id;
 			modified_building.direction = building.GetDirection();
 			modified_building.map = building.GetMap();
-			string locationString = building.GetLocationX() + "," + building.GetLocationY();
-			modified_building.location = locationString;
+			modified_building.location = building.GetLocationX() + "," + building.GetLocationY();
 			MyModifiedBuildings.Add(id, modified_building);
 		}
 	}
@@ -837,7 +835,7 @@ public class CUserAccount : CUser
 		_InventoryTrophies.Clear();
 	}
 	
-	public void UpdateFood(int foodId)
+	public void UpdateFood(int foodAmount)
 	{
 		int mangerLevel = 0;
 		
@@ -846,7 +844,7 @@ public class CUserAccount : CUser
 	        CBuilding building = pair.Value;
 	        if (building.GetIDBuilding() >= 13 && building.GetIDBuilding() <= 16)
 	        {
-				mangerLevel = Mathf.Clamp(foodId, 0, building.GetInfoValueInt());
+				mangerLevel = Mathf.Clamp(foodAmount, 0, building.GetInfoValueInt());
 				building.SetInfoCurrent(mangerLevel);
 				break;
 	        }
@@ -1190,7 +1188,7 @@ public class CUserAccount : CUser
 		string strTmp = string.Empty;
 		int tmpint = 0;
 		
-		int numberOfLabels = (int)(jsonServerMsg.Start("equipement").node.GetFieldCount());
+		int numberOfLabels = jsonServerMsg.Start("equipement").node.GetFieldCount();
 		for (int i=1; i < numberOfLabels; ++i) // Bug on server-side : first item is not part of the list
 		{
 			string labelFromList = jsonServerMsg.node.fields_[i].name;
@@ -1213,15 +1211,15 @@ public class CUserAccount : CUser
 
 			int numberOfItems = equipements.value.Count;
 			
-			Dictionary<int, object> newDictionary;
+			Dictionary<int, object> labelEquipment;
 			
 			if (_InventoryEquipmentByType.ContainsKey(labelFromList))
 			{
-				newDictionary = _InventoryEquipmentByType[labelFromList];
+				labelEquipment = _InventoryEquipmentByType[labelFromList];
 			}
 			else
 			{
-				newDictionary = new Dictionary<int, object>();
+				labelEquipment = new Dictionary<int, object>();
 			}
 			
 			for (int j=0; j < numberOfItems; ++j)
@@ -1237,9 +1235,9 @@ public class CUserAccount : CUser
 				
 				int.TryParse(strTmp, out equipementId);
 				
-				if (newDictionary.ContainsKey(equipementId))
+				if (labelEquipment.ContainsKey(equipementId))
 				{
-					equipmentDescr = (CEquipment)newDictionary[equipementId];
+					equipmentDescr = (CEquipment)labelEquipment[equipementId];
 					jsonEquipements.Content("nb", out strTmp);		equipmentDescr.SetNb(ref strTmp);
 					ComputeAvailableEquipment(ref equipmentDescr);
 				}
@@ -1317,9 +1315,9 @@ public class CUserAccount : CUser
 						jsonEquipements.End();
 		            }
 		
-					if (!newDictionary.ContainsKey(equipmentDescr.GetId()))
+					if (!labelEquipment.ContainsKey(equipmentDescr.GetId()))
 					{
-						newDictionary.Add(equipmentDescr.GetId(), equipmentDescr);
+						labelEquipment.Add(equipmentDescr.GetId(), equipmentDescr);
 					}
 
 					if (!_InventoryEquipment.ContainsKey(equipmentDescr.GetId()))
@@ -1331,7 +1329,7 @@ public class CUserAccount : CUser
 			
 			if (!_InventoryEquipmentByType.ContainsKey(labelFromList))
 			{
-				_InventoryEquipmentByType.Add(labelFromList, newDictionary);
+				_InventoryEquipmentByType.Add(labelFromList, labelEquipment);
 			}
 		}
 		
@@ -1432,7 +1430,7 @@ public class CUserAccount : CUser
 			return;
 		}
 			
-		CHorse squareS = (CHorse)_Horses[tmpint];
+		CHorse horse = (CHorse)_Horses[tmpint];
 		
 		int idEquipment;
 		CEquipment equipment = null;
@@ -1453,34 +1451,34 @@ public class CUserAccount : CUser
 		switch(strType)
 		{
 			case "selle":
-				UpdateAvailableInventoryEquipment("SELLE", squareS.GetSeatID(), idEquipment);
-				squareS.SetSeatID(idEquipment);
-				squareS.UpdateSeatTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("SELLE", horse.GetSeatID(), idEquipment);
+				horse.SetSeatID(idEquipment);
+				horse.UpdateSeatTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "tapis":
-				UpdateAvailableInventoryEquipment("TAPIS", squareS.GetCarpetID(), idEquipment);
-				squareS.SetCarpetID(idEquipment);
-				squareS.UpdateCarpetTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("TAPIS", horse.GetCarpetID(), idEquipment);
+				horse.SetCarpetID(idEquipment);
+				horse.UpdateCarpetTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "criniere":
-				UpdateAvailableInventoryEquipment("CRINIERE", squareS.GetManeID(), idEquipment);
-				squareS.SetManeID(idEquipment);
-				squareS.UpdateManeTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("CRINIERE", horse.GetManeID(), idEquipment);
+				horse.SetManeID(idEquipment);
+				horse.UpdateManeTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "jambes":
-				UpdateAvailableInventoryEquipment("JAMBES", squareS.GetLegsID(), idEquipment);
-				squareS.SetLegsID(idEquipment);
-				squareS.UpdateLegsTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("JAMBES", horse.GetLegsID(), idEquipment);
+				horse.SetLegsID(idEquipment);
+				horse.UpdateLegsTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "tete":
-				UpdateAvailableInventoryEquipment("TETE", squareS.GetHeadID(), idEquipment);
-				squareS.SetHeadID(idEquipment);
-				squareS.UpdateHeadTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("TETE", horse.GetHeadID(), idEquipment);
+				horse.SetHeadID(idEquipment);
+				horse.UpdateHeadTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 			case "bridon":
-				UpdateAvailableInventoryEquipment("BRIDON", squareS.GetBridleID(), idEquipment);
-				squareS.SetBridleID(idEquipment);
-				squareS.UpdateBridleTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
+				UpdateAvailableInventoryEquipment("BRIDON", horse.GetBridleID(), idEquipment);
+				horse.SetBridleID(idEquipment);
+				horse.UpdateBridleTexture((idEquipment == -1) ? string.Empty : equipment.GetURLImage());
 			break;
 		}
 	}
