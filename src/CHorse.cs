@@ -1336,7 +1336,7 @@ public class CHorse
 		return _oCompetences._iSpeed;
 	}
 	
-	public void SetCompentenceInSpeed(int a_iSpeed)
+	public void SetCompetencesInSpeed(int a_iSpeed)
 	{
 		_oCompetences._iSpeed = a_iSpeed;
 	}
@@ -1355,7 +1355,7 @@ public class CHorse
 
 	//
 	
-	public int GetComptencesInJump()
+	public int GetCompetencesInJump()
 	{
 		return _oCompetences._iJump;
 	}
@@ -1367,7 +1367,7 @@ public class CHorse
 
 	//
 
-	public int GetComptencesInDressage()
+	public int GetCompetencesInDressage()
 	{
 		return _oCompetences._iDressage;
 	}

@@ -1075,7 +1075,7 @@ public class CUser
 				// feeds SetTraining, which is what GetHorseTraining returns.
 				a_rjsonServerMsg.Start("competences");
 					a_rjsonServerMsg.Content("speed", out iTmp);
-					newHorse.SetCompentenceInSpeed(iTmp);
+					newHorse.SetCompetencesInSpeed(iTmp);
 					a_rjsonServerMsg.Content("stamina", out iTmp);
 					newHorse.SetCompetencesInStamina(iTmp);
 					a_rjsonServerMsg.Content("jump", out iTmp);
@@ -1489,7 +1489,7 @@ public class CUser
 
 		a_rjsonServerMsg.Start("competences");
 			a_rjsonServerMsg.Content("speed", out iTmp);
-			a_rWinHorse.SetCompentenceInSpeed(iTmp);
+			a_rWinHorse.SetCompetencesInSpeed(iTmp);
 			a_rjsonServerMsg.Content("stamina", out iTmp);
 			a_rWinHorse.SetCompetencesInStamina(iTmp);
 			a_rjsonServerMsg.Content("jump", out iTmp);

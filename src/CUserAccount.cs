@@ -965,7 +965,7 @@ public class CUserAccount : CUser
 			jsonServerMsg.Content("level", out tmp);		horse.SetLevel(tmp);		
 			
 			jsonServerMsg.Start("competences");
-				jsonServerMsg.Content("speed", out tmp);	horse.SetCompentenceInSpeed(tmp);
+				jsonServerMsg.Content("speed", out tmp);	horse.SetCompetencesInSpeed(tmp);
 				jsonServerMsg.Content("stamina", out tmp);	horse.SetCompetencesInStamina(tmp);
 				jsonServerMsg.Content("jump", out tmp);		horse.SetCompetencesInJump(tmp);
 				jsonServerMsg.Content("dressage", out tmp);	horse.SetCompetencesInDressage(tmp);
