@@ -44,17 +44,17 @@ public class CHorse
 		public string m_strHorseHairURL;
 		public bool m_bStartedLoadingHorseHair;
 		public string m_strBodyURL;
-		public bool m_bStartingLoadingBody;
+		public bool m_bStartedLoadingBody;
 		public string m_strShoeURL;
-		public bool m_bStartingLoadingShoe;
+		public bool m_bStartedLoadingShoe;
 		public string m_strLegURL;
-		public bool m_bStartingLoadingLeg;
+		public bool m_bStartedLoadingLeg;
 		public string m_strHeadURL;
-		public bool m_bStartingLoadingHead;
+		public bool m_bStartedLoadingHead;
 		public string m_strEyesURL;
-		public bool m_bStartingLoadingEyes;
+		public bool m_bStartedLoadingEyes;
 		public string m_strColtURL;
-		public bool m_bStartingLoadingColt;
+		public bool m_bStartedLoadingColt;
 	};
 	 
 	/// <summary>
@@ -79,7 +79,7 @@ public class CHorse
 	{
 		public int _iID;
 		public string _strImageURL;
-		public bool _bStartingLoadingImage;
+		public bool _bStartedLoadingImage;
 		public string m_strDeclinationURL;
 		public int m_iDeclinationID;
 	};
@@ -624,12 +624,12 @@ public class CHorse
 
 	public Texture2D GetTextureBody()
 	{
-		if (_oPhysical.m_bStartingLoadingBody == true)
+		if (_oPhysical.m_bStartedLoadingBody == true)
 			return (_HorseTextures._2txtBody);
 		
 		// The flag is raised before the URL check, so an empty URL also counts as attempted. Later
 		// calls return early until SetTextureBody or InitHorseTextureLoadingVars clears the flag.
-		_oPhysical.m_bStartingLoadingBody = true;
+		_oPhysical.m_bStartedLoadingBody = true;
 		
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseBody);
 		DownloadDescriptor.SetIndex(_iId);
@@ -652,17 +652,17 @@ public class CHorse
 		_oPhysical.m_strBodyURL = a_strPath;
 		// Clearing the flag makes the next GetTextureBody call download from the new URL. The
 		// texture already loaded stays in _2txtBody until a new one replaces it.
-		_oPhysical.m_bStartingLoadingBody = false;
+		_oPhysical.m_bStartedLoadingBody = false;
 	}
 
 	//
 
 	public Texture2D GetTextureHead()
 	{
-		if (_oPhysical.m_bStartingLoadingHead == true)
+		if (_oPhysical.m_bStartedLoadingHead == true)
 			return (_HorseTextures._2txtHead);
 		
-		_oPhysical.m_bStartingLoadingHead = true;
+		_oPhysical.m_bStartedLoadingHead = true;
 		
 		// The descriptor carries the HorseHead type and this horse's id, so SetTexture can place
 		// the result in _2txtHead and nowhere else.
@@ -686,19 +686,19 @@ public class CHorse
 		_oPhysical.m_strHeadURL = a_strPath;
 		// As with the body, this lets a changed head URL be fetched on the next GetTextureHead
 		// call.
-		_oPhysical.m_bStartingLoadingHead = false;
+		_oPhysical.m_bStartedLoadingHead = false;
 	}
 
 	//
 	
 	public Texture2D GetTextureEyes()
 	{
-		if (_oPhysical.m_bStartingLoadingEyes == true)
+		if (_oPhysical.m_bStartedLoadingEyes == true)
 			return (_HorseTextures._2txtEyes);
 		
 		// Raised first, like the other parts, so a horse without an eyes URL still stops further
 		// attempts.
-		_oPhysical.m_bStartingLoadingEyes = true;
+		_oPhysical.m_bStartedLoadingEyes = true;
 		
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseEyes);
 		DownloadDescriptor.SetIndex(_iId);
@@ -719,19 +719,19 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oPhysical.m_strEyesURL = a_strPath;
-		_oPhysical.m_bStartingLoadingEyes = false;
+		_oPhysical.m_bStartedLoadingEyes = false;
 	}
 
 	//
 	
 	public Texture2D GetTextureLeg()
 	{
-		if (_oPhysical.m_bStartingLoadingLeg == true)
+		if (_oPhysical.m_bStartedLoadingLeg == true)
 			return (_HorseTextures._2txtLeg);
 		
 		// Same once-only guard as the other body parts; the leg slot is returned unchanged on
 		// every repeated call.
-		_oPhysical.m_bStartingLoadingLeg = true;
+		_oPhysical.m_bStartedLoadingLeg = true;
 		
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseLeg);
 		DownloadDescriptor.SetIndex(_iId);
@@ -751,18 +751,18 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oPhysical.m_strLegURL = a_strPath;
-		_oPhysical.m_bStartingLoadingLeg = false;
+		_oPhysical.m_bStartedLoadingLeg = false;
 	}
 
 	//
 	
 	public Texture2D GetTextureShoe()
 	{
-		if (_oPhysical.m_bStartingLoadingShoe == true)
+		if (_oPhysical.m_bStartedLoadingShoe == true)
 			return (_HorseTextures._2txtShoe);
 		
 		// After this point the shoe texture is requested at most once per flag reset.
-		_oPhysical.m_bStartingLoadingShoe = true;
+		_oPhysical.m_bStartedLoadingShoe = true;
 		
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseShoe);
 		DownloadDescriptor.SetIndex(_iId);
@@ -782,7 +782,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oPhysical.m_strShoeURL = a_strPath;
-		_oPhysical.m_bStartingLoadingShoe = false;
+		_oPhysical.m_bStartedLoadingShoe = false;
 	}
 
 	//
@@ -792,8 +792,7 @@ public class CHorse
 		if (_oPhysical.m_bStartedLoadingHorseHair == true)
 			return (_HorseTextures._2txtHorseHair);
 		
-		// Here the flag field name uses "Started" rather than "Starting";
-		// InitHorseTextureLoadingVars resets it along with the rest.
+		// InitHorseTextureLoadingVars resets this flag along with the rest.
 		_oPhysical.m_bStartedLoadingHorseHair = true;
 		
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseHair);
@@ -846,11 +845,11 @@ public class CHorse
 	
 	public Texture2D GetTextureColt()
 	{
-		if (_oPhysical.m_bStartingLoadingColt == true)
+		if (_oPhysical.m_bStartedLoadingColt == true)
 			return (_HorseTextures._2txtColt);
 		
 		// Colts use their own image slot, _2txtColt, filled through the HorseColt type.
-		_oPhysical.m_bStartingLoadingColt = true;
+		_oPhysical.m_bStartedLoadingColt = true;
 		
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseColt);
 		DownloadDescriptor.SetIndex(_iId);
@@ -871,7 +870,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oPhysical.m_strColtURL = a_strPath;
-		_oPhysical.m_bStartingLoadingColt = false;
+		_oPhysical.m_bStartedLoadingColt = false;
 	}
 
 	//
@@ -892,10 +891,10 @@ public class CHorse
 	{
 		// An empty image URL returns early with the flag already raised. A seat without an image
 		// is therefore not requested again until SetSeatTexture or UpdateSeatTexture stores a URL.
-		if (_oAccessories._aSeat._bStartingLoadingImage == true)
+		if (_oAccessories._aSeat._bStartedLoadingImage == true)
 			return (_HorseTextures._2txtSeatAccesory);
 		
-		_oAccessories._aSeat._bStartingLoadingImage = true;
+		_oAccessories._aSeat._bStartedLoadingImage = true;
 
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseSeat);
 		DownloadDescriptor.SetIndex(_iId);
@@ -925,7 +924,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oAccessories._aSeat._strImageURL = a_strPath;
-		_oAccessories._aSeat._bStartingLoadingImage = false;
+		_oAccessories._aSeat._bStartedLoadingImage = false;
 	}
 
 	public void UpdateSeatTexture(string a_strPath)
@@ -934,7 +933,7 @@ public class CHorse
 			GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 			GlobalMethods.FixCharacters(ref a_strPath, true);
 			_oAccessories._aSeat._strImageURL = a_strPath;
-			_oAccessories._aSeat._bStartingLoadingImage = false;
+			_oAccessories._aSeat._bStartedLoadingImage = false;
 			// Resetting the flag first forces GetSeatTexture to start a fresh load, and its return
 			// value, the slot's current content, is written back into the same slot. This branch
 			// expects CreateHorseTextures to have run.
@@ -966,10 +965,10 @@ public class CHorse
 
 	public Texture2D GetCarpetTexture()
 	{
-		if (_oAccessories._aCarpet._bStartingLoadingImage == true)
+		if (_oAccessories._aCarpet._bStartedLoadingImage == true)
 			return (_HorseTextures._2txtCarpetAccesory);
 		
-		_oAccessories._aCarpet._bStartingLoadingImage = true;
+		_oAccessories._aCarpet._bStartedLoadingImage = true;
 
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseCarpet);
 
@@ -999,7 +998,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oAccessories._aCarpet._strImageURL = a_strPath;
-		_oAccessories._aCarpet._bStartingLoadingImage = false;
+		_oAccessories._aCarpet._bStartedLoadingImage = false;
 	}
 	
 	public void UpdateCarpetTexture(string a_strPath)
@@ -1008,7 +1007,7 @@ public class CHorse
 			GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 			GlobalMethods.FixCharacters(ref a_strPath, true);
 			_oAccessories._aCarpet._strImageURL = a_strPath;
-			_oAccessories._aCarpet._bStartingLoadingImage = false;
+			_oAccessories._aCarpet._bStartedLoadingImage = false;
 			// Same flow as UpdateSeatTexture: the URL is stored, the flag reset, and the slot
 			// refilled by the getter's return value.
 			_HorseTextures._2txtCarpetAccesory = GetCarpetTexture();
@@ -1066,12 +1065,12 @@ public class CHorse
 
 	public Texture2D GetManeTexture()
 	{
-		if (_oAccessories._aMane._bStartingLoadingImage == true)
+		if (_oAccessories._aMane._bStartedLoadingImage == true)
 			return (_HorseTextures._2txtManeAccesory);
 		
 		// Unlike the other accessories, the mane URL is recomputed on each fresh load. Changing
 		// the declination and then clearing the flag therefore picks up the new variant.
-		_oAccessories._aMane._bStartingLoadingImage = true;
+		_oAccessories._aMane._bStartedLoadingImage = true;
 
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseMane);
 		DownloadDescriptor.SetIndex(_iId);
@@ -1105,7 +1104,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oAccessories._aMane._strImageURL = a_strPath;
-		_oAccessories._aMane._bStartingLoadingImage = false;
+		_oAccessories._aMane._bStartedLoadingImage = false;
 	}
 
 	public void UpdateManeTexture(string a_strPath)
@@ -1114,7 +1113,7 @@ public class CHorse
 			GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 			GlobalMethods.FixCharacters(ref a_strPath, true);
 			_oAccessories._aMane._strImageURL = a_strPath;
-			_oAccessories._aMane._bStartingLoadingImage = false;
+			_oAccessories._aMane._bStartedLoadingImage = false;
 			// Resetting the flag makes GetManeTexture run ComputeURLDeclination again, which in HD
 			// mode replaces the path just stored with the item's variant URL.
 			_HorseTextures._2txtManeAccesory = GetManeTexture();
@@ -1141,10 +1140,10 @@ public class CHorse
 
 	public Texture2D GetLegsTexture()
 	{
-		if (_oAccessories._aLegs._bStartingLoadingImage == true)
+		if (_oAccessories._aLegs._bStartedLoadingImage == true)
 			return ( _HorseTextures._2txtLegsAccesory );
 		
-		_oAccessories._aLegs._bStartingLoadingImage = true;
+		_oAccessories._aLegs._bStartedLoadingImage = true;
 
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseLegsAccesory);
 		DownloadDescriptor.SetIndex(_iId);
@@ -1174,7 +1173,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oAccessories._aLegs._strImageURL = a_strPath;
-		_oAccessories._aLegs._bStartingLoadingImage = false;
+		_oAccessories._aLegs._bStartedLoadingImage = false;
 	}
 
 	public void UpdateLegsTexture(string a_strPath)
@@ -1183,7 +1182,7 @@ public class CHorse
 			GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 			GlobalMethods.FixCharacters(ref a_strPath, true);
 			_oAccessories._aLegs._strImageURL = a_strPath;
-			_oAccessories._aLegs._bStartingLoadingImage = false;
+			_oAccessories._aLegs._bStartedLoadingImage = false;
 			// Same flow as the other Update*Texture methods; the legs slot takes whatever
 			// GetLegsTexture returns.
 			_HorseTextures._2txtLegsAccesory = GetLegsTexture();
@@ -1209,10 +1208,10 @@ public class CHorse
 
 	public Texture2D GetHeadTexture()
 	{
-		if (_oAccessories._aHead._bStartingLoadingImage == true)
+		if (_oAccessories._aHead._bStartedLoadingImage == true)
 			return ( _HorseTextures._2txtHeadAccesory );
 		
-		_oAccessories._aHead._bStartingLoadingImage = true;
+		_oAccessories._aHead._bStartedLoadingImage = true;
 
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseHeadAccesory);
 		DownloadDescriptor.SetIndex(_iId);
@@ -1241,7 +1240,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oAccessories._aHead._strImageURL = a_strPath;
-		_oAccessories._aHead._bStartingLoadingImage = false;
+		_oAccessories._aHead._bStartedLoadingImage = false;
 	}
 
 	public void UpdateHeadTexture(string a_strPath)
@@ -1250,7 +1249,7 @@ public class CHorse
 			GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 			GlobalMethods.FixCharacters(ref a_strPath, true);
 			_oAccessories._aHead._strImageURL = a_strPath;
-			_oAccessories._aHead._bStartingLoadingImage = false;
+			_oAccessories._aHead._bStartedLoadingImage = false;
 			// The head accessory slot is distinct from the _2txtHead body-part slot filled by
 			// GetTextureHead.
 			_HorseTextures._2txtHeadAccesory = GetHeadTexture();
@@ -1277,10 +1276,10 @@ public class CHorse
 
 	public Texture2D GetBridleTexture()
 	{
-		if (_oAccessories._aBridle._bStartingLoadingImage == true)
+		if (_oAccessories._aBridle._bStartedLoadingImage == true)
 			return ( _HorseTextures._2txtBridleAccesory );
 		
-		_oAccessories._aBridle._bStartingLoadingImage = true;
+		_oAccessories._aBridle._bStartedLoadingImage = true;
 
 		CDownloadDescriptor DownloadDescriptor = new CDownloadDescriptor(this, enumObjectType.HorseBridle);
 		DownloadDescriptor.SetIndex(_iId);
@@ -1309,7 +1308,7 @@ public class CHorse
 		GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 		GlobalMethods.FixCharacters(ref a_strPath, true);
 		_oAccessories._aBridle._strImageURL = a_strPath;
-		_oAccessories._aBridle._bStartingLoadingImage = false;
+		_oAccessories._aBridle._bStartedLoadingImage = false;
 	}
 	
 	public void UpdateBridleTexture(string a_strPath)
@@ -1318,7 +1317,7 @@ public class CHorse
 			GlobalMethods.ReplaceOnString(ref a_strPath, "\\", string.Empty);
 			GlobalMethods.FixCharacters(ref a_strPath, true);
 			_oAccessories._aBridle._strImageURL = a_strPath;
-			_oAccessories._aBridle._bStartingLoadingImage = false;
+			_oAccessories._aBridle._bStartedLoadingImage = false;
 			// Same flow as the other Update*Texture methods, applied to the bridle slot.
 			_HorseTextures._2txtBridleAccesory = GetBridleTexture();
 		} else {
@@ -1510,19 +1509,19 @@ public class CHorse
 		// Clears every started-loading flag but no URL or texture, so the next call to each getter
 		// requests its image again.
 		_oPhysical.m_bStartedLoadingBase = false;
-		_oPhysical.m_bStartingLoadingBody = false;
-		_oPhysical.m_bStartingLoadingEyes = false;
-		_oPhysical.m_bStartingLoadingHead = false;
+		_oPhysical.m_bStartedLoadingBody = false;
+		_oPhysical.m_bStartedLoadingEyes = false;
+		_oPhysical.m_bStartedLoadingHead = false;
 		_oPhysical.m_bStartedLoadingHorseHair = false;
-		_oPhysical.m_bStartingLoadingLeg = false;
-		_oPhysical.m_bStartingLoadingShoe = false;
-		_oPhysical.m_bStartingLoadingColt = false;
-		_oAccessories._aBridle._bStartingLoadingImage = false;
-		_oAccessories._aCarpet._bStartingLoadingImage = false;
-		_oAccessories._aHead._bStartingLoadingImage = false;
-		_oAccessories._aLegs._bStartingLoadingImage = false;
-		_oAccessories._aMane._bStartingLoadingImage = false;
-		_oAccessories._aSeat._bStartingLoadingImage = false;
+		_oPhysical.m_bStartedLoadingLeg = false;
+		_oPhysical.m_bStartedLoadingShoe = false;
+		_oPhysical.m_bStartedLoadingColt = false;
+		_oAccessories._aBridle._bStartedLoadingImage = false;
+		_oAccessories._aCarpet._bStartedLoadingImage = false;
+		_oAccessories._aHead._bStartedLoadingImage = false;
+		_oAccessories._aLegs._bStartedLoadingImage = false;
+		_oAccessories._aMane._bStartedLoadingImage = false;
+		_oAccessories._aSeat._bStartedLoadingImage = false;
 	}
 
 	public bool IsUsingEquipment(ref CEquipment a_rEquipment)
@@ -1655,7 +1654,7 @@ public class CHorse
 
 	/// <summary>
 	/// These struct fields are changed in place through the field, as in
-	/// _oPhysical.m_bStartingLoadingBody = true. Copying the struct into a local first would change
+	/// _oPhysical.m_bStartedLoadingBody = true. Copying the struct into a local first would change
 	/// only the copy.
 	/// </summary>
 	private SPhysical _oPhysical;
