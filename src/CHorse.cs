@@ -479,12 +479,12 @@ public class CHorse
 	}
 	
 	public int GetRanchsInt () {
-		int _iRanchs;
+		int iRanchs;
 		// A null or non-numeric string yields 0, because TryParse writes 0 on failure; this
 		// includes the case where SetRanchs was never called.
-		int.TryParse(_strRanchs, out _iRanchs);
+		int.TryParse(_strRanchs, out iRanchs);
 
-		return (_iRanchs);
+		return (iRanchs);
 	}
 
 	//
@@ -500,10 +500,10 @@ public class CHorse
 	}
 	
 	public int GetCreditsInt () {
-		int _iCredits;
-		int.TryParse(_strCredits, out _iCredits);
+		int iCredits;
+		int.TryParse(_strCredits, out iCredits);
 
-		return (_iCredits);
+		return (iCredits);
 	}
 
 
@@ -833,12 +833,11 @@ public class CHorse
 			return;
 		}
 		
-		// This local shadows the horse's id field within the method. A string that does not parse
-		// ends as 0, not -1, because TryParse overwrites the initial value on failure: "48" gives
-		// 48, "" gives -1 and "abc" gives 0.
-		int _iId = -1;
-		int.TryParse(a_strId, out _iId);		
-		_oAccessories._aMane.m_iDeclinationID = _iId;
+		// A string that does not parse ends as 0, not -1, because TryParse overwrites the initial
+		// value on failure: "48" gives 48, "" gives -1 and "abc" gives 0.
+		int iDeclinationId = -1;
+		int.TryParse(a_strId, out iDeclinationId);		
+		_oAccessories._aMane.m_iDeclinationID = iDeclinationId;
 	}
 	
 	//
