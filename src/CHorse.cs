@@ -899,13 +899,13 @@ public class CHorse
 		DownloadDescriptor.SetIndex(_iId);
 
 		if (string.IsNullOrEmpty(_oAccessories._aSeat._strImageURL) == false) { 
-			string strFIleName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aSeat._strImageURL);
+			string strFileName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aSeat._strImageURL);
 			string strFolder = GlobalMethods.FindSubstringBeforeLastTwoSlashes(ref _oAccessories._aSeat._strImageURL);
 		
 			// The two URL fragments returned by GlobalMethods are appended to the descriptor's
 			// existing suffix, joined by underscores. Seats with different image paths therefore
 			// get different texture name suffixes.
-			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFIleName + "_";
+			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFileName + "_";
 			DownloadDescriptor.SetTextureNameSuffix(strSuffix);
 		} else {
 			return (_HorseTextures._2txtSeatAccesory);
@@ -975,10 +975,10 @@ public class CHorse
 		// the descriptor is handed to LoadImage.
 		if (string.IsNullOrEmpty(_oAccessories._aCarpet._strImageURL) == false ) 
 		{
-			string strFIleName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aCarpet._strImageURL);
+			string strFileName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aCarpet._strImageURL);
 			string strFolder = GlobalMethods.FindSubstringBeforeLastTwoSlashes(ref _oAccessories._aCarpet._strImageURL);
 		
-			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFIleName + "_";
+			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFileName + "_";
 			DownloadDescriptor.SetTextureNameSuffix(strSuffix);
 		} else {
 			return (_HorseTextures._2txtCarpetAccesory);
@@ -1082,13 +1082,13 @@ public class CHorse
 		if ( string.IsNullOrEmpty(_oAccessories._aMane._strImageURL) )
 			return _HorseTextures._2txtManeAccesory;
 		
-		string strFIleName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aMane.m_strDeclinationURL);
+		string strFileName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aMane.m_strDeclinationURL);
 		string strFolder = GlobalMethods.FindSubstringBeforeLastTwoSlashes(ref _oAccessories._aMane.m_strDeclinationURL);
 		
 		// The suffix is built from the declination base URL and ends with the declination id, so
 		// two variants of one mane get different suffixes. When ComputeURLDeclination did not
 		// assign m_strDeclinationURL, the field keeps its previous value.
-		string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFIleName + "_" + _oAccessories._aMane.m_iDeclinationID;
+		string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFileName + "_" + _oAccessories._aMane.m_iDeclinationID;
 		DownloadDescriptor.SetTextureNameSuffix(strSuffix);
 
 		if (_serverManager.LoadImage(ref _HorseTextures._2txtManeAccesory, ref _oAccessories._aMane._strImageURL, ref DownloadDescriptor) == true) {
@@ -1150,10 +1150,10 @@ public class CHorse
 		// The suffix is built only for a URL other than the empty string. The IsNullOrEmpty test
 		// below then returns before any download when there is no image.
 		if ( _oAccessories._aLegs._strImageURL != string.Empty) { 
-			string strFIleName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aLegs._strImageURL);
+			string strFileName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aLegs._strImageURL);
 			string strFolder = GlobalMethods.FindSubstringBeforeLastTwoSlashes(ref _oAccessories._aLegs._strImageURL);
 		
-			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFIleName + "_";
+			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFileName + "_";
 			DownloadDescriptor.SetTextureNameSuffix(strSuffix);
 		}
 
@@ -1217,10 +1217,10 @@ public class CHorse
 
 		// Same suffix scheme as the legs accessory, applied to the head accessory URL.
 		if ( _oAccessories._aHead._strImageURL != string.Empty) { 
-			string strFIleName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aHead._strImageURL);
+			string strFileName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aHead._strImageURL);
 			string strFolder = GlobalMethods.FindSubstringBeforeLastTwoSlashes(ref _oAccessories._aHead._strImageURL);
 		
-			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFIleName + "_";
+			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFileName + "_";
 			DownloadDescriptor.SetTextureNameSuffix(strSuffix);
 		}
 
@@ -1285,10 +1285,10 @@ public class CHorse
 
 		// Same suffix scheme again; only the object type and slot differ for the bridle.
 		if ( _oAccessories._aBridle._strImageURL != string.Empty) { 
-			string strFIleName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aBridle._strImageURL);
+			string strFileName = GlobalMethods.FindSubstringBeforeLastSlash(ref _oAccessories._aBridle._strImageURL);
 			string strFolder = GlobalMethods.FindSubstringBeforeLastTwoSlashes(ref _oAccessories._aBridle._strImageURL);
 		
-			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFIleName + "_";
+			string strSuffix = DownloadDescriptor.GetTextureNameSuffix() + "_" + strFolder + "_" + strFileName + "_";
 			DownloadDescriptor.SetTextureNameSuffix(strSuffix);
 		}
 
