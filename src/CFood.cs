@@ -89,10 +89,10 @@ public class CFood
 	//Summary:
 	//Sets the Ranchs value.
 	//Parameters:
-	// a_riRanchs   |int   | new value to set.
-	public void SetRanchs(int a_riRanchs)
+	// a_iRanchs   |int   | new value to set.
+	public void SetRanchs(int a_iRanchs)
 	{
-		this._iRanchs = a_riRanchs;
+		this._iRanchs = a_iRanchs;
 	}
 	
 	
