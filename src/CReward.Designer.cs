@@ -190,25 +190,25 @@ public class CReward
 		_strLeague = a_rstrLeague;
 	}
 	
-	public int GetLeagueIndex(ref string strAttribute)
+	public int GetLeagueIndex(ref string a_rstrLeague)
 	{
-		if(strAttribute == "grenat")
+		if(a_rstrLeague == "grenat")
 		{
 			return 0;
 		}
-		else if(strAttribute == "saphir")
+		else if(a_rstrLeague == "saphir")
 		{
 			return 1;
 		}
-		else if(strAttribute == "diamant")
+		else if(a_rstrLeague == "diamant")
 		{
 			return 2;
 		}
-		else if(strAttribute == "ocre")
+		else if(a_rstrLeague == "ocre")
 		{
 			return 3;
 		}
-		else if(strAttribute == "rubis")
+		else if(a_rstrLeague == "rubis")
 		{
 			return 4;
 		}
