@@ -23,8 +23,7 @@ public class CTrophy
     public bool SetId(ref string a_strId)
     {
         // If the text is not a whole number, TryParse sets the id to 0 and returns false.
-        bool bReturn = int.TryParse(a_strId, out _iId);
-        return bReturn;
+        return int.TryParse(a_strId, out _iId);
     }
 
     public string GetName()
