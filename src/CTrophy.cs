@@ -60,10 +60,10 @@ public class CTrophy
         {
             // Set before the request, so later calls never send a second one.
             _bStartedLoadingImage = true;           
-            CDownloadDescriptor l_downloadDescripthor = new CDownloadDescriptor(this, enumObjectType.Trophy);
+            CDownloadDescriptor l_downloadDescriptor = new CDownloadDescriptor(this, enumObjectType.Trophy);
             // The texture field goes by ref, so the value returned is whatever the manager left in
             // it.
-            _serverManager.LoadImage(ref _txt2Image, ref _strImageURL, ref l_downloadDescripthor);
+            _serverManager.LoadImage(ref _txt2Image, ref _strImageURL, ref l_downloadDescriptor);
             return _txt2Image;
         }            
     }
