@@ -222,9 +222,9 @@ public class CMission {
 		
 		// Every value is cast to CReward; AddReward only inserts CReward, but anything else put
 		// into the shared dictionary would throw InvalidCastException here.
-		foreach(KeyValuePair<string, object> t in _Rewards) {
-			CReward r = (CReward)t.Value;
-			r.ReLoadImageAtNextGetRequest();
+		foreach(KeyValuePair<string, object> pair in _Rewards) {
+			CReward reward = (CReward)pair.Value;
+			reward.ReLoadImageAtNextGetRequest();
 		}
 		
 	}
