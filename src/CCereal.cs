@@ -316,10 +316,10 @@ public class CCereal
     /// <summary>
     /// Sets the ranchs.
     /// </summary>
-    /// <param name="a_riRanchs">A_ri ranchs.</param>
-    public void SetRanchs(int a_riRanchs)
+    /// <param name="a_iRanchs">A_i ranchs.</param>
+    public void SetRanchs(int a_iRanchs)
     {
-        _iRanchs = a_riRanchs;
+        _iRanchs = a_iRanchs;
     }
     
     /// <summary>
