@@ -96,8 +96,7 @@ public class CCereal
 	/// <param name="a_strID">A string I.</param>
 	public bool SetID(ref string a_strID)
 	{
-		bool bRes = int.TryParse(a_strID, out _iID);
-		return bRes;
+		return int.TryParse(a_strID, out _iID);
 	}
 
 	/// <summary>
@@ -116,8 +115,7 @@ public class CCereal
 	/// <param name="a_strType">A_str type.</param>
 	public bool SetOType(ref string a_strType)
 	{
-		bool bRes = int.TryParse(a_strType, out _iType);
-		return bRes;
+		return int.TryParse(a_strType, out _iType);
 	}
 	
 	/// <summary>
@@ -287,8 +285,7 @@ public class CCereal
         else if (a_iValue == 3)
             return _strUrlImageHD3;
     
-        string strUrl = string.Empty;
-        return strUrl;
+        return string.Empty;
     }
     
 	/// <summary>
@@ -309,8 +306,7 @@ public class CCereal
 	{
 		// On a parse failure _iRanchs becomes 0 and false is returned; the credit and ball setters
 		// below behave the same way.
-		bool bRes = int.TryParse(a_rstrRanchs, out _iRanchs);
-		return bRes;
+		return int.TryParse(a_rstrRanchs, out _iRanchs);
 	}
     
     /// <summary>
@@ -338,8 +334,7 @@ public class CCereal
     /// <param name="a_rstrCredits">A_rstr credits.</param>
     public bool SetCredits(ref string a_rstrCredits)
 	{
-		bool bRes = int.TryParse(a_rstrCredits, out _iCredits);
-		return bRes;
+		return int.TryParse(a_rstrCredits, out _iCredits);
 	}
 
     /// <summary>
@@ -367,8 +362,7 @@ public class CCereal
 	/// <param name="a_rstrBalls">A_rstr balls.</param>
     public bool SetBalls(ref string a_rstrBalls)
     {
-        bool bRes = int.TryParse(a_rstrBalls, out _iBalls);
-		return bRes;
+        return int.TryParse(a_rstrBalls, out _iBalls);
     }
 
     /// <summary>
