@@ -427,7 +427,7 @@ public class CCereal
     {
         // Keeps only the text before the first space and appends H; for example, "12 hours" gives
         // 12H, and an empty string gives just H.
-        string[] strResult = a_rstrTime.Split(' ');
-        _strTime = strResult[0] + "H";
+        string[] rgstrParts = a_rstrTime.Split(' ');
+        _strTime = rgstrParts[0] + "H";
     }
 }
