@@ -818,9 +818,9 @@ public class CBuilding
 		// Splits on any run of non-digits, so 2x3 or 2,3 gives sizes 2 and 3. The string must
 		// contain at least two numbers, because index 1 is read without a length check. A leading
 		// non-digit produces an empty first element that parses as 0.
-		string[] mStrSizes = Regex.Split(a_rstrSize, @"\D+");
-		int.TryParse(mStrSizes[0], out m_iSizeX);
-		int.TryParse(mStrSizes[1], out m_iSizeY);		
+		string[] rgstrSizes = Regex.Split(a_rstrSize, @"\D+");
+		int.TryParse(rgstrSizes[0], out m_iSizeX);
+		int.TryParse(rgstrSizes[1], out m_iSizeY);		
 	}
 	
 	/// <summary>
