@@ -53,8 +53,8 @@ public class CBuilding
 	private string						m_strRanchs = string.Empty;			// resources needed to construct the building. Id needed as a name to make use of generic functions
 	private string						m_strCredits = string.Empty;			// resources needed to construct the building. Id needed as a name to make use of generic functions
 		// in-game information (label data value current)
-	private string						m_strInfosLabel = string.Empty;			// label for data field
-	private string						m_strInfosValue = string.Empty;			// actual value of the data field
+	private string						m_strInfoLabel = string.Empty;			// label for data field
+	private string						m_strInfoValue = string.Empty;			// actual value of the data field
 	private string						m_strInfoCurrent = string.Empty;			// property that depends on the building
 		// building images
 	private	int							_iHalfButtonSize = 40;				// half the size of the information button that appears over the buildings
@@ -404,8 +404,8 @@ public class CBuilding
 		m_strCredits	= a_rBuilding.GetCredits ();
 		_bIsDecoration	= a_rBuilding.IsDecoration();
 		
-		m_strInfosLabel = a_rBuilding.GetInfoLabel();
-		m_strInfosValue = a_rBuilding.GetInfoValue();
+		m_strInfoLabel = a_rBuilding.GetInfoLabel();
+		m_strInfoValue = a_rBuilding.GetInfoValue();
 		m_strInfoCurrent = a_rBuilding.GetInfoCurrent();
 		
 		// Only the first GetNbOfOrientations slots are copied; SetImageHD logs and skips any slot
@@ -858,7 +858,7 @@ public class CBuilding
 	/// <returns>The info label.</returns>
 	public string GetInfoLabel()
 	{
-		return m_strInfosLabel;
+		return m_strInfoLabel;
 	}
 
 	/// <summary>
@@ -867,7 +867,7 @@ public class CBuilding
 	/// <param name="a_strLabel">A_str label.</param>
 	public void SetInfoLabel(ref string a_strLabel)
 	{
-		m_strInfosLabel = a_strLabel;
+		m_strInfoLabel = a_strLabel;
 	}
 	
 	/// <summary>
@@ -876,7 +876,7 @@ public class CBuilding
 	/// <returns>The info value.</returns>
 	public string GetInfoValue()
 	{
-		return m_strInfosValue;
+		return m_strInfoValue;
 	}
 
 	/// <summary>
@@ -887,7 +887,7 @@ public class CBuilding
 	{
 		int iValue;
 		// An unparsable value returns 0, because TryParse always assigns its out argument.
-		int.TryParse(m_strInfosValue, out iValue);
+		int.TryParse(m_strInfoValue, out iValue);
 		
 		return iValue;
 	}
@@ -898,7 +898,7 @@ public class CBuilding
 	/// <param name="a_strValue">A_str value.</param>
 	public void SetInfoValue(ref string a_strValue)
 	{
-		m_strInfosValue = a_strValue;
+		m_strInfoValue = a_strValue;
 	}
 	
 	/// <summary>
