@@ -380,8 +380,6 @@ public class CBuilding
 		// Copies the other building's data fields, then registers its per-orientation URLs again
 		// through SetImageHD, so this copy gets its own placeholders and request flags instead of
 		// sharing the other building's textures.
-		string strImageURL = string.Empty;
-		
 		m_strName		= a_rBuilding.GetName();
 		SetID (a_rBuilding.GetID());
 		m_iIDBuilding	= a_rBuilding.GetIDBuilding();
@@ -412,8 +410,7 @@ public class CBuilding
 		// whose URL is empty.
 		for (int i = 0; i < a_rBuilding.GetNbOfOrientations (); i++)
 		{
-			strImageURL = a_rBuilding.GetURLHD(i);
-        	SetImageHD (strImageURL, i);			
+        	SetImageHD (a_rBuilding.GetURLHD(i), i);			
 		}
 	}
 	
