@@ -390,9 +390,9 @@ public class CGameManager : MonoBehaviour
 		_guiManager.FixGUIEnd();
 	}
 
-	void OnApplicationPause(bool _bPaused)
+	void OnApplicationPause(bool a_bPaused)
 	{ 
-		if (_bPaused == true)
+		if (a_bPaused == true)
 		{
 			GlobalMethods.g_fSleepTime = 0;
 			dtPause = System.DateTime.Now;
