@@ -716,8 +716,8 @@ public class CGameManager : MonoBehaviour
 
 	private void OnUpdatePassword( ref JSONInStream a_rstrServerJsonMsg)
 	{
-		IJSONFieldValue variable = a_rstrServerJsonMsg.node.GetField("result");
-		if(variable != null)
+		IJSONFieldValue jsonResult = a_rstrServerJsonMsg.node.GetField("result");
+		if(jsonResult != null)
 		{
 			String strResult = String.Empty;
 			a_rstrServerJsonMsg.Content("result", out strResult);
