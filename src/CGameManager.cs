@@ -812,8 +812,8 @@ public class CGameManager : MonoBehaviour
 			}
 		case enumObjectType.Notification:
 			{
-				CNotifications oNotificaton = (CNotifications)a_rDownloadDescriptor.GetObject ();
-				oNotificaton.SetImage(ref a_rTex2D);
+				CNotifications oNotification = (CNotifications)a_rDownloadDescriptor.GetObject ();
+				oNotification.SetImage(ref a_rTex2D);
 				break;
 			}
 		case enumObjectType.News:
@@ -960,8 +960,8 @@ public class CGameManager : MonoBehaviour
 			}
 			case enumObjectType.Notification:
 			{
-				CNotifications oNotificaton = (CNotifications)a_rDownloadDescriptor.GetObject ();
-				oNotificaton.SetImage(ref a_rTex2D);
+				CNotifications oNotification = (CNotifications)a_rDownloadDescriptor.GetObject ();
+				oNotification.SetImage(ref a_rTex2D);
 				break;
 			}
 			case enumObjectType.News:
