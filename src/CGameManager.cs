@@ -50,7 +50,7 @@ public class CGameManager : MonoBehaviour
 	private bool _bShowNews;
 	private bool _bShowTutorial;
     private CAssetLoadingManager _assetLoadingManager;
-	private bool _bIsAFromFriendRequest;
+	private bool _bIsFromAFriendRequest;
 	private int _iNonFriendId = -1;
 	private string _strNonFriendRanchName = String.Empty;
 	private bool _bEditingMap;
@@ -72,7 +72,7 @@ public class CGameManager : MonoBehaviour
     private Dictionary<string,object> _Rewards = new Dictionary<string, object>();
 
 	[SerializeField] private Texture2D[] _rgtxtHelpTextures;
-	private bool _bIsAFromFriendToVisit;
+	private bool _bIsFromFriendToVisit;
 	private float m_fTimeScale = 1;
 	private DateTime dtPause;
 
@@ -182,31 +182,31 @@ public class CGameManager : MonoBehaviour
 	// Not-friend info
 	public void StoreNonFriendInfo(int a_iUserId, string a_strRanchName)
 	{
-		_bIsAFromFriendRequest = true;
+		_bIsFromAFriendRequest = true;
 		_iNonFriendId = a_iUserId;
 		_strNonFriendRanchName = a_strRanchName;
 	}
 
 	public bool IsFromAFriendRequest()
 	{
-		return _bIsAFromFriendRequest;
+		return _bIsFromAFriendRequest;
 	}
 
 	public void ResetNonFriendInfo()
 	{
-		_bIsAFromFriendRequest = false;
+		_bIsFromAFriendRequest = false;
 		_iNonFriendId = -1;
 		_strNonFriendRanchName = String.Empty;
 	}
 
 	public void SetVisitToRanch(bool a_bVisitToRanch)
 	{
-		_bIsAFromFriendToVisit = a_bVisitToRanch;
+		_bIsFromFriendToVisit = a_bVisitToRanch;
 	}
 
 	public bool IsFromFriendToVisit()
 	{
-		return _bIsAFromFriendToVisit;
+		return _bIsFromFriendToVisit;
 	}
 
 	public string GetNonFriendRanchName()
