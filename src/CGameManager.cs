@@ -63,7 +63,7 @@ public class CGameManager : MonoBehaviour
 	private bool _bQuitRanch;
 	private bool _bShowGenericWindow;
 	private bool _bLogOut;
-	private string _stringLoadScene = String.Empty;
+	private string _strLoadScene = String.Empty;
 
 	private Dictionary<int,object> _ShowMissions = new Dictionary<int, object>();
 	private bool _bShowMission = false;
@@ -134,7 +134,7 @@ public class CGameManager : MonoBehaviour
 		_bShowGenericWindow = true;
 		_bLogOut = a_logout;
 		_bQuitRanch = a_bQuitRanch;
-		_stringLoadScene = a_strLoadScene;
+		_strLoadScene = a_strLoadScene;
 
 		String strMessage = a_strMessage;
 		GlobalMethods.FixCharacters(ref strMessage);
@@ -465,9 +465,9 @@ public class CGameManager : MonoBehaviour
 					LoadLevel("Login", "_GUI_topbar");
 					_bLogOut = false;
 				}
-				if (_stringLoadScene != String.Empty)
+				if (_strLoadScene != String.Empty)
 				{
-					_stringLoadScene = String.Empty;
+					_strLoadScene = String.Empty;
 					LoadLevel("Competition");
 				}
 			}
