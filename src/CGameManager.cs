@@ -546,8 +546,7 @@ public class CGameManager : MonoBehaviour
 				// Getting new missions
 				StartCoroutine(_serverListenerManager.OnTryInitialization2());
 
-				int iCount = _ShowMissions.Count;
-                if (iCount > 0)
+                if (_ShowMissions.Count > 0)
                 {
 					foreach (object oRemainingMission in _ShowMissions.Values)
 					{
