@@ -292,9 +292,9 @@ public class CLeague
     {
         return _iLevel;
     }
-    public bool SetLevel(ref string a_strLebel)
+    public bool SetLevel(ref string a_strLevel)
     {
-        bool bSuccess = int.TryParse(a_strLebel, out _iLevel);
+        bool bSuccess = int.TryParse(a_strLevel, out _iLevel);
         return bSuccess;
     }
 
