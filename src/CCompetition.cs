@@ -273,8 +273,7 @@ public class CLeague
     }
     public bool SetId(ref string a_rstrId)
     {
-        bool bSuccess = int.TryParse(a_rstrId, out _iId);
-        return bSuccess;
+        return int.TryParse(a_rstrId, out _iId);
     }
 
     //! in game customized name
@@ -294,8 +293,7 @@ public class CLeague
     }
     public bool SetLevel(ref string a_strLevel)
     {
-        bool bSuccess = int.TryParse(a_strLevel, out _iLevel);
-        return bSuccess;
+        return int.TryParse(a_strLevel, out _iLevel);
     }
 
     #endregion
