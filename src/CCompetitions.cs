@@ -362,16 +362,14 @@ public class CCompetitions : MonoBehaviour
 		// get beauty contest straight away, retrieve from dictionary of competitions using id
 		if (strCompType == "beaute")
 		{
-			CCompetition competition = (CCompetition)_Competitions [_iBeautyContestID];
-			return competition;
+			return (CCompetition)_Competitions [_iBeautyContestID];
 		}
 		
 		string strDictKey = strCompType + strLeague;
 		
 		if (_CompetitionsByLeague.ContainsKey(strDictKey))
 		{
-			CCompetition competition = (CCompetition)_CompetitionsByLeague[strDictKey];
-			return competition;
+			return (CCompetition)_CompetitionsByLeague[strDictKey];
 		}
 
 		return null;
