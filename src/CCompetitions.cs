@@ -280,7 +280,7 @@ public class CCompetitions : MonoBehaviour
 
 		// get the beauty contest
 
-		a_strServerJsonMsg.Start (_astrCompetitionType [5]);
+		a_strServerJsonMsg.Start (_astrCompetitionType [(int)enumCompetitionType.Beauty]);
 
 		CCompetition beautycompetition = new CCompetition ();
 		a_strServerJsonMsg.Content ("com_id", out strTemp);
