@@ -136,12 +136,12 @@ public class CDateSelector
 		{
 			if (_iPreviousSelectedDay != _iSelectedDay || _iPreviousSelectedMonth != _iSelectedMonth || _iPreviousSelectedYear != _iSelectedYear)
 			{
-				int iTemp;
+				int iYear;
 				
 				//Update the days if february
-				int.TryParse(_rgstrYears[_iSelectedYear], out iTemp);
+				int.TryParse(_rgstrYears[_iSelectedYear], out iYear);
 				
-				if ((iTemp % 4 == 0 && iTemp % 100 != 0) || iTemp % 400 == 0)
+				if ((iYear % 4 == 0 && iYear % 100 != 0) || iYear % 400 == 0)
 				{
 					_rgDaysInMonth[1] = 29;
 				}
@@ -272,10 +272,10 @@ public class CDateSelector
 		_iSelectedMonth = Mathf.Clamp (dtTemp.Month - 1, 0, _rgstrMonths.Length);
 		_iSelectedDay = Mathf.Clamp (dtTemp.Day - 1, 0, _rgstrDays.Length);
 		
-		int iTemp;
-		int.TryParse(_rgstrYears[0], out iTemp);
+		int iFirstYear;
+		int.TryParse(_rgstrYears[0], out iFirstYear);
 		
-		_iSelectedYear = Mathf.Clamp (dtTemp.Year - iTemp, 0, _rgstrYears.Length - 1);
+		_iSelectedYear = Mathf.Clamp (dtTemp.Year - iFirstYear, 0, _rgstrYears.Length - 1);
 	}
 
 	public void OnUpdateBirth(ref JSONInStream jsonServerMsg)
