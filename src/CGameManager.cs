@@ -74,7 +74,7 @@ public class CGameManager : MonoBehaviour
 	[SerializeField] private Texture2D[] _rgtxtHelpTextures;
 	private bool _bIsFromFriendToVisit;
 	private float m_fTimeScale = 1;
-	private DateTime dtPause;
+	private DateTime _dtPause;
 
 	public bool IsConnected {
 		get {
@@ -395,13 +395,13 @@ public class CGameManager : MonoBehaviour
 		if (a_bPaused == true)
 		{
 			GlobalMethods.g_fSleepTime = 0;
-			dtPause = System.DateTime.Now;
+			_dtPause = System.DateTime.Now;
 			PauseGame();
 		}
 		else
 		{
 			ResumeGame();
-			GlobalMethods.g_fSleepTime = (float)(System.DateTime.Now - dtPause).TotalSeconds;
+			GlobalMethods.g_fSleepTime = (float)(System.DateTime.Now - _dtPause).TotalSeconds;
 		}
 	} 
 
