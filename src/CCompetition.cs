@@ -273,8 +273,7 @@ public class CLeague
     }
     public bool SetId(ref string a_rstrId)
     {
-        bool bSuccess = int.TryParse(a_rstrId, out _iId);
-        return bSuccess;
+        return int.TryParse(a_rstrId, out _iId);
     }
 
     //! in game customized name
@@ -292,10 +291,9 @@ public class CLeague
     {
         return _iLevel;
     }
-    public bool SetLevel(ref string a_strLebel)
+    public bool SetLevel(ref string a_strLevel)
     {
-        bool bSuccess = int.TryParse(a_strLebel, out _iLevel);
-        return bSuccess;
+        return int.TryParse(a_strLevel, out _iLevel);
     }
 
     #endregion

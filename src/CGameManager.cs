@@ -50,7 +50,7 @@ public class CGameManager : MonoBehaviour
 	private bool _bShowNews;
 	private bool _bShowTutorial;
     private CAssetLoadingManager _assetLoadingManager;
-	private bool _bIsAFromFriendRequest;
+	private bool _bIsFromAFriendRequest;
 	private int _iNonFriendId = -1;
 	private string _strNonFriendRanchName = String.Empty;
 	private bool _bEditingMap;
@@ -63,7 +63,7 @@ public class CGameManager : MonoBehaviour
 	private bool _bQuitRanch;
 	private bool _bShowGenericWindow;
 	private bool _bLogOut;
-	private string _stringLoadScene = String.Empty;
+	private string _strLoadScene = String.Empty;
 
 	private Dictionary<int,object> _ShowMissions = new Dictionary<int, object>();
 	private bool _bShowMission = false;
@@ -72,9 +72,9 @@ public class CGameManager : MonoBehaviour
     private Dictionary<string,object> _Rewards = new Dictionary<string, object>();
 
 	[SerializeField] private Texture2D[] _rgtxtHelpTextures;
-	private bool _bIsAFromFriendToVisit;
+	private bool _bIsFromFriendToVisit;
 	private float m_fTimeScale = 1;
-	private DateTime dtPause;
+	private DateTime _dtPause;
 
 	public bool IsConnected {
 		get {
@@ -134,7 +134,7 @@ public class CGameManager : MonoBehaviour
 		_bShowGenericWindow = true;
 		_bLogOut = a_logout;
 		_bQuitRanch = a_bQuitRanch;
-		_stringLoadScene = a_strLoadScene;
+		_strLoadScene = a_strLoadScene;
 
 		String strMessage = a_strMessage;
 		GlobalMethods.FixCharacters(ref strMessage);
@@ -182,31 +182,31 @@ public class CGameManager : MonoBehaviour
 	// Not-friend info
 	public void StoreNonFriendInfo(int a_iUserId, string a_strRanchName)
 	{
-		_bIsAFromFriendRequest = true;
+		_bIsFromAFriendRequest = true;
 		_iNonFriendId = a_iUserId;
 		_strNonFriendRanchName = a_strRanchName;
 	}
 
 	public bool IsFromAFriendRequest()
 	{
-		return _bIsAFromFriendRequest;
+		return _bIsFromAFriendRequest;
 	}
 
 	public void ResetNonFriendInfo()
 	{
-		_bIsAFromFriendRequest = false;
+		_bIsFromAFriendRequest = false;
 		_iNonFriendId = -1;
 		_strNonFriendRanchName = String.Empty;
 	}
 
 	public void SetVisitToRanch(bool a_bVisitToRanch)
 	{
-		_bIsAFromFriendToVisit = a_bVisitToRanch;
+		_bIsFromFriendToVisit = a_bVisitToRanch;
 	}
 
 	public bool IsFromFriendToVisit()
 	{
-		return _bIsAFromFriendToVisit;
+		return _bIsFromFriendToVisit;
 	}
 
 	public string GetNonFriendRanchName()
@@ -390,18 +390,18 @@ public class CGameManager : MonoBehaviour
 		_guiManager.FixGUIEnd();
 	}
 
-	void OnApplicationPause(bool _bPaused)
+	void OnApplicationPause(bool a_bPaused)
 	{ 
-		if (_bPaused == true)
+		if (a_bPaused == true)
 		{
 			GlobalMethods.g_fSleepTime = 0;
-			dtPause = System.DateTime.Now;
+			_dtPause = System.DateTime.Now;
 			PauseGame();
 		}
 		else
 		{
 			ResumeGame();
-			GlobalMethods.g_fSleepTime = (float)(System.DateTime.Now - dtPause).TotalSeconds;
+			GlobalMethods.g_fSleepTime = (float)(System.DateTime.Now - _dtPause).TotalSeconds;
 		}
 	} 
 
@@ -465,9 +465,9 @@ public class CGameManager : MonoBehaviour
 					LoadLevel("Login", "_GUI_topbar");
 					_bLogOut = false;
 				}
-				if (_stringLoadScene != String.Empty)
+				if (_strLoadScene != String.Empty)
 				{
-					_stringLoadScene = String.Empty;
+					_strLoadScene = String.Empty;
 					LoadLevel("Competition");
 				}
 			}
@@ -546,8 +546,7 @@ public class CGameManager : MonoBehaviour
 				// Getting new missions
 				StartCoroutine(_serverListenerManager.OnTryInitialization2());
 
-				int iCount = _ShowMissions.Count;
-                if (iCount > 0)
+                if (_ShowMissions.Count > 0)
                 {
 					foreach (object oRemainingMission in _ShowMissions.Values)
 					{
@@ -716,8 +715,8 @@ public class CGameManager : MonoBehaviour
 
 	private void OnUpdatePassword( ref JSONInStream a_rstrServerJsonMsg)
 	{
-		IJSONFieldValue variable = a_rstrServerJsonMsg.node.GetField("result");
-		if(variable != null)
+		IJSONFieldValue jsonResult = a_rstrServerJsonMsg.node.GetField("result");
+		if(jsonResult != null)
 		{
 			String strResult = String.Empty;
 			a_rstrServerJsonMsg.Content("result", out strResult);
@@ -812,8 +811,8 @@ public class CGameManager : MonoBehaviour
 			}
 		case enumObjectType.Notification:
 			{
-				CNotifications oNotificaton = (CNotifications)a_rDownloadDescriptor.GetObject ();
-				oNotificaton.SetImage(ref a_rTex2D);
+				CNotifications oNotification = (CNotifications)a_rDownloadDescriptor.GetObject ();
+				oNotification.SetImage(ref a_rTex2D);
 				break;
 			}
 		case enumObjectType.News:
@@ -960,8 +959,8 @@ public class CGameManager : MonoBehaviour
 			}
 			case enumObjectType.Notification:
 			{
-				CNotifications oNotificaton = (CNotifications)a_rDownloadDescriptor.GetObject ();
-				oNotificaton.SetImage(ref a_rTex2D);
+				CNotifications oNotification = (CNotifications)a_rDownloadDescriptor.GetObject ();
+				oNotification.SetImage(ref a_rTex2D);
 				break;
 			}
 			case enumObjectType.News:
