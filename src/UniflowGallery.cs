@@ -214,9 +214,9 @@ public class UniflowGallery : MonoBehaviour
 	/// Speed of the pointer on screen, in pixels per second, at or above which a frame counts as a
 	/// swipe.
 	/// </summary>
-	private float m_fMinDistanceToSwipe = 175f;
+	private float m_fMinSpeedToSwipe = 175f;
 	/// <summary>
-	/// Frames between this speed and m_fMinDistanceToSwipe cancel a pending swipe; slower frames
+	/// Frames between this speed and m_fMinSpeedToSwipe cancel a pending swipe; slower frames
 	/// leave it untouched.
 	/// </summary>
 	private float m_fSwipeLowPassFilter = 10f;
@@ -670,9 +670,9 @@ public class UniflowGallery : MonoBehaviour
 			// that is at right angles to the gallery axis. The plane therefore contains the axis
 			// and faces the camera, so sideways pointer motion maps onto the axis whatever the
 			// camera angle.
-			Vector3 l_f3centerGalleryToCenterGalleryOnScreen3 = Vector3.Cross(m_rCachedTransform.right, l_f3GalleryToCamera);
-			Vector3 l_f3centerGalleryToCenterGalleryOnScreen2 = Vector3.Cross(m_rCachedTransform.right, l_f3centerGalleryToCenterGalleryOnScreen3);
-			Plane l_oPlaneHit = new Plane(l_f3centerGalleryToCenterGalleryOnScreen2.normalized, m_rCachedTransform.position);
+			Vector3 l_f3AcrossGalleryAxis = Vector3.Cross(m_rCachedTransform.right, l_f3GalleryToCamera);
+			Vector3 l_f3PlaneNormal = Vector3.Cross(m_rCachedTransform.right, l_f3AcrossGalleryAxis);
+			Plane l_oPlaneHit = new Plane(l_f3PlaneNormal.normalized, m_rCachedTransform.position);
 
 			float l_fRayLastEnter;
 			float l_fRayNewEnter;
@@ -687,17 +687,17 @@ public class UniflowGallery : MonoBehaviour
 					m_iIndexScrollingStartedOn = m_iSelectedThumbnailIndex;
 				}
 
-				Vector3 l_f3CollisionPositionWorld = l_oLastRay.origin + l_oLastRay.direction * l_fRayLastEnter;
-				Vector3 l_f3CollisionPositionWorldMouse = (l_oNewRay.origin + l_oNewRay.direction * l_fRayNewEnter);
+				Vector3 l_f3LastCollisionPositionWorld = l_oLastRay.origin + l_oLastRay.direction * l_fRayLastEnter;
+				Vector3 l_f3NewCollisionPositionWorld = (l_oNewRay.origin + l_oNewRay.direction * l_fRayNewEnter);
 
 				// Measures the current hit point's distance from the gallery's axis line. Drags
 				// outside the band of m_fPlaneColliderHalfSize produce no movement.
-				Vector3 l_f3DirectionToCenterAxis = l_f3CollisionPositionWorldMouse - m_rCachedTransform.position;
-				Vector3 l_f3PointThatIIfHaveTheseXAndCall0Y = m_rCachedTransform.position + Vector3.Project(l_f3DirectionToCenterAxis, m_rCachedTransform.right);
-				float l_fDistanceToGalleryCenter = Vector3.Distance(l_f3PointThatIIfHaveTheseXAndCall0Y, l_f3CollisionPositionWorldMouse);
+				Vector3 l_f3DirectionToCenterAxis = l_f3NewCollisionPositionWorld - m_rCachedTransform.position;
+				Vector3 l_f3PointOnGalleryAxis = m_rCachedTransform.position + Vector3.Project(l_f3DirectionToCenterAxis, m_rCachedTransform.right);
+				float l_fDistanceToGalleryCenter = Vector3.Distance(l_f3PointOnGalleryAxis, l_f3NewCollisionPositionWorld);
 				if (l_fDistanceToGalleryCenter <= m_fPlaneColliderHalfSize)
 				{
-					Vector3 l_f3MovementInWorld = l_f3CollisionPositionWorldMouse - l_f3CollisionPositionWorld;
+					Vector3 l_f3MovementInWorld = l_f3NewCollisionPositionWorld - l_f3LastCollisionPositionWorld;
 					l_fScrollingMovement = Vector3.Dot(l_f3MovementInWorld, m_rCachedTransform.right);
 
 					m_bIsUserScrolling = m_bUserScrolledEnough;
@@ -705,13 +705,13 @@ public class UniflowGallery : MonoBehaviour
 					// Converts the pixel movement into pixels per second. At 60 fps, 5 pixels
 					// gives 300, which is above 175 and so counts as a swipe; 0.1 pixels gives 6,
 					// which is below 10 and leaves the swipe flag as it was.
-					float l_fRawInutMovementMagnitude = a_f3RawInputMovement.magnitude / Time.deltaTime;
-					if (l_fRawInutMovementMagnitude >= m_fMinDistanceToSwipe)
+					float l_fRawInputSpeed = a_f3RawInputMovement.magnitude / Time.deltaTime;
+					if (l_fRawInputSpeed >= m_fMinSpeedToSwipe)
 					{
 						m_bIsUserSwipePending = true;
 						m_fSwipeMovement = l_fScrollingMovement / Time.deltaTime;
 					}
-					else if (l_fRawInutMovementMagnitude >= m_fSwipeLowPassFilter)
+					else if (l_fRawInputSpeed >= m_fSwipeLowPassFilter)
 					{
 						m_bIsUserSwipePending = false;
 					}
@@ -938,19 +938,19 @@ public class UniflowGallery : MonoBehaviour
 				l_oUniflowZoomBackground.FadeIn();
 
 				// Half sizes of one thumbnail after the ratio and the gallery scale are applied.
-				float l_fGalleryHalfHeight = m_rThumbnailPrefab.renderer.bounds.extents.y * m_rCachedTransform.localScale.y;
-				float l_fGalleryHalfWidth = m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio * m_rCachedTransform.localScale.x;
+				float l_fThumbnailHalfHeight = m_rThumbnailPrefab.renderer.bounds.extents.y * m_rCachedTransform.localScale.y;
+				float l_fThumbnailHalfWidth = m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio * m_rCachedTransform.localScale.x;
 				float l_fZoomDepth;
 				// The thumbnail's width fits the screen when the camera is at least as narrow as
 				// the thumbnail's aspect ratio (half width over half height); otherwise its height
 				// fits. A 16:9 camera (1.78) with a square thumbnail takes the height branch.
-				if (l_oMainCamera.aspect <= l_fGalleryHalfWidth / l_fGalleryHalfHeight)
+				if (l_oMainCamera.aspect <= l_fThumbnailHalfWidth / l_fThumbnailHalfHeight)
 				{
-					l_fZoomDepth = UniflowUtils.DistanceToCameraFromFrustumWidth(l_oMainCamera, l_fGalleryHalfWidth);
+					l_fZoomDepth = UniflowUtils.DistanceToCameraFromFrustumWidth(l_oMainCamera, l_fThumbnailHalfWidth);
 				}
 				else
 				{
-					l_fZoomDepth = UniflowUtils.DistanceToCameraFromFrustumHeight(l_oMainCamera, l_fGalleryHalfHeight);
+					l_fZoomDepth = UniflowUtils.DistanceToCameraFromFrustumHeight(l_oMainCamera, l_fThumbnailHalfHeight);
 				}
 
 				m_f3ZoomModeWorldPosition = l_oMainCamera.transform.position + (l_oMainCamera.transform.forward * l_fZoomDepth);
@@ -1048,15 +1048,15 @@ public class UniflowGallery : MonoBehaviour
 			// units, so each neighbour sits just off screen.
 			if (l_oMainCamera.aspect <= m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio * m_rCachedTransform.localScale.x / (m_rThumbnailPrefab.renderer.bounds.extents.y * m_rCachedTransform.localScale.y))
 			{
-				float l_fGalleryHalfWidth = m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio;
-				m_fThumbnailSpacing = 2 * l_fGalleryHalfWidth;
+				float l_fThumbnailHalfWidth = m_rThumbnailPrefab.renderer.bounds.extents.x * m_fThumbnailRatio;
+				m_fThumbnailSpacing = 2 * l_fThumbnailHalfWidth;
 			}
 			else
 			{
 				float l_fFrustrumHalf = Mathf.Tan(UniflowUtils.HorizontalFOV(l_oMainCamera) * 0.5f);
 
-				float l_fGalleryHalfHeight = m_rThumbnailPrefab.renderer.bounds.extents.y * m_rCachedTransform.localScale.y;
-				float l_fDistanceForZoom = UniflowUtils.DistanceToCameraFromFrustumHeight(l_oMainCamera, l_fGalleryHalfHeight);
+				float l_fThumbnailHalfHeight = m_rThumbnailPrefab.renderer.bounds.extents.y * m_rCachedTransform.localScale.y;
+				float l_fDistanceForZoom = UniflowUtils.DistanceToCameraFromFrustumHeight(l_oMainCamera, l_fThumbnailHalfHeight);
 				m_fThumbnailSpacing = 2 * (l_fFrustrumHalf * l_fDistanceForZoom / m_fCachedScaledRightMagnitude);
 			}
 
@@ -1277,8 +1277,8 @@ public class UniflowGallery : MonoBehaviour
 		if (a_fScrollingOffset < 0)
 		{
 			float l_fThumbLocalSpacing = -m_fThumbnailSpacing * m_fCachedScaledRightMagnitude;
-			float l_fScrollingOffsetPlusThunbHalfSpacing = a_fScrollingOffset + l_fThumbLocalSpacing * 0.5f;
-			return Mathf.Clamp(Mathf.FloorToInt(l_fScrollingOffsetPlusThunbHalfSpacing / l_fThumbLocalSpacing), 0, m_iThumbnailCount - 1);
+			float l_fScrollingOffsetPlusThumbHalfSpacing = a_fScrollingOffset + l_fThumbLocalSpacing * 0.5f;
+			return Mathf.Clamp(Mathf.FloorToInt(l_fScrollingOffsetPlusThumbHalfSpacing / l_fThumbLocalSpacing), 0, m_iThumbnailCount - 1);
 		}
 		else
 		{
@@ -1310,19 +1310,19 @@ public class UniflowGallery : MonoBehaviour
 		// This portion of code is used for debugging purpose
 		///////////////////////////////////////////////////////////////
 		Vector3 l_f3GalleryInitialPosition = transform.position;
-		Vector3 l_f3centerGalleryToCenterGalleryOnScreen = transform.right;
+		Vector3 l_f3GalleryAxis = transform.right;
 		Vector3 l_f3GalleryToCamera = l_f3GalleryInitialPosition - l_oMainCamera.transform.position;
 		// The point on the gallery axis nearest the camera.
-		Vector3 l_f3PosiitonOfCenterOfGallery = l_f3GalleryInitialPosition + Vector3.Project(-l_f3GalleryToCamera, l_f3centerGalleryToCenterGalleryOnScreen);
+		Vector3 l_f3PositionOfCenterOfGallery = l_f3GalleryInitialPosition + Vector3.Project(-l_f3GalleryToCamera, l_f3GalleryAxis);
 
 
 		// The same in-plane direction that ManageInputScrolling measures against, so the two green
 		// lines mark the edges of the drag band, 5 units along the axis each way.
-		Vector3 l_f3CenterGalleryToCenterGalleryOnScreen3 = Vector3.Cross(l_f3centerGalleryToCenterGalleryOnScreen, l_f3GalleryToCamera);
-		l_f3CenterGalleryToCenterGalleryOnScreen3 = l_f3CenterGalleryToCenterGalleryOnScreen3.normalized;
+		Vector3 l_f3AcrossGalleryAxis = Vector3.Cross(l_f3GalleryAxis, l_f3GalleryToCamera);
+		l_f3AcrossGalleryAxis = l_f3AcrossGalleryAxis.normalized;
 
-		Vector3 l_f3HalfPlanePosition1 = l_f3PosiitonOfCenterOfGallery + (m_fPlaneColliderHalfSize * l_f3CenterGalleryToCenterGalleryOnScreen3);
-		Vector3 l_f3HalfPlanePosition2 = l_f3PosiitonOfCenterOfGallery - (m_fPlaneColliderHalfSize * l_f3CenterGalleryToCenterGalleryOnScreen3);
+		Vector3 l_f3HalfPlanePosition1 = l_f3PositionOfCenterOfGallery + (m_fPlaneColliderHalfSize * l_f3AcrossGalleryAxis);
+		Vector3 l_f3HalfPlanePosition2 = l_f3PositionOfCenterOfGallery - (m_fPlaneColliderHalfSize * l_f3AcrossGalleryAxis);
 
 		Gizmos.color = Color.green;
 		Gizmos.DrawLine(l_f3HalfPlanePosition1 - (5 * transform.right), l_f3HalfPlanePosition1 + (5 * transform.right));
@@ -1352,11 +1352,11 @@ public class UniflowGallery : MonoBehaviour
 		StartRecentering(id);
 	}
 
-	public void EnableScrolling(bool scollingStatus)
+	public void EnableScrolling(bool scrollingStatus)
 	{
 		// Zooming sets this flag itself, so a value set here can be overwritten by the next zoom
 		// in or out.
-		m_bCanScroll = scollingStatus;
+		m_bCanScroll = scrollingStatus;
 	}
 
 	public void EnableClicking(bool clickingStatus)
