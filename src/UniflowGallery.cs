@@ -991,8 +991,7 @@ public class UniflowGallery : MonoBehaviour
 
 				m_rCachedTransform.localRotation = m_oSavedLocalRotation;
 
-				Vector3 l_f3StationaryUniflowLocalPosition = CurrentGalleryLocalPosition();
-				m_rCachedTransform.localPosition = l_f3StationaryUniflowLocalPosition;
+				m_rCachedTransform.localPosition = CurrentGalleryLocalPosition();
 				// Re-aims the recentering effect at the restored layout so a later Restart begins
 				// from there.
 				m_rUIEffectRecentring.startPosition = m_f3BasePosition;
@@ -1073,8 +1072,7 @@ public class UniflowGallery : MonoBehaviour
 			}
 
 			m_bCanScroll = true;
-			Vector3 l_f3StationaryUniflowLocalPosition = CurrentGalleryLocalPosition();
-			m_rCachedTransform.localPosition = l_f3StationaryUniflowLocalPosition;
+			m_rCachedTransform.localPosition = CurrentGalleryLocalPosition();
 			m_rUIEffectRecentring.startPosition = m_f3BasePosition;
 			m_rUIEffectRecentring.startRotation = m_rCachedTransform.localRotation;
 			m_rUIEffectRecentring.finalPositionOffset = m_fScrollingOffset * localRight;
