@@ -115,13 +115,13 @@ public class UniflowThumbnail : MonoBehaviour, IClickEventListener
     }
 
     public void Init(UniflowGallery a_rUniflowGallery, int a_iThumbnailIndex,
-                     Material a_rZoomedThumbnailMaterial, Material a_rUnSelectedThumbnailMaterial)
+                     Material a_rZoomedThumbnailMaterial, Material a_rUnselectedThumbnailMaterial)
     {
         m_rParentGallery = a_rUniflowGallery;
         // Read before any other material is assigned, so the normal material is whatever the
         // renderer carried at setup.
         m_rNormalThumbnailMaterial = renderer.material;
-        m_rUnselectedThumbnailMaterial = a_rUnSelectedThumbnailMaterial;
+        m_rUnselectedThumbnailMaterial = a_rUnselectedThumbnailMaterial;
         m_rZoomedThumbnailMaterial = a_rZoomedThumbnailMaterial;
 
         // Two effects of the same type sit on one object; each is reached only through its own
@@ -292,7 +292,7 @@ public class UniflowThumbnail : MonoBehaviour, IClickEventListener
         Vector3 f3LocalRotatedEulerAngles = transform.localEulerAngles;
         transform.localEulerAngles = f3LocalEulerAngles;
 
-        Vector3 f3ZoomToLocalEulerAngles = UniflowUtils.ShortestEulerAnglesRotation(f3LocalRotatedEulerAngles - f3LocalEulerAngles);
+        Vector3 f3ZoomFromLocalEulerAngles = UniflowUtils.ShortestEulerAnglesRotation(f3LocalRotatedEulerAngles - f3LocalEulerAngles);
 
         m_rUIEffectZoom.Init();
         m_rUIEffectZoom.duration = m_rParentGallery.zoomingDuration;
@@ -302,7 +302,7 @@ public class UniflowThumbnail : MonoBehaviour, IClickEventListener
         // called.
         m_rUIEffectZoom.startPosition = transform.localPosition;
         m_rUIEffectZoom.finalPositionOffset = f3ZoomFromLocalPosition - transform.localPosition;
-        m_rUIEffectZoom.finalEulerAnglesOffset = f3ZoomToLocalEulerAngles;
+        m_rUIEffectZoom.finalEulerAnglesOffset = f3ZoomFromLocalEulerAngles;
         m_rUIEffectZoom.finalScaleOffset = Vector3.zero;
         m_rUIEffectZoom.effectEndedDelegate = OnZoomEnd;
         m_rUIEffectZoom.time =m_rParentGallery.zoomingDuration;
