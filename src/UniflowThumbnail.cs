@@ -151,8 +151,8 @@ public class UniflowThumbnail : MonoBehaviour, IClickEventListener
         // Update skips the badge for them.
         if (m_iThumbnailIndex == 0)
         {
-            _mrNotificationCircle = (MeshRenderer)transform.Find("notification").GetComponent<MeshRenderer>();
-            _tmNotifications = (TextMesh)transform.Find("notification/notification_text").GetComponent<TextMesh>();
+            _mrNotificationCircle = transform.Find("notification").GetComponent<MeshRenderer>();
+            _tmNotifications = transform.Find("notification/notification_text").GetComponent<TextMesh>();
         }
     }
 
