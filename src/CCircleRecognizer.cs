@@ -113,45 +113,45 @@ public class CCircleRecognizer : MonoBehaviour
 		GestureMatch(a_alPoints);
 	}
 
-	ArrayList OptimizeGesture(ArrayList a_alPoints, int _iMaxPoints)
+	ArrayList OptimizeGesture(ArrayList a_alPoints, int a_iMaxPoints)
 	{
 		float fCourseLength = 0;
 		float fDistanceGesturePoints;
 		ArrayList alOptimizedPoints = new ArrayList();
 
 		fCourseLength = GetTotalGestureLength(a_alPoints);
-		float _fIncrement = fCourseLength/(_iMaxPoints - 1);
+		float fIncrement = fCourseLength/(a_iMaxPoints - 1);
 
 		alOptimizedPoints.Add((Vector2) a_alPoints[0]);
-		float D = 0f;
+		float fDistanceSinceLastPoint = 0f;
 
 		for(int i = 1; i < a_alPoints.Count; i++)
 		{
 			fDistanceGesturePoints = Vector2.Distance((Vector2) a_alPoints[i-1], (Vector2) a_alPoints[i]);
-			if((D + fDistanceGesturePoints) >= _fIncrement)
+			if((fDistanceSinceLastPoint + fDistanceGesturePoints) >= fIncrement)
 			{
 				Vector2 v2Point1 = (Vector2) a_alPoints[i-1];
 				Vector2 v2Point2 = (Vector2) a_alPoints[i];
-				_v2Auxiliar.x = v2Point1.x + ((_fIncrement - D)/fDistanceGesturePoints) * (v2Point2.x - v2Point1.x);
-				_v2Auxiliar.y = v2Point1.y + ((_fIncrement - D)/fDistanceGesturePoints) * (v2Point2.y - v2Point1.y);
+				_v2Auxiliar.x = v2Point1.x + ((fIncrement - fDistanceSinceLastPoint)/fDistanceGesturePoints) * (v2Point2.x - v2Point1.x);
+				_v2Auxiliar.y = v2Point1.y + ((fIncrement - fDistanceSinceLastPoint)/fDistanceGesturePoints) * (v2Point2.y - v2Point1.y);
 				alOptimizedPoints.Add(_v2Auxiliar);
 
 				//Repeat the last point and insert the new one, so we have the same number of iterations.
-				ArrayList alRangeOfElemnts = a_alPoints.GetRange(i, a_alPoints.Count-i-1);
+				ArrayList alRangeOfElements = a_alPoints.GetRange(i, a_alPoints.Count-i-1);
 				Vector2 v2LastPoint = (Vector2) a_alPoints[a_alPoints.Count-1];
-				a_alPoints.SetRange(i+1, alRangeOfElemnts);					
+				a_alPoints.SetRange(i+1, alRangeOfElements);					
 				a_alPoints.Add(v2LastPoint);
 				a_alPoints.Insert(i, _v2Auxiliar);
 				
-				D = 0f;
+				fDistanceSinceLastPoint = 0f;
 			}
 			else 
 			{
-				D += fDistanceGesturePoints;
+				fDistanceSinceLastPoint += fDistanceGesturePoints;
 			}
 		}
 
-		if(alOptimizedPoints.Count == _iMaxPoints - 1)
+		if(alOptimizedPoints.Count == a_iMaxPoints - 1)
 		{
 			alOptimizedPoints.Add((Vector2) a_alPoints[a_alPoints.Count - 1]); 
 		}
@@ -231,10 +231,10 @@ public class CCircleRecognizer : MonoBehaviour
 		// Test with all the templates stored
 		for(int i = 0; i < alCircleTemplates.Count; i++)
 		{
-			float d = GetDistanceAtOptimalAngle(a_alPoints, (ArrayList) alCircleTemplates[i], -_iAngleRange * Mathf.Deg2Rad, _iAngleRange * Mathf.Deg2Rad);
-			if( d < fScore)
+			float fDistance = GetDistanceAtOptimalAngle(a_alPoints, (ArrayList) alCircleTemplates[i], -_iAngleRange * Mathf.Deg2Rad, _iAngleRange * Mathf.Deg2Rad);
+			if( fDistance < fScore)
 			{
-				fScore = d;
+				fScore = fDistance;
 				iSelectedTemplate = i;
 			}
 		}
@@ -290,10 +290,10 @@ public class CCircleRecognizer : MonoBehaviour
 
 	float GetDistanceAtOptimalAngle(ArrayList a_alPoints, ArrayList a_alTemplate, float a_fNegativeAngle, float a_fPositiveAngle)
 	{
-		float fPi = 0.5f * (Mathf.Sqrt(5f) - 1f);	// golden ratio
-		float x1 = fPi * a_fNegativeAngle + (1-fPi) * a_fPositiveAngle;
+		float fGoldenRatio = 0.5f * (Mathf.Sqrt(5f) - 1f);	// golden ratio
+		float x1 = fGoldenRatio * a_fNegativeAngle + (1-fGoldenRatio) * a_fPositiveAngle;
 		float f1 = GetDistanceAtAngle(a_alPoints, a_alTemplate, x1);
-		float x2 = (1-fPi) * a_fNegativeAngle + fPi * a_fPositiveAngle;
+		float x2 = (1-fGoldenRatio) * a_fNegativeAngle + fGoldenRatio * a_fPositiveAngle;
 		float f2 = GetDistanceAtAngle(a_alPoints, a_alTemplate, x2);
 		
 		for(int i = 0; i < _iCompareDetail; i++)
@@ -303,7 +303,7 @@ public class CCircleRecognizer : MonoBehaviour
 				a_fPositiveAngle = x2;
 				x2 = x1;
 				f2 = f1;
-				x1 = fPi * a_fNegativeAngle + (1-fPi) * a_fPositiveAngle;
+				x1 = fGoldenRatio * a_fNegativeAngle + (1-fGoldenRatio) * a_fPositiveAngle;
 				f1 = GetDistanceAtAngle(a_alPoints, a_alTemplate, x1);
 			}
 			else
@@ -311,7 +311,7 @@ public class CCircleRecognizer : MonoBehaviour
 				a_fNegativeAngle = x1;
 				x1 = x2;
 				f1 = f2;
-				x2 = (1-fPi) * a_fNegativeAngle + fPi * a_fPositiveAngle;
+				x2 = (1-fGoldenRatio) * a_fNegativeAngle + fGoldenRatio * a_fPositiveAngle;
 				f2 = GetDistanceAtAngle(a_alPoints, a_alTemplate, x2);
 			}			
 		}
