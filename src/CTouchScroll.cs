@@ -200,15 +200,15 @@ public class CTouchScroll {
                         if (_guiManager.FixRect(_frameRect).Contains(_guiManager.ScreenToSpace(touch.position)))
                         {
                             _bIsScrolling = true;
-                            Vector2 v = touch.deltaPosition;
+                            Vector2 v2TouchDelta = touch.deltaPosition;
                             if (_bAllowXScrolling == true)
                             {
-                                _v2Delta.x = v.x * _guiManager.FixSpeed(_fTouchSpeed) * _v2Resistance.x;
+                                _v2Delta.x = v2TouchDelta.x * _guiManager.FixSpeed(_fTouchSpeed) * _v2Resistance.x;
                                 _v2ScrollPosition.x = Mathf.Clamp(_v2ScrollPosition.x + _v2Delta.x, -(_v2ScrollMin.x + _fScrollMargin), _v2ScrollMax.x + _fScrollMargin);
                             }
                             if (_bAllowYScrolling == true)
                             {
-                                _v2Delta.y = -v.y * _guiManager.FixSpeed(_fTouchSpeed) * _v2Resistance.y;
+                                _v2Delta.y = -v2TouchDelta.y * _guiManager.FixSpeed(_fTouchSpeed) * _v2Resistance.y;
                                 _v2ScrollPosition.y = Mathf.Clamp(_v2ScrollPosition.y + _v2Delta.y, -(_v2ScrollMin.y + _fScrollMargin), _v2ScrollMax.y + _fScrollMargin);
                             }
                             _fStartTime = Time.time;
