@@ -1688,11 +1688,11 @@ public class CGUIEcurie : MonoBehaviour
 			JSONObjectFieldValue obj = ((JSONObjectFieldValue)helper);
 			JSONNode node = obj.value;
 			JSONInStream missionInfo = new JSONInStream(node);
-			string strHorseId;
-			missionInfo.Content("mis_id", out strHorseId);
+			string strMissionId;
+			missionInfo.Content("mis_id", out strMissionId);
 			
 			int iMissionId = -1;
-			int.TryParse(strHorseId, out iMissionId);
+			int.TryParse(strMissionId, out iMissionId);
 			
 			CMission currentMission = null;
 			if(_gameManager.UserAccount.GetMission(ref currentMission, iMissionId))
@@ -1706,11 +1706,11 @@ public class CGUIEcurie : MonoBehaviour
 			JSONObjectFieldValue obj = ((JSONObjectFieldValue)helper);
 			JSONNode node = obj.value;
 			JSONInStream missionInfo = new JSONInStream(node);
-			string strHorseId;
-			missionInfo.Content("mis_id", out strHorseId);
+			string strMissionId;
+			missionInfo.Content("mis_id", out strMissionId);
 			
 			int iMissionId = -1;
-			int.TryParse(strHorseId, out iMissionId);
+			int.TryParse(strMissionId, out iMissionId);
 			
 			CMission currentMission = null;
 			if(_gameManager.UserAccount.GetMission(ref currentMission, iMissionId))
