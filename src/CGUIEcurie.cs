@@ -792,16 +792,16 @@ public class CGUIEcurie : MonoBehaviour
 				
 				else if(!_bShowBreedConfirmation)
 				{
-					string strRanchNameSelected = string.Empty;
+					string strSelectedHorseName = string.Empty;
 					string strGenderSelected = string.Empty;
-					_gameManager.UserAccount.GetHorseName(out strRanchNameSelected);
+					_gameManager.UserAccount.GetHorseName(out strSelectedHorseName);
 					_gameManager.UserAccount.GetHorseGender(out strGenderSelected);
-					GlobalMethods.FixCharacters(ref strRanchNameSelected, false);
+					GlobalMethods.FixCharacters(ref strSelectedHorseName, false);
 					
 					// VISUAL Texts
 					GUI.Label(_rHelper30, (strGenderSelected.Equals("Etalon") ? 
 						_languageManager.GetWording("ecurie_saillies_choisir_jument_cible") :
-						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strRanchNameSelected), "label_dark");
+						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strSelectedHorseName), "label_dark");
 					
 					GUI.Label(_rHelper31, strGenderSelected.Equals("Etalon") ? 
 						_languageManager.GetWording("ecurie_saillies_choisir_jument_base") :
@@ -868,11 +868,11 @@ public class CGUIEcurie : MonoBehaviour
 				else
 				{
 					string strFriendRanchName = string.Empty;
-					string strRanchNameSelected = string.Empty;
+					string strSelectedHorseName = string.Empty;
 					string strGenderSelected = string.Empty;				
 					_gameManager.UserAccount.GetHorseGender(out strGenderSelected);
-					_gameManager.UserAccount.GetHorseName(out strRanchNameSelected);
-					GlobalMethods.FixCharacters(ref strRanchNameSelected, false);
+					_gameManager.UserAccount.GetHorseName(out strSelectedHorseName);
+					GlobalMethods.FixCharacters(ref strSelectedHorseName, false);
 					CHorse oNewMate = (CHorse)_HorsesToMate[_FriendHorsesIndex];
 					
 					strFriendRanchName = oNewMate.GetName();
@@ -881,9 +881,9 @@ public class CGUIEcurie : MonoBehaviour
 					GUI.Label(_rHelper21, _languageManager.GetWording("ecurie_saillies_txt13"), "notification");
 					GUI.Label(_rHelper30, (strGenderSelected.Equals("Etalon") ? 
 						_languageManager.GetWording("ecurie_saillies_choisir_jument_cible") :
-						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strRanchNameSelected), "label_dark");
+						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strSelectedHorseName), "label_dark");
 					
-					GUI.Label(_rHelper10, string.Format("{0}" + _languageManager.GetWording("ecurie_saillies_txt21") + "{1}", strRanchNameSelected ,strFriendRanchName), 
+					GUI.Label(_rHelper10, string.Format("{0}" + _languageManager.GetWording("ecurie_saillies_txt21") + "{1}", strSelectedHorseName ,strFriendRanchName), 
 						"label_busy_small");
 					
 					if(GUI.Button(_rHelper34, _languageManager.GetWording("ecurie_saillies_txt19") + strFriendRanchName.ToUpper() + _languageManager.GetWording("ecurie_saillies_txt20"), "button_update"))
