@@ -867,7 +867,7 @@ public class CGUIEcurie : MonoBehaviour
 				
 				else
 				{
-					string strFriendRanchName = string.Empty;
+					string strMateName = string.Empty;
 					string strSelectedHorseName = string.Empty;
 					string strGenderSelected = string.Empty;				
 					_gameManager.UserAccount.GetHorseGender(out strGenderSelected);
@@ -875,18 +875,18 @@ public class CGUIEcurie : MonoBehaviour
 					GlobalMethods.FixCharacters(ref strSelectedHorseName, false);
 					CHorse oNewMate = (CHorse)_HorsesToMate[_FriendHorsesIndex];
 					
-					strFriendRanchName = oNewMate.GetName();
-					GlobalMethods.FixCharacters(ref strFriendRanchName, false);
+					strMateName = oNewMate.GetName();
+					GlobalMethods.FixCharacters(ref strMateName, false);
 					
 					GUI.Label(_rHelper21, _languageManager.GetWording("ecurie_saillies_txt13"), "notification");
 					GUI.Label(_rHelper30, (strGenderSelected.Equals("Etalon") ? 
 						_languageManager.GetWording("ecurie_saillies_choisir_jument_cible") :
 						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strSelectedHorseName), "label_dark");
 					
-					GUI.Label(_rHelper10, string.Format("{0}" + _languageManager.GetWording("ecurie_saillies_txt21") + "{1}", strSelectedHorseName ,strFriendRanchName), 
+					GUI.Label(_rHelper10, string.Format("{0}" + _languageManager.GetWording("ecurie_saillies_txt21") + "{1}", strSelectedHorseName ,strMateName), 
 						"label_busy_small");
 					
-					if(GUI.Button(_rHelper34, _languageManager.GetWording("ecurie_saillies_txt19") + strFriendRanchName.ToUpper() + _languageManager.GetWording("ecurie_saillies_txt20"), "button_update"))
+					if(GUI.Button(_rHelper34, _languageManager.GetWording("ecurie_saillies_txt19") + strMateName.ToUpper() + _languageManager.GetWording("ecurie_saillies_txt20"), "button_update"))
 					{
 						_soundManager.PlayClickSound();
 						_bShowBreedConfirmation = false;
