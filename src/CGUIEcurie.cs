@@ -1265,7 +1265,7 @@ public class CGUIEcurie : MonoBehaviour
 		{
 			_soundManager.PlayClickSound();
 			_iScreenLevel = 0;
-			int iSelectedHorseIndex = _gameManager.UserAccount.GetSelectedHorseId();
+			int iSelectedHorseId = _gameManager.UserAccount.GetSelectedHorseId();
 			
 			// Sent once, only when the horse has the energy and the morale the activity costs
 			bool bEnough = true;
@@ -1315,7 +1315,7 @@ public class CGUIEcurie : MonoBehaviour
 			else if(bEnough)
 			{
 				_iRanchsObtainedAfterCompet = NeedAddRanchs(a_eActivity) ? iMoodBonus : 0;
-				StartCoroutine(_serverListenerManager.OnTryUpdateActivity(iSelectedHorseIndex, a_eActivity));	
+				StartCoroutine(_serverListenerManager.OnTryUpdateActivity(iSelectedHorseId, a_eActivity));	
 			}
 			
 		}
@@ -1381,9 +1381,9 @@ public class CGUIEcurie : MonoBehaviour
 					if(GUI.Button(_rHelper22b, _languageManager.GetWording("ecurie_nourrir"),"button_green"))
 					{
 						_soundManager.PlayClickSound();
-						int iSelectedHorseIndex = _gameManager.UserAccount.GetSelectedHorseId();
+						int iSelectedHorseId = _gameManager.UserAccount.GetSelectedHorseId();
 						_iSelectedFoodID = oFood.GetId();
-						StartCoroutine(_serverListenerManager.OnTryFeedHorse(iSelectedHorseIndex, oFood.GetId()));
+						StartCoroutine(_serverListenerManager.OnTryFeedHorse(iSelectedHorseId, oFood.GetId()));
 					}
 					
 				GUILayout.EndArea();
