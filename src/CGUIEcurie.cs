@@ -1166,8 +1166,8 @@ public class CGUIEcurie : MonoBehaviour
 			_rTarget.y = _v2TargetPosition.y;
 		}
 		
-		int iSafetyGuard = _iNextCheckPoint;
-		while(iSafetyGuard == _iNextCheckPoint)
+		int iPreviousCheckPoint = _iNextCheckPoint;
+		while(iPreviousCheckPoint == _iNextCheckPoint)
 		{
 			_iNextCheckPoint = UnityEngine.Random.Range(0, _rgv2TargetCheckpoints.Length);
 		}
