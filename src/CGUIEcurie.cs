@@ -924,8 +924,8 @@ public class CGUIEcurie : MonoBehaviour
 					if(Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(0).phase == TouchPhase.Stationary)
 					{
 						v2TouchPosition = Input.GetTouch(0).position;
-						Rect rBackup = _guiManager.FixRect(_rHelper02);
-						if(rBackup.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
+						Rect rHorseImageFixed = _guiManager.FixRect(_rHelper02);
+						if(rHorseImageFixed.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
 						{
 							v2RotationTouch = _guiManager.UnfixVector(_guiManager.ScreenToSpace(v2TouchPosition));
 							_rHelper51.x = v2RotationTouch.x - 0.5f * _rHelper51.width;
@@ -947,8 +947,8 @@ public class CGUIEcurie : MonoBehaviour
 						
 						v2TouchPosition -= _vWashingFix;
 						
-						Rect rBackup = _guiManager.FixRect(_rHelper02);
-						if(rBackup.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
+						Rect rHorseImageFixed = _guiManager.FixRect(_rHelper02);
+						if(rHorseImageFixed.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
 						{
 							v2RotationTouch = _guiManager.UnfixVector(_guiManager.ScreenToSpace(v2TouchPosition));
 							_rHelper52.x = v2RotationTouch.x - _vHoseFix.x;
