@@ -2023,9 +2023,9 @@ public class CGUIMonRanch : MonoBehaviour
 
     public void OnSkipBuilding(ref JSONInStream a_rstrServerJsonMsg)
     {
-        IJSONFieldValue errorMessage = a_rstrServerJsonMsg.node.GetField("result");
+        IJSONFieldValue result = a_rstrServerJsonMsg.node.GetField("result");
         // A second reply (skip tapped twice) finds its building done already
-        if (errorMessage != null && _oSkippedBuilding != null)
+        if (result != null && _oSkippedBuilding != null)
         {
             _oSkippedBuilding.SetAvailable(0);
             _gameManager.UserAccount.AddRanchs(-_iBuildingSkipRanchs);
