@@ -1806,9 +1806,9 @@ public class CGUIMonRanch : MonoBehaviour
 
     private void OnInviteFriendByMail(ref JSONInStream a_rstrServerJsonMsg)
     {
-        IJSONFieldValue errorMessage = a_rstrServerJsonMsg.node.GetField("text");
+        IJSONFieldValue serverMessage = a_rstrServerJsonMsg.node.GetField("text");
         // Affichage du message du serveur ou affichage d'un message d'erreur
-        if (errorMessage == null)
+        if (serverMessage == null)
         {
             _strGenericMessage = _languageManager.GetWording("ranch_invitation_message_erreur_serveur");
             _bShowGenericWindow = true;
