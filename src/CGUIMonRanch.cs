@@ -1171,7 +1171,7 @@ public class CGUIMonRanch : MonoBehaviour
             }
         }
     }
-    public void DrawBuildingHelper(Rect a_rPosition, Vector2 a_v2Position, bool a_bValue)
+    public void DrawBuildingHelper(Rect a_rPosition, Vector2 a_v2Position, bool a_bValidPosition)
     {
         _rPin = ScaleRect(_rHelper63, _map.GetScale());
         _rPin.x += a_v2Position.x;
@@ -1181,7 +1181,7 @@ public class CGUIMonRanch : MonoBehaviour
         _rGhost.x += a_v2Position.x;
         _rGhost.y += a_v2Position.y;
 
-        if (a_bValue)
+        if (a_bValidPosition)
         {
             _cColor = Color.green;
 
