@@ -1079,7 +1079,7 @@ public class CGUIMonRanch : MonoBehaviour
 
     private void MoveBuilding()
     {
-        Vector2 v2Temp = Vector2.zero;
+        Vector2 v2TouchPosition = Vector2.zero;
 
         _map.ActiveScroll(!_bBlockScrolling);
 
@@ -1128,10 +1128,10 @@ public class CGUIMonRanch : MonoBehaviour
         {
             if (Input.touchCount == 1 && (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Moved))
             {
-                v2Temp = Input.GetTouch(0).position;
+                v2TouchPosition = Input.GetTouch(0).position;
                 _bPressAndHold = true;
 
-                _v2ScreenCoords = _guiManager.ScreenToSpace(v2Temp);
+                _v2ScreenCoords = _guiManager.ScreenToSpace(v2TouchPosition);
                 _v2GridCoords = _guiManager.ScreenToMapGrid(((_guiManager.UnfixVector(_v2ScreenCoords) - _map.GetScrollPosition()) * Mathf.Pow(_map.GetScale(), -1)));
                 _v2PixelCoords = (_guiManager.MapGridToScreen(_v2GridCoords) * _map.GetScale()) + _map.GetScrollPosition();
                 _bValidPosition = _gameManager.CheckMapCollisionAvailability(ref _oSelectedBuilding, _v2GridCoords);
