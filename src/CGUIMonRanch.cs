@@ -722,12 +722,12 @@ public class CGUIMonRanch : MonoBehaviour
         sortedBuildings.Sort((keyValuePair1, keyValuePair2) =>
         {
             // CBuilding 1
-            float nIsoX1 = 0.5f * Mathf.Sqrt(2) * (keyValuePair1.Value.GetLocationX() + keyValuePair1.Value.GetLocationY() - 0.5f * (keyValuePair1.Value.GetSizeX() + keyValuePair1.Value.GetSizeY()));
+            float fIsoX1 = 0.5f * Mathf.Sqrt(2) * (keyValuePair1.Value.GetLocationX() + keyValuePair1.Value.GetLocationY() - 0.5f * (keyValuePair1.Value.GetSizeX() + keyValuePair1.Value.GetSizeY()));
 
             // CBuilding 2
-            float nIsoX2 = 0.5f * Mathf.Sqrt(2) * (keyValuePair2.Value.GetLocationX() + keyValuePair2.Value.GetLocationY() - 0.5f * (keyValuePair2.Value.GetSizeX() + keyValuePair2.Value.GetSizeY()));
+            float fIsoX2 = 0.5f * Mathf.Sqrt(2) * (keyValuePair2.Value.GetLocationX() + keyValuePair2.Value.GetLocationY() - 0.5f * (keyValuePair2.Value.GetSizeX() + keyValuePair2.Value.GetSizeY()));
 
-            return nIsoX1.CompareTo(nIsoX2);
+            return fIsoX1.CompareTo(fIsoX2);
         });
 
         a_rList = sortedBuildings;
