@@ -79,9 +79,9 @@ public class CGUIMainMenu : MonoBehaviour
         _gameManager.UserAccount.GetBuildings(ref buildings);
         foreach(KeyValuePair<int, CBuilding> building in buildings)
         {
-            CBuilding b = building.Value;
-            if (b.GetIDBuilding() >= 5 && b.GetIDBuilding() <= 8)
-                numberOfSlots = b.GetInfoValueInt();
+            CBuilding oBuilding = building.Value;
+            if (oBuilding.GetIDBuilding() >= 5 && oBuilding.GetIDBuilding() <= 8)
+                numberOfSlots = oBuilding.GetInfoValueInt();
         }
         _gameManager.UserAccount.SetNumberOfHorseSlots(numberOfSlots);
         if(_gameManager.UserAccount.GetMobileTutorialState() != -1)
