@@ -36,7 +36,7 @@ public class CGUIEcurie : MonoBehaviour
 	private int _iPreviousScreenSublevel;
 	private int _iNumberOfItems;
 	private int _iSelectedFoodID = -1;
-	private int _iRanchsObtainedAfterCompet;
+	private int _iRanchsObtainedAfterActivity;
 	#endregion
 	
 	#region Treatment variables
@@ -1314,7 +1314,7 @@ public class CGUIEcurie : MonoBehaviour
 			}
 			else if(bEnough)
 			{
-				_iRanchsObtainedAfterCompet = NeedAddRanchs(a_eActivity) ? iMoodBonus : 0;
+				_iRanchsObtainedAfterActivity = NeedAddRanchs(a_eActivity) ? iMoodBonus : 0;
 				StartCoroutine(_serverListenerManager.OnTryUpdateActivity(iSelectedHorseId, a_eActivity));	
 			}
 			
@@ -1733,8 +1733,8 @@ public class CGUIEcurie : MonoBehaviour
 			
 			_gameManager.UserAccount.UpdateHorseActivity(ref a_rstrServerJsonMsg);
 					
-			_gameManager.UserAccount.AddRanchs(_iRanchsObtainedAfterCompet);
-			_iRanchsObtainedAfterCompet = 0;
+			_gameManager.UserAccount.AddRanchs(_iRanchsObtainedAfterActivity);
+			_iRanchsObtainedAfterActivity = 0;
 		}
 		else
 		{
