@@ -1653,10 +1653,7 @@ public class CGUIEcurie : MonoBehaviour
 	{		
 		string strCurrentHorseGender = _gameManager.UserAccount.GetSelectedHorseObject().GetGender();
 		
-		Dictionary<int, object> dictionary;
-		dictionary = _oSelectedFriend.GetHorses();
-		
-		foreach(KeyValuePair<int, object> kvpFriendHorses in dictionary)
+		foreach(KeyValuePair<int, object> kvpFriendHorses in _oSelectedFriend.GetHorses())
 		{
 			CHorse oHorseBase = (CHorse) kvpFriendHorses.Value;
 			
