@@ -196,7 +196,7 @@ public class CGUIMonRanch : MonoBehaviour
 
     // Batiments
     private CBuilding _oSelectedBuilding;
-    private CBuildingUpdate _sSelectedBuildingUpdate;
+    private CBuildingUpdate _oSelectedBuildingUpdate;
     private int _iLocationXBackup;
     private int _iLocationYBackup;
     private bool _bShowBuildingExtension;
@@ -902,28 +902,28 @@ public class CGUIMonRanch : MonoBehaviour
                             }
                             if (_bShowBuildingExtension)
                             {
-                                _sSelectedBuildingUpdate = _oSelectedBuilding.GetUpdate();
+                                _oSelectedBuildingUpdate = _oSelectedBuilding.GetUpdate();
 
                                 GUI.DrawTexture(_rHelper44, m_2txtBuildingLevel[_languageManager.GetLanguageIndex()]);
-                                GUI.Label(_rHelper44, _sSelectedBuildingUpdate._iLevel.ToString(), "building_level");
-                                GUI.Label(_rHelper45, _sSelectedBuildingUpdate._strLabelInfo + "\n" + _sSelectedBuildingUpdate._iValueInfo, "common_label");
-                                GUI.DrawTexture(_rHelper47, _sSelectedBuildingUpdate._txt2ImagesHD[_sSelectedBuildingUpdate._iDirection], ScaleMode.ScaleToFit);
+                                GUI.Label(_rHelper44, _oSelectedBuildingUpdate._iLevel.ToString(), "building_level");
+                                GUI.Label(_rHelper45, _oSelectedBuildingUpdate._strLabelInfo + "\n" + _oSelectedBuildingUpdate._iValueInfo, "common_label");
+                                GUI.DrawTexture(_rHelper47, _oSelectedBuildingUpdate._txt2ImagesHD[_oSelectedBuildingUpdate._iDirection], ScaleMode.ScaleToFit);
                                 GUI.DrawTexture(_rHelper48, m_2txtUpdateArrow);
-                                if (_sSelectedBuildingUpdate._iCredits > 0)
+                                if (_oSelectedBuildingUpdate._iCredits > 0)
                                 {
                                     gc_update.image = m_2txtCreditsIcon;
-                                    gc_update.text = _sSelectedBuildingUpdate._iCredits.ToString();
+                                    gc_update.text = _oSelectedBuildingUpdate._iCredits.ToString();
                                 }
                                 else
                                 {
                                     gc_update.image = m_2txtRanchsIcon;
-                                    gc_update.text = _sSelectedBuildingUpdate._iRanchs.ToString();
+                                    gc_update.text = _oSelectedBuildingUpdate._iRanchs.ToString();
                                 }
                                 if (GUI.Button(_rHelper46, gc_update, "button_buy_update"))
                                 {
                                     _soundManager.PlayClickSound();
-                                    _iBuildingUpdateCredits = _sSelectedBuildingUpdate._iCredits;
-                                    _iBuildingUpdateRanchs = _sSelectedBuildingUpdate._iRanchs;
+                                    _iBuildingUpdateCredits = _oSelectedBuildingUpdate._iCredits;
+                                    _iBuildingUpdateRanchs = _oSelectedBuildingUpdate._iRanchs;
                                     string currency;
                                     if (_iBuildingUpdateCredits > 0)
                                     {
