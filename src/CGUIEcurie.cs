@@ -36,7 +36,7 @@ public class CGUIEcurie : MonoBehaviour
 	private int _iPreviousScreenSublevel;
 	private int _iNumberOfItems;
 	private int _iSelectedFoodID = -1;
-	private int _iRanchsObtainedAfterCompet;
+	private int _iRanchsObtainedAfterActivity;
 	#endregion
 	
 	#region Treatment variables
@@ -792,16 +792,16 @@ public class CGUIEcurie : MonoBehaviour
 				
 				else if(!_bShowBreedConfirmation)
 				{
-					string strRanchNameSelected = string.Empty;
+					string strSelectedHorseName = string.Empty;
 					string strGenderSelected = string.Empty;
-					_gameManager.UserAccount.GetHorseName(out strRanchNameSelected);
+					_gameManager.UserAccount.GetHorseName(out strSelectedHorseName);
 					_gameManager.UserAccount.GetHorseGender(out strGenderSelected);
-					GlobalMethods.FixCharacters(ref strRanchNameSelected, false);
+					GlobalMethods.FixCharacters(ref strSelectedHorseName, false);
 					
 					// VISUAL Texts
 					GUI.Label(_rHelper30, (strGenderSelected.Equals("Etalon") ? 
 						_languageManager.GetWording("ecurie_saillies_choisir_jument_cible") :
-						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strRanchNameSelected), "label_dark");
+						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strSelectedHorseName), "label_dark");
 					
 					GUI.Label(_rHelper31, strGenderSelected.Equals("Etalon") ? 
 						_languageManager.GetWording("ecurie_saillies_choisir_jument_base") :
@@ -867,26 +867,26 @@ public class CGUIEcurie : MonoBehaviour
 				
 				else
 				{
-					string strFriendRanchName = string.Empty;
-					string strRanchNameSelected = string.Empty;
+					string strMateName = string.Empty;
+					string strSelectedHorseName = string.Empty;
 					string strGenderSelected = string.Empty;				
 					_gameManager.UserAccount.GetHorseGender(out strGenderSelected);
-					_gameManager.UserAccount.GetHorseName(out strRanchNameSelected);
-					GlobalMethods.FixCharacters(ref strRanchNameSelected, false);
+					_gameManager.UserAccount.GetHorseName(out strSelectedHorseName);
+					GlobalMethods.FixCharacters(ref strSelectedHorseName, false);
 					CHorse oNewMate = (CHorse)_HorsesToMate[_FriendHorsesIndex];
 					
-					strFriendRanchName = oNewMate.GetName();
-					GlobalMethods.FixCharacters(ref strFriendRanchName, false);
+					strMateName = oNewMate.GetName();
+					GlobalMethods.FixCharacters(ref strMateName, false);
 					
 					GUI.Label(_rHelper21, _languageManager.GetWording("ecurie_saillies_txt13"), "notification");
 					GUI.Label(_rHelper30, (strGenderSelected.Equals("Etalon") ? 
 						_languageManager.GetWording("ecurie_saillies_choisir_jument_cible") :
-						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strRanchNameSelected), "label_dark");
+						_languageManager.GetWording("ecurie_saillies_choisir_etalon_cible")).Replace("XXX", strSelectedHorseName), "label_dark");
 					
-					GUI.Label(_rHelper10, string.Format("{0}" + _languageManager.GetWording("ecurie_saillies_txt21") + "{1}", strRanchNameSelected ,strFriendRanchName), 
+					GUI.Label(_rHelper10, string.Format("{0}" + _languageManager.GetWording("ecurie_saillies_txt21") + "{1}", strSelectedHorseName ,strMateName), 
 						"label_busy_small");
 					
-					if(GUI.Button(_rHelper34, _languageManager.GetWording("ecurie_saillies_txt19") + strFriendRanchName.ToUpper() + _languageManager.GetWording("ecurie_saillies_txt20"), "button_update"))
+					if(GUI.Button(_rHelper34, _languageManager.GetWording("ecurie_saillies_txt19") + strMateName.ToUpper() + _languageManager.GetWording("ecurie_saillies_txt20"), "button_update"))
 					{
 						_soundManager.PlayClickSound();
 						_bShowBreedConfirmation = false;
@@ -924,8 +924,8 @@ public class CGUIEcurie : MonoBehaviour
 					if(Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(0).phase == TouchPhase.Stationary)
 					{
 						v2TouchPosition = Input.GetTouch(0).position;
-						Rect rBackup = _guiManager.FixRect(_rHelper02);
-						if(rBackup.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
+						Rect rHorseImageFixed = _guiManager.FixRect(_rHelper02);
+						if(rHorseImageFixed.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
 						{
 							v2RotationTouch = _guiManager.UnfixVector(_guiManager.ScreenToSpace(v2TouchPosition));
 							_rHelper51.x = v2RotationTouch.x - 0.5f * _rHelper51.width;
@@ -947,8 +947,8 @@ public class CGUIEcurie : MonoBehaviour
 						
 						v2TouchPosition -= _vWashingFix;
 						
-						Rect rBackup = _guiManager.FixRect(_rHelper02);
-						if(rBackup.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
+						Rect rHorseImageFixed = _guiManager.FixRect(_rHelper02);
+						if(rHorseImageFixed.Contains(_guiManager.ScreenToSpace(v2TouchPosition)))
 						{
 							v2RotationTouch = _guiManager.UnfixVector(_guiManager.ScreenToSpace(v2TouchPosition));
 							_rHelper52.x = v2RotationTouch.x - _vHoseFix.x;
@@ -1166,8 +1166,8 @@ public class CGUIEcurie : MonoBehaviour
 			_rTarget.y = _v2TargetPosition.y;
 		}
 		
-		int iSafetyGuard = _iNextCheckPoint;
-		while(iSafetyGuard == _iNextCheckPoint)
+		int iPreviousCheckPoint = _iNextCheckPoint;
+		while(iPreviousCheckPoint == _iNextCheckPoint)
 		{
 			_iNextCheckPoint = UnityEngine.Random.Range(0, _rgv2TargetCheckpoints.Length);
 		}
@@ -1265,7 +1265,7 @@ public class CGUIEcurie : MonoBehaviour
 		{
 			_soundManager.PlayClickSound();
 			_iScreenLevel = 0;
-			int iSelectedHorseIndex = _gameManager.UserAccount.GetSelectedHorseId();
+			int iSelectedHorseId = _gameManager.UserAccount.GetSelectedHorseId();
 			
 			// Sent once, only when the horse has the energy and the morale the activity costs
 			bool bEnough = true;
@@ -1314,8 +1314,8 @@ public class CGUIEcurie : MonoBehaviour
 			}
 			else if(bEnough)
 			{
-				_iRanchsObtainedAfterCompet = NeedAddRanchs(a_eActivity) ? iMoodBonus : 0;
-				StartCoroutine(_serverListenerManager.OnTryUpdateActivity(iSelectedHorseIndex, a_eActivity));	
+				_iRanchsObtainedAfterActivity = NeedAddRanchs(a_eActivity) ? iMoodBonus : 0;
+				StartCoroutine(_serverListenerManager.OnTryUpdateActivity(iSelectedHorseId, a_eActivity));	
 			}
 			
 		}
@@ -1381,9 +1381,9 @@ public class CGUIEcurie : MonoBehaviour
 					if(GUI.Button(_rHelper22b, _languageManager.GetWording("ecurie_nourrir"),"button_green"))
 					{
 						_soundManager.PlayClickSound();
-						int iSelectedHorseIndex = _gameManager.UserAccount.GetSelectedHorseId();
+						int iSelectedHorseId = _gameManager.UserAccount.GetSelectedHorseId();
 						_iSelectedFoodID = oFood.GetId();
-						StartCoroutine(_serverListenerManager.OnTryFeedHorse(iSelectedHorseIndex, oFood.GetId()));
+						StartCoroutine(_serverListenerManager.OnTryFeedHorse(iSelectedHorseId, oFood.GetId()));
 					}
 					
 				GUILayout.EndArea();
@@ -1653,10 +1653,7 @@ public class CGUIEcurie : MonoBehaviour
 	{		
 		string strCurrentHorseGender = _gameManager.UserAccount.GetSelectedHorseObject().GetGender();
 		
-		Dictionary<int, object> dictionary;
-		dictionary = _oSelectedFriend.GetHorses();
-		
-		foreach(KeyValuePair<int, object> kvpFriendHorses in dictionary)
+		foreach(KeyValuePair<int, object> kvpFriendHorses in _oSelectedFriend.GetHorses())
 		{
 			CHorse oHorseBase = (CHorse) kvpFriendHorses.Value;
 			
@@ -1688,11 +1685,11 @@ public class CGUIEcurie : MonoBehaviour
 			JSONObjectFieldValue obj = ((JSONObjectFieldValue)helper);
 			JSONNode node = obj.value;
 			JSONInStream missionInfo = new JSONInStream(node);
-			string strHorseId;
-			missionInfo.Content("mis_id", out strHorseId);
+			string strMissionId;
+			missionInfo.Content("mis_id", out strMissionId);
 			
 			int iMissionId = -1;
-			int.TryParse(strHorseId, out iMissionId);
+			int.TryParse(strMissionId, out iMissionId);
 			
 			CMission currentMission = null;
 			if(_gameManager.UserAccount.GetMission(ref currentMission, iMissionId))
@@ -1706,11 +1703,11 @@ public class CGUIEcurie : MonoBehaviour
 			JSONObjectFieldValue obj = ((JSONObjectFieldValue)helper);
 			JSONNode node = obj.value;
 			JSONInStream missionInfo = new JSONInStream(node);
-			string strHorseId;
-			missionInfo.Content("mis_id", out strHorseId);
+			string strMissionId;
+			missionInfo.Content("mis_id", out strMissionId);
 			
 			int iMissionId = -1;
-			int.TryParse(strHorseId, out iMissionId);
+			int.TryParse(strMissionId, out iMissionId);
 			
 			CMission currentMission = null;
 			if(_gameManager.UserAccount.GetMission(ref currentMission, iMissionId))
@@ -1733,8 +1730,8 @@ public class CGUIEcurie : MonoBehaviour
 			
 			_gameManager.UserAccount.UpdateHorseActivity(ref a_rstrServerJsonMsg);
 					
-			_gameManager.UserAccount.AddRanchs(_iRanchsObtainedAfterCompet);
-			_iRanchsObtainedAfterCompet = 0;
+			_gameManager.UserAccount.AddRanchs(_iRanchsObtainedAfterActivity);
+			_iRanchsObtainedAfterActivity = 0;
 		}
 		else
 		{

@@ -196,7 +196,7 @@ public class CGUIMonRanch : MonoBehaviour
 
     // Batiments
     private CBuilding _oSelectedBuilding;
-    private CBuildingUpdate _sSelectedBuildingUpdate;
+    private CBuildingUpdate _oSelectedBuildingUpdate;
     private int _iLocationXBackup;
     private int _iLocationYBackup;
     private bool _bShowBuildingExtension;
@@ -722,12 +722,12 @@ public class CGUIMonRanch : MonoBehaviour
         sortedBuildings.Sort((keyValuePair1, keyValuePair2) =>
         {
             // CBuilding 1
-            float nIsoX1 = 0.5f * Mathf.Sqrt(2) * (keyValuePair1.Value.GetLocationX() + keyValuePair1.Value.GetLocationY() - 0.5f * (keyValuePair1.Value.GetSizeX() + keyValuePair1.Value.GetSizeY()));
+            float fIsoX1 = 0.5f * Mathf.Sqrt(2) * (keyValuePair1.Value.GetLocationX() + keyValuePair1.Value.GetLocationY() - 0.5f * (keyValuePair1.Value.GetSizeX() + keyValuePair1.Value.GetSizeY()));
 
             // CBuilding 2
-            float nIsoX2 = 0.5f * Mathf.Sqrt(2) * (keyValuePair2.Value.GetLocationX() + keyValuePair2.Value.GetLocationY() - 0.5f * (keyValuePair2.Value.GetSizeX() + keyValuePair2.Value.GetSizeY()));
+            float fIsoX2 = 0.5f * Mathf.Sqrt(2) * (keyValuePair2.Value.GetLocationX() + keyValuePair2.Value.GetLocationY() - 0.5f * (keyValuePair2.Value.GetSizeX() + keyValuePair2.Value.GetSizeY()));
 
-            return nIsoX1.CompareTo(nIsoX2);
+            return fIsoX1.CompareTo(fIsoX2);
         });
 
         a_rList = sortedBuildings;
@@ -902,28 +902,28 @@ public class CGUIMonRanch : MonoBehaviour
                             }
                             if (_bShowBuildingExtension)
                             {
-                                _sSelectedBuildingUpdate = _oSelectedBuilding.GetUpdate();
+                                _oSelectedBuildingUpdate = _oSelectedBuilding.GetUpdate();
 
                                 GUI.DrawTexture(_rHelper44, m_2txtBuildingLevel[_languageManager.GetLanguageIndex()]);
-                                GUI.Label(_rHelper44, _sSelectedBuildingUpdate._iLevel.ToString(), "building_level");
-                                GUI.Label(_rHelper45, _sSelectedBuildingUpdate._strLabelInfo + "\n" + _sSelectedBuildingUpdate._iValueInfo, "common_label");
-                                GUI.DrawTexture(_rHelper47, _sSelectedBuildingUpdate._txt2ImagesHD[_sSelectedBuildingUpdate._iDirection], ScaleMode.ScaleToFit);
+                                GUI.Label(_rHelper44, _oSelectedBuildingUpdate._iLevel.ToString(), "building_level");
+                                GUI.Label(_rHelper45, _oSelectedBuildingUpdate._strLabelInfo + "\n" + _oSelectedBuildingUpdate._iValueInfo, "common_label");
+                                GUI.DrawTexture(_rHelper47, _oSelectedBuildingUpdate._txt2ImagesHD[_oSelectedBuildingUpdate._iDirection], ScaleMode.ScaleToFit);
                                 GUI.DrawTexture(_rHelper48, m_2txtUpdateArrow);
-                                if (_sSelectedBuildingUpdate._iCredits > 0)
+                                if (_oSelectedBuildingUpdate._iCredits > 0)
                                 {
                                     gc_update.image = m_2txtCreditsIcon;
-                                    gc_update.text = _sSelectedBuildingUpdate._iCredits.ToString();
+                                    gc_update.text = _oSelectedBuildingUpdate._iCredits.ToString();
                                 }
                                 else
                                 {
                                     gc_update.image = m_2txtRanchsIcon;
-                                    gc_update.text = _sSelectedBuildingUpdate._iRanchs.ToString();
+                                    gc_update.text = _oSelectedBuildingUpdate._iRanchs.ToString();
                                 }
                                 if (GUI.Button(_rHelper46, gc_update, "button_buy_update"))
                                 {
                                     _soundManager.PlayClickSound();
-                                    _iBuildingUpdateCredits = _sSelectedBuildingUpdate._iCredits;
-                                    _iBuildingUpdateRanchs = _sSelectedBuildingUpdate._iRanchs;
+                                    _iBuildingUpdateCredits = _oSelectedBuildingUpdate._iCredits;
+                                    _iBuildingUpdateRanchs = _oSelectedBuildingUpdate._iRanchs;
                                     string currency;
                                     if (_iBuildingUpdateCredits > 0)
                                     {
@@ -1079,7 +1079,7 @@ public class CGUIMonRanch : MonoBehaviour
 
     private void MoveBuilding()
     {
-        Vector2 v2Temp = Vector2.zero;
+        Vector2 v2TouchPosition = Vector2.zero;
 
         _map.ActiveScroll(!_bBlockScrolling);
 
@@ -1128,10 +1128,10 @@ public class CGUIMonRanch : MonoBehaviour
         {
             if (Input.touchCount == 1 && (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Moved))
             {
-                v2Temp = Input.GetTouch(0).position;
+                v2TouchPosition = Input.GetTouch(0).position;
                 _bPressAndHold = true;
 
-                _v2ScreenCoords = _guiManager.ScreenToSpace(v2Temp);
+                _v2ScreenCoords = _guiManager.ScreenToSpace(v2TouchPosition);
                 _v2GridCoords = _guiManager.ScreenToMapGrid(((_guiManager.UnfixVector(_v2ScreenCoords) - _map.GetScrollPosition()) * Mathf.Pow(_map.GetScale(), -1)));
                 _v2PixelCoords = (_guiManager.MapGridToScreen(_v2GridCoords) * _map.GetScale()) + _map.GetScrollPosition();
                 _bValidPosition = _gameManager.CheckMapCollisionAvailability(ref _oSelectedBuilding, _v2GridCoords);
@@ -1171,7 +1171,7 @@ public class CGUIMonRanch : MonoBehaviour
             }
         }
     }
-    public void DrawBuildingHelper(Rect a_rPosition, Vector2 a_v2Position, bool a_bValue)
+    public void DrawBuildingHelper(Rect a_rPosition, Vector2 a_v2Position, bool a_bValidPosition)
     {
         _rPin = ScaleRect(_rHelper63, _map.GetScale());
         _rPin.x += a_v2Position.x;
@@ -1181,7 +1181,7 @@ public class CGUIMonRanch : MonoBehaviour
         _rGhost.x += a_v2Position.x;
         _rGhost.y += a_v2Position.y;
 
-        if (a_bValue)
+        if (a_bValidPosition)
         {
             _cColor = Color.green;
 
@@ -1806,9 +1806,9 @@ public class CGUIMonRanch : MonoBehaviour
 
     private void OnInviteFriendByMail(ref JSONInStream a_rstrServerJsonMsg)
     {
-        IJSONFieldValue errorMessage = a_rstrServerJsonMsg.node.GetField("text");
+        IJSONFieldValue serverMessage = a_rstrServerJsonMsg.node.GetField("text");
         // Affichage du message du serveur ou affichage d'un message d'erreur
-        if (errorMessage == null)
+        if (serverMessage == null)
         {
             _strGenericMessage = _languageManager.GetWording("ranch_invitation_message_erreur_serveur");
             _bShowGenericWindow = true;
@@ -2023,9 +2023,9 @@ public class CGUIMonRanch : MonoBehaviour
 
     public void OnSkipBuilding(ref JSONInStream a_rstrServerJsonMsg)
     {
-        IJSONFieldValue errorMessage = a_rstrServerJsonMsg.node.GetField("result");
+        IJSONFieldValue result = a_rstrServerJsonMsg.node.GetField("result");
         // A second reply (skip tapped twice) finds its building done already
-        if (errorMessage != null && _oSkippedBuilding != null)
+        if (result != null && _oSkippedBuilding != null)
         {
             _oSkippedBuilding.SetAvailable(0);
             _gameManager.UserAccount.AddRanchs(-_iBuildingSkipRanchs);
