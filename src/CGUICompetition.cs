@@ -947,32 +947,32 @@ public class CGUICompetition : MonoBehaviour
 	/// <returns>The playable league.</returns>
 	public int GetPlayableLeague()
 	{
-		int a_iHorseLevel = _gameManager.UserAccount.GetHorseLevel();
-		int _iPlayableLeague = 0;
+		int iHorseLevel = _gameManager.UserAccount.GetHorseLevel();
+		int iPlayableLeague = 0;
 		
 		//Decide the user's highest playable league.
-		if (a_iHorseLevel >= _rgiLevels[0] && a_iHorseLevel < _rgiLevels[1])
+		if (iHorseLevel >= _rgiLevels[0] && iHorseLevel < _rgiLevels[1])
 		{
-			_iPlayableLeague = 0;
+			iPlayableLeague = 0;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[1] && a_iHorseLevel < _rgiLevels[2])
+		else if (iHorseLevel >= _rgiLevels[1] && iHorseLevel < _rgiLevels[2])
 		{
-			_iPlayableLeague = 1;
+			iPlayableLeague = 1;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[2] && a_iHorseLevel < _rgiLevels[3])
+		else if (iHorseLevel >= _rgiLevels[2] && iHorseLevel < _rgiLevels[3])
 		{
-			_iPlayableLeague = 2;
+			iPlayableLeague = 2;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[3] && a_iHorseLevel < _rgiLevels[4])
+		else if (iHorseLevel >= _rgiLevels[3] && iHorseLevel < _rgiLevels[4])
 		{
-			_iPlayableLeague = 3;
+			iPlayableLeague = 3;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[4])
+		else if (iHorseLevel >= _rgiLevels[4])
 		{
-			_iPlayableLeague = 4;
+			iPlayableLeague = 4;
 		}
 		
-		return _iPlayableLeague;
+		return iPlayableLeague;
 	}
 	
 	/// <summary>
