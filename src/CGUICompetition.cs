@@ -1538,9 +1538,9 @@ public class CGUICompetition : MonoBehaviour
 		_bShowGenericWindow = true;
 		
 		string res = string.Empty;
-		IJSONFieldValue jsonError = a_rstrServerJsonMsg.node.GetField("result");
+		IJSONFieldValue jsonResult = a_rstrServerJsonMsg.node.GetField("result");
 		
-		if (jsonError != null)
+		if (jsonResult != null)
 		{
 			a_rstrServerJsonMsg.Content("result", out res);
 
