@@ -1351,7 +1351,7 @@ public class CGUICompetition : MonoBehaviour
 		string tmpString = string.Empty;
 		int tmpInt = 0;
 
-		for (int depth = a_rstrServerJsonMsg.Count, i = 0; i < depth; i++)
+		for (int count = a_rstrServerJsonMsg.Count, i = 0; i < count; i++)
 		{
 			string name = a_rstrServerJsonMsg.node.fields_[i].name;
 		
@@ -1386,7 +1386,7 @@ public class CGUICompetition : MonoBehaviour
 		
 		_RankingByLeague.Clear();
 
-		for (int depth = a_rstrServerJsonMsg.Count, i = 0; i < depth; i++)
+		for (int count = a_rstrServerJsonMsg.Count, i = 0; i < count; i++)
 		{
 			string name = a_rstrServerJsonMsg.node.fields_[i].name;
 			JSONListFieldValue ll = (JSONListFieldValue)a_rstrServerJsonMsg.node.GetField(name);
