@@ -1389,24 +1389,24 @@ public class CGUICompetition : MonoBehaviour
 		for (int count = a_rstrServerJsonMsg.Count, i = 0; i < count; i++)
 		{
 			string name = a_rstrServerJsonMsg.node.fields_[i].name;
-			JSONListFieldValue ll = (JSONListFieldValue)a_rstrServerJsonMsg.node.GetField(name);
+			JSONListFieldValue jsonRanking = (JSONListFieldValue)a_rstrServerJsonMsg.node.GetField(name);
 		
-			if (ll == null)
+			if (jsonRanking == null)
 			{
 				_bIsLoading = false;
 			}
 			else
 			{
-				_iNumberOfParticipants = ll.value.Count;
+				_iNumberOfParticipants = jsonRanking.value.Count;
 				UpdateRankingScroll(_iNumberOfParticipants);
 			
 				Dictionary<int, object> Ranking = new Dictionary<int, object>();
 				
 				for (int j = 0; j < _iNumberOfParticipants; j++)
 				{
-					JSONObjectFieldValue jf = (JSONObjectFieldValue)ll.value[j];
-					JSONNode jn = jf.value;
-					JSONInStream jsonStream = new JSONInStream(jn);
+					JSONObjectFieldValue jsonObject = (JSONObjectFieldValue)jsonRanking.value[j];
+					JSONNode jsonNode = jsonObject.value;
+					JSONInStream jsonStream = new JSONInStream(jsonNode);
 					
 					CStatistic statistic = new CStatistic();
 					
