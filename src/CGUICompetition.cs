@@ -947,32 +947,32 @@ public class CGUICompetition : MonoBehaviour
 	/// <returns>The playable league.</returns>
 	public int GetPlayableLeague()
 	{
-		int a_iHorseLevel = _gameManager.UserAccount.GetHorseLevel();
-		int _iPlayableLeague = 0;
+		int iHorseLevel = _gameManager.UserAccount.GetHorseLevel();
+		int iPlayableLeague = 0;
 		
 		//Decide the user's highest playable league.
-		if (a_iHorseLevel >= _rgiLevels[0] && a_iHorseLevel < _rgiLevels[1])
+		if (iHorseLevel >= _rgiLevels[0] && iHorseLevel < _rgiLevels[1])
 		{
-			_iPlayableLeague = 0;
+			iPlayableLeague = 0;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[1] && a_iHorseLevel < _rgiLevels[2])
+		else if (iHorseLevel >= _rgiLevels[1] && iHorseLevel < _rgiLevels[2])
 		{
-			_iPlayableLeague = 1;
+			iPlayableLeague = 1;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[2] && a_iHorseLevel < _rgiLevels[3])
+		else if (iHorseLevel >= _rgiLevels[2] && iHorseLevel < _rgiLevels[3])
 		{
-			_iPlayableLeague = 2;
+			iPlayableLeague = 2;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[3] && a_iHorseLevel < _rgiLevels[4])
+		else if (iHorseLevel >= _rgiLevels[3] && iHorseLevel < _rgiLevels[4])
 		{
-			_iPlayableLeague = 3;
+			iPlayableLeague = 3;
 		}
-		else if (a_iHorseLevel >= _rgiLevels[4])
+		else if (iHorseLevel >= _rgiLevels[4])
 		{
-			_iPlayableLeague = 4;
+			iPlayableLeague = 4;
 		}
 		
-		return _iPlayableLeague;
+		return iPlayableLeague;
 	}
 	
 	/// <summary>
@@ -1351,7 +1351,7 @@ public class CGUICompetition : MonoBehaviour
 		string tmpString = string.Empty;
 		int tmpInt = 0;
 
-		for (int depth = a_rstrServerJsonMsg.Count, i = 0; i < depth; i++)
+		for (int count = a_rstrServerJsonMsg.Count, i = 0; i < count; i++)
 		{
 			string name = a_rstrServerJsonMsg.node.fields_[i].name;
 		
@@ -1386,27 +1386,27 @@ public class CGUICompetition : MonoBehaviour
 		
 		_RankingByLeague.Clear();
 
-		for (int depth = a_rstrServerJsonMsg.Count, i = 0; i < depth; i++)
+		for (int count = a_rstrServerJsonMsg.Count, i = 0; i < count; i++)
 		{
 			string name = a_rstrServerJsonMsg.node.fields_[i].name;
-			JSONListFieldValue ll = (JSONListFieldValue)a_rstrServerJsonMsg.node.GetField(name);
+			JSONListFieldValue jsonRanking = (JSONListFieldValue)a_rstrServerJsonMsg.node.GetField(name);
 		
-			if (ll == null)
+			if (jsonRanking == null)
 			{
 				_bIsLoading = false;
 			}
 			else
 			{
-				_iNumberOfParticipants = ll.value.Count;
+				_iNumberOfParticipants = jsonRanking.value.Count;
 				UpdateRankingScroll(_iNumberOfParticipants);
 			
 				Dictionary<int, object> Ranking = new Dictionary<int, object>();
 				
 				for (int j = 0; j < _iNumberOfParticipants; j++)
 				{
-					JSONObjectFieldValue jf = (JSONObjectFieldValue)ll.value[j];
-					JSONNode jn = jf.value;
-					JSONInStream jsonStream = new JSONInStream(jn);
+					JSONObjectFieldValue jsonObject = (JSONObjectFieldValue)jsonRanking.value[j];
+					JSONNode jsonNode = jsonObject.value;
+					JSONInStream jsonStream = new JSONInStream(jsonNode);
 					
 					CStatistic statistic = new CStatistic();
 					
@@ -1538,9 +1538,9 @@ public class CGUICompetition : MonoBehaviour
 		_bShowGenericWindow = true;
 		
 		string res = string.Empty;
-		IJSONFieldValue jsonError = a_rstrServerJsonMsg.node.GetField("result");
+		IJSONFieldValue jsonResult = a_rstrServerJsonMsg.node.GetField("result");
 		
-		if (jsonError != null)
+		if (jsonResult != null)
 		{
 			a_rstrServerJsonMsg.Content("result", out res);
 
