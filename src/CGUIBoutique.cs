@@ -940,7 +940,7 @@ public class CGUIBoutique : MonoBehaviour
 			int i = 0;
 			foreach (KeyValuePair<int, CBuilding> kvp in _ShopBuildings)
 			{
-				CBuilding o = (CBuilding)kvp.Value;
+				CBuilding o = kvp.Value;
 				if (!o.IsDecoration())
 				{
 					_rHelper06.x = (_rHelper06.width + 20) * i;
@@ -992,7 +992,7 @@ public class CGUIBoutique : MonoBehaviour
 			int i = 0;
 			foreach(KeyValuePair<int, CBuilding> kvp in _ShopDecorations)
 			{
-				CBuilding o = (CBuilding)kvp.Value;
+				CBuilding o = kvp.Value;
 				if (o.IsDecoration())
 				{
 					_rHelper06.x = (_rHelper06.width + 20) * i;
@@ -1214,7 +1214,7 @@ public class CGUIBoutique : MonoBehaviour
 					else
 					{
 						f.SetNb(1);
-						_InventoryFood.Add((int)f.GetId(), f);
+						_InventoryFood.Add(f.GetId(), f);
 					}
 
 					if (f.GetCredits() > 0)
@@ -1241,14 +1241,14 @@ public class CGUIBoutique : MonoBehaviour
 					}
 					else
 					{
-						_InventoryEquipment.Add((int)e.GetId(), e);
+						_InventoryEquipment.Add(e.GetId(), e);
 						string eType= e.GetLabel().ToUpper();
 						bool eTypeExists = _gameManager.UserAccount.GetInventoryEquipementsByType(eType, ref _InventoryEquipmentByType);
 						if(eTypeExists)
 						{
 							e.SetNb(1);
 							e.SetAvailables(1);
-							_InventoryEquipmentByType.Add((int)e.GetId(), e);
+							_InventoryEquipmentByType.Add(e.GetId(), e);
 						}
 					}
 
