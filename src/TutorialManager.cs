@@ -454,7 +454,7 @@ public class TutorialManager : MonoBehaviour {
 	{
 		if (mainMenuSliderManager == null)
 		{
-			mainMenuSliderManager = (UniflowGallery)GameObject.FindObjectOfType(typeof(UniflowGallery)) as UniflowGallery;
+			mainMenuSliderManager = (UniflowGallery)GameObject.FindObjectOfType(typeof(UniflowGallery));
 		}
 
 		mainMenuSliderManager.EnableClicking(false);
@@ -466,7 +466,7 @@ public class TutorialManager : MonoBehaviour {
 	{
 		if (levelId == 2)
 		{
-			mainMenuSliderManager = (UniflowGallery)GameObject.FindObjectOfType(typeof(UniflowGallery)) as UniflowGallery;
+			mainMenuSliderManager = (UniflowGallery)GameObject.FindObjectOfType(typeof(UniflowGallery));
 		}
 	}
 
@@ -480,7 +480,7 @@ public class TutorialManager : MonoBehaviour {
 		{
 			if (mainMenuSliderManager == null)
 			{
-				mainMenuSliderManager = (UniflowGallery)GameObject.FindObjectOfType(typeof(UniflowGallery)) as UniflowGallery;
+				mainMenuSliderManager = (UniflowGallery)GameObject.FindObjectOfType(typeof(UniflowGallery));
 			}
 			
 			mainMenuSliderManager.EnableScrolling(true);
