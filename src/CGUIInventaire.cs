@@ -248,8 +248,7 @@ public class CGUIInventaire : MonoBehaviour
 				_rgstrCollectionsTabs[i] = (i + 1).ToString();
 			}
 			
-			var dictionary = _InventoryCollections.ElementAt(Mathf.Max(_iScreenSublevel, 0));
-			CCollection col = (CCollection)dictionary.Value;
+			CCollection col = (CCollection)_InventoryCollections.ElementAt(Mathf.Max(_iScreenSublevel, 0)).Value;
 			_iSelectedCollectionCards = col.GetNumberOfCardsInCollection();
 			_iSelectedCollectionDiscoveredCards = col.GetDiscoveredCards();
 			_strSelectedCollectionName = col.GetCollectionMsg();
@@ -303,8 +302,7 @@ public class CGUIInventaire : MonoBehaviour
 			{
 				_soundManager.PlayClickSound();
 				
-				var dictionary = _InventoryCollections.ElementAt(_iScreenSublevel);
-				CCollection col = (CCollection)dictionary.Value;
+				CCollection col = (CCollection)_InventoryCollections.ElementAt(_iScreenSublevel).Value;
 			
 				_iSelectedCollectionCards = col.GetNumberOfCardsInCollection();
 				_iSelectedCollectionDiscoveredCards = col.GetDiscoveredCards();
@@ -531,8 +529,7 @@ public class CGUIInventaire : MonoBehaviour
 		
 			if(_iNumberOfCollections > 0)
 			{
-				var dictionary = _InventoryCollections.ElementAt(_iScreenSublevel);
-				CCollection col = (CCollection)dictionary.Value;
+				CCollection col = (CCollection)_InventoryCollections.ElementAt(_iScreenSublevel).Value;
 			
 				UpdateNumberOfItems(col.GetNumberOfCardsInCollection() + 1);
 			
@@ -720,13 +717,13 @@ public class CGUIInventaire : MonoBehaviour
 					// if we have to sell the last object, we need to remove it from the horse's equipment
 					if(_EquipmentToSell.GetAvailables() == 0)
 					{
-						foreach (KeyValuePair<int, object> horse in _gameManager.UserAccount.GetHorses())
+						foreach (KeyValuePair<int, object> kvp in _gameManager.UserAccount.GetHorses())
 						{
-							CHorse hors = (CHorse) horse.Value;
+							CHorse horse = (CHorse) kvp.Value;
 							
-							if(hors.IsUsingEquipment(ref _EquipmentToSell))
+							if(horse.IsUsingEquipment(ref _EquipmentToSell))
 							{
-								StartCoroutine(_serverListenerManager.OnTryUpdateHorseEquipment(hors.GetID(), _EquipmentToSell.GetFrenchLabel(), -1));
+								StartCoroutine(_serverListenerManager.OnTryUpdateHorseEquipment(horse.GetID(), _EquipmentToSell.GetFrenchLabel(), -1));
 								break;
 							}
 						}
@@ -961,14 +958,13 @@ public class CGUIInventaire : MonoBehaviour
 	{	
 		if(_iNumberOfCollections > 0)
 		{
-			var dictionary = _InventoryCollections.ElementAt(_iScreenSublevel);
-			CCollection col = (CCollection)dictionary.Value;
+			CCollection col = (CCollection)_InventoryCollections.ElementAt(_iScreenSublevel).Value;
 			
-			int content = col.GetNumberOfCardsInCollection();
+			int iNumberOfCards = col.GetNumberOfCardsInCollection();
 			
-			if(content >= 0)
+			if(iNumberOfCards >= 0)
 			{
-				for(int i = 0; i < content; i++)
+				for(int i = 0; i < iNumberOfCards; i++)
 				{	
 					_rHelper06.x = (_rHelper06.width  + 20) * i;
 					GUI.DrawTexture(_rHelper06, m_2txtItemWindow);
@@ -990,7 +986,7 @@ public class CGUIInventaire : MonoBehaviour
 					}
 				}
 
-				_rHelper06.x = (_rHelper06.width  + 20) * content;
+				_rHelper06.x = (_rHelper06.width  + 20) * iNumberOfCards;
 				
 				if(_tsItembar.IsOnScreen(_rHelper06))
 				{ 
