@@ -310,13 +310,13 @@ public class CGUIManager : MonoBehaviour {
 
    if (screenFactor <= factor)
    {
-     float a = _iGUIwidth * factor;
-     return new Rect(0, -0.5f * Mathf.Abs(a - _iGUIheight), _iGUIwidth, a);
+     float backgroundHeight = _iGUIwidth * factor;
+     return new Rect(0, -0.5f * Mathf.Abs(backgroundHeight - _iGUIheight), _iGUIwidth, backgroundHeight);
    }
    else
    {
-     float a = _iGUIheight / factor;
-     return new Rect(-0.5f * Mathf.Abs(a - _iGUIwidth), 0, a, _iGUIheight);
+     float backgroundWidth = _iGUIheight / factor;
+     return new Rect(-0.5f * Mathf.Abs(backgroundWidth - _iGUIwidth), 0, backgroundWidth, _iGUIheight);
    }
 
  }
@@ -695,9 +695,9 @@ public class CGUIManager : MonoBehaviour {
 
       GUI.Label(_rHelper26, _languageManager.GetWording("fiche_cheval_label_activite").Replace("XXX", horseName).Replace("YYY", activity), "label_activity");
 
-      string str1 = GlobalMethods.FormatTime(_gameManager.UserAccount.GetActivityCooldown());
+      string cooldown = GlobalMethods.FormatTime(_gameManager.UserAccount.GetActivityCooldown());
     
-      _gcHelper1.text = _languageManager.GetWording("fiche_cheval_label_timer_activite") + "\n" + str1;
+      _gcHelper1.text = _languageManager.GetWording("fiche_cheval_label_timer_activite") + "\n" + cooldown;
       GUI.Label(_rHelper27, _gcHelper1, "label_busy");
 
       _rHelper29.x = -0.08f * Time.time; 
