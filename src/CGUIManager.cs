@@ -954,17 +954,17 @@ public class CGUIManager : MonoBehaviour {
 
 	if ( a_rjsonServerMsg.IsValidList("icons" ) )
 	{
-		JSONListFieldValue node = (JSONListFieldValue)a_rjsonServerMsg.node.GetField("icons");
-		JSONStringFieldValue node2 = (JSONStringFieldValue)node.value[0];
-	  string source = node2.value;
+		JSONListFieldValue icons = (JSONListFieldValue)a_rjsonServerMsg.node.GetField("icons");
+		JSONStringFieldValue icon = (JSONStringFieldValue)icons.value[0];
+	  string source = icon.value;
 	  horse.SetJackpotSlotImage( ref source , 0 );
 
-	  node2 = (JSONStringFieldValue)node.value[1];
-	  source = node2.value;
+	  icon = (JSONStringFieldValue)icons.value[1];
+	  source = icon.value;
 	  horse.SetJackpotSlotImage( ref source, 1 );
 
-	  node2 = (JSONStringFieldValue)node.value[2];
-	  source = node2.value;
+	  icon = (JSONStringFieldValue)icons.value[2];
+	  source = icon.value;
 	  horse.SetJackpotSlotImage( ref source, 2 );
 
 	}
@@ -1034,15 +1034,15 @@ public class CGUIManager : MonoBehaviour {
     }
     a_rjsonServerMsg.End();
     
-    IJSONFieldValue node3 = a_rjsonServerMsg.node.GetField("mission_nb");
-    if (node3 != null)
+    IJSONFieldValue missionField = a_rjsonServerMsg.node.GetField("mission_nb");
+    if (missionField != null)
     {
-	    JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-			JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+	    JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+			JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
@@ -1053,15 +1053,15 @@ public class CGUIManager : MonoBehaviour {
          }
     }
 
-    node3 = a_rjsonServerMsg.node.GetField("mission_gain");
-    if (node3 != null)
+    missionField = a_rjsonServerMsg.node.GetField("mission_gain");
+    if (missionField != null)
     {
-	    JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-			JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+	    JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+			JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
@@ -1089,15 +1089,15 @@ public class CGUIManager : MonoBehaviour {
       StartCoroutine(_serverListenerManager.OnTryGetUserHorses(_gameManager.UserAccount.GetID(), true));
     }
 
-    IJSONFieldValue node3 = serverJsonMsg.node.GetField("mission_nb");
-    if (node3 != null)
+    IJSONFieldValue missionField = serverJsonMsg.node.GetField("mission_nb");
+    if (missionField != null)
     {
-       JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-       JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+       JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+       JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
@@ -1108,15 +1108,15 @@ public class CGUIManager : MonoBehaviour {
          }
     }
 
-    node3 = serverJsonMsg.node.GetField("mission_gain");
-    if (node3 != null)
+    missionField = serverJsonMsg.node.GetField("mission_gain");
+    if (missionField != null)
     {
-	    JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-			JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+	    JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+			JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
