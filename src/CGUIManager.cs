@@ -310,13 +310,13 @@ public class CGUIManager : MonoBehaviour {
 
    if (screenFactor <= factor)
    {
-     float a = _iGUIwidth * factor;
-     return new Rect(0, -0.5f * Mathf.Abs(a - _iGUIheight), _iGUIwidth, a);
+     float backgroundHeight = _iGUIwidth * factor;
+     return new Rect(0, -0.5f * Mathf.Abs(backgroundHeight - _iGUIheight), _iGUIwidth, backgroundHeight);
    }
    else
    {
-     float a = _iGUIheight / factor;
-     return new Rect(-0.5f * Mathf.Abs(a - _iGUIwidth), 0, a, _iGUIheight);
+     float backgroundWidth = _iGUIheight / factor;
+     return new Rect(-0.5f * Mathf.Abs(backgroundWidth - _iGUIwidth), 0, backgroundWidth, _iGUIheight);
    }
 
  }
@@ -695,9 +695,9 @@ public class CGUIManager : MonoBehaviour {
 
       GUI.Label(_rHelper26, _languageManager.GetWording("fiche_cheval_label_activite").Replace("XXX", horseName).Replace("YYY", activity), "label_activity");
 
-      string str1 = GlobalMethods.FormatTime(_gameManager.UserAccount.GetActivityCooldown());
+      string cooldown = GlobalMethods.FormatTime(_gameManager.UserAccount.GetActivityCooldown());
     
-      _gcHelper1.text = _languageManager.GetWording("fiche_cheval_label_timer_activite") + "\n" + str1;
+      _gcHelper1.text = _languageManager.GetWording("fiche_cheval_label_timer_activite") + "\n" + cooldown;
       GUI.Label(_rHelper27, _gcHelper1, "label_busy");
 
       _rHelper29.x = -0.08f * Time.time; 
@@ -954,17 +954,17 @@ public class CGUIManager : MonoBehaviour {
 
 	if ( a_rjsonServerMsg.IsValidList("icons" ) )
 	{
-		JSONListFieldValue node = (JSONListFieldValue)a_rjsonServerMsg.node.GetField("icons");
-		JSONStringFieldValue node2 = (JSONStringFieldValue)node.value[0];
-	  string source = node2.value;
+		JSONListFieldValue icons = (JSONListFieldValue)a_rjsonServerMsg.node.GetField("icons");
+		JSONStringFieldValue icon = (JSONStringFieldValue)icons.value[0];
+	  string source = icon.value;
 	  horse.SetJackpotSlotImage( ref source , 0 );
 
-	  node2 = (JSONStringFieldValue)node.value[1];
-	  source = node2.value;
+	  icon = (JSONStringFieldValue)icons.value[1];
+	  source = icon.value;
 	  horse.SetJackpotSlotImage( ref source, 1 );
 
-	  node2 = (JSONStringFieldValue)node.value[2];
-	  source = node2.value;
+	  icon = (JSONStringFieldValue)icons.value[2];
+	  source = icon.value;
 	  horse.SetJackpotSlotImage( ref source, 2 );
 
 	}
@@ -1034,15 +1034,15 @@ public class CGUIManager : MonoBehaviour {
     }
     a_rjsonServerMsg.End();
     
-    IJSONFieldValue node3 = a_rjsonServerMsg.node.GetField("mission_nb");
-    if (node3 != null)
+    IJSONFieldValue missionField = a_rjsonServerMsg.node.GetField("mission_nb");
+    if (missionField != null)
     {
-	    JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-			JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+	    JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+			JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
@@ -1053,15 +1053,15 @@ public class CGUIManager : MonoBehaviour {
          }
     }
 
-    node3 = a_rjsonServerMsg.node.GetField("mission_gain");
-    if (node3 != null)
+    missionField = a_rjsonServerMsg.node.GetField("mission_gain");
+    if (missionField != null)
     {
-	    JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-			JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+	    JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+			JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
@@ -1089,15 +1089,15 @@ public class CGUIManager : MonoBehaviour {
       StartCoroutine(_serverListenerManager.OnTryGetUserHorses(_gameManager.UserAccount.GetID(), true));
     }
 
-    IJSONFieldValue node3 = serverJsonMsg.node.GetField("mission_nb");
-    if (node3 != null)
+    IJSONFieldValue missionField = serverJsonMsg.node.GetField("mission_nb");
+    if (missionField != null)
     {
-       JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-       JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+       JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+       JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
@@ -1108,15 +1108,15 @@ public class CGUIManager : MonoBehaviour {
          }
     }
 
-    node3 = serverJsonMsg.node.GetField("mission_gain");
-    if (node3 != null)
+    missionField = serverJsonMsg.node.GetField("mission_gain");
+    if (missionField != null)
     {
-	    JSONObjectFieldValue node4 = (JSONObjectFieldValue)node3;
-			JSONNode value4 = node4.value;
-        JSONInStream inStr4 = new JSONInStream(value4);
+	    JSONObjectFieldValue missionObject = (JSONObjectFieldValue)missionField;
+			JSONNode missionNode = missionObject.value;
+        JSONInStream missionStream = new JSONInStream(missionNode);
        
         string str;
-        inStr4.Content("mis_id", out str);
+        missionStream.Content("mis_id", out str);
         int misId;
         int.TryParse(str, out misId);
         CMission mission = null;
