@@ -52,22 +52,22 @@ public enum ActivityType
     NormalStable,
     LongStable,
 
-    // speed borrego
+    // speed training
     LightSpeedTraining,
     NormalSpeedTraining,
     IntensifSpeedTraining,
 
-    // stamina borrego
+    // stamina training
     LightStaminaTraining,
     NormalStaminaTraining,
     IntensifStaminaTraining,
 
-    // jump borrego
+    // jump training
     LightJumpTraining,
     NormalJumpTraining,
     IntensifJumpTraining,
 
-    // training borrego
+    // dressage training
     LightTrainingTraining,
     NormalTrainingTraining,
     IntensifTrainingTraining,
